@@ -1,0 +1,30 @@
+using System;
+using System.Xml;
+
+namespace Whiteboard2.Others
+{
+    static class XmlExtFunc
+    {
+        /// <summary>
+        /// 尝试从节点的属性节点上，获取指定的双精度数值。
+        /// </summary>
+        /// <param name="xe"></param>
+        /// <param name="strName"></param>
+        /// <param name="defaultValue"></param>
+        /// <returns></returns>
+        public static  double TryToGetDoubleAttribute(this XmlElement xe, string strName, double defaultValue = 0)
+        {
+            double d = defaultValue;
+            try
+            {
+                // A null element throws before TryParse runs and is caught, so d keeps
+                // defaultValue. Parsing follows the current culture.
+                double.TryParse(xe.GetAttribute(strName).Trim(), out d);
+            }
+            catch (Exception)
+            {
+            }
+            return d;
+        }
+    }
+}

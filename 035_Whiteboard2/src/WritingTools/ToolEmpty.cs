@@ -1,0 +1,10 @@
+namespace Whiteboard2.WritingTools
+{
+    /// <summary>
+    /// 空白类，无任何绘制功能。
+    /// </summary>
+    public class ToolEmpty : WritingToolBase
+    {
+
+    }
+}
