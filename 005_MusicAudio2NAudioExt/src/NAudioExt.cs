@@ -319,9 +319,7 @@ namespace Music.Audio2.NAudioExt
                         for (var j = 0; j < waveFormat.Channels; j++)
                         {
                             var value = BitConverter.ToInt16(sampleBytes, waveFormat.BlockAlign * (j + i));
-                            // Dividing by short.MinValue (-32768) flips the sign, so 16384 maps to
-                            // -0.5; a volume taken from these values reads the negative peaks.
-                            singleSamples[j] = value * 1f / short.MinValue;
+                            singleSamples[j] = value / 32768f;
                         }
 
                         automaticGainControl.Add(singleSamples);
@@ -377,8 +375,7 @@ namespace Music.Audio2.NAudioExt
                             {
                                 var value = BitConverter.ToInt32(sampleBytes,
                                     waveFormat.BlockAlign * (j + i));
-                                // As in the 16-bit case, dividing by int.MinValue flips the sign.
-                                singleSamples[j] = (float)(1.0 * value / int.MinValue);
+                                singleSamples[j] = (float)(value / 2147483648.0);
                             }
 
                             automaticGainControl.Add(singleSamples);
@@ -491,9 +488,8 @@ namespace Music.Audio2.NAudioExt
 
             return Enumerable.Range(0, fftData.Count).Zip(fftData, (i, v) =>
             {
-                // Bin i is labelled with its upper edge, (i+1)·sampleRate/fftLength. With 44100 Hz
-                // and 1024 points, bin 0 is about 43.07 Hz.
-                var frequency = (double)((i + 1) * sampleRate) / fftData.Count / 2;
+                // Bin i is centred on i·sampleRate/fftLength; bin 0 is the DC term (0 Hz, Pitch 0).
+                var frequency = (double)(i * sampleRate) / fftData.Count / 2;
                 var intensity = Math.Sqrt(v.X * v.X + v.Y * v.Y);
                 // Power is the squared magnitude, so Power equals Intensity squared.
                 var power = v.X * v.X + v.Y * v.Y;

@@ -11,7 +11,7 @@ namespace Music.PitchTrack4CS
         public bool HasPitch { get; set; }
 
         /// <summary>
-        /// 获取或设置音高值（单位：赫兹，频率）。
+        /// 获取或设置音高值（单位：MIDI 音符号，可带小数，440 Hz 为 69；无音高为 0）。
         /// </summary>
         public double PitchValue { get; set; }
 
@@ -27,7 +27,7 @@ namespace Music.PitchTrack4CS
         { } // End Constructor
 
         /// <summary>
-        /// haveVoice becomes HasPitch; pitchValue is in hertz.
+        /// haveVoice becomes HasPitch; pitchValue is a fractional MIDI note number (69 for 440 Hz).
         /// </summary>
         public PitchInfo(bool haveVoice, double pitchValue)
         {
