@@ -66,6 +66,7 @@ namespace Music.AudioBase
             {
                 AlternateName1 = AlternateName1,
                 AlternateName2 = AlternateName2,
+                InstrumentSound = InstrumentSound,
                 Id = Id
             };
         }

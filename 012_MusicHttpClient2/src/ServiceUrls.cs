@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 
 namespace Music.HttpClient2
 {
@@ -7,8 +8,14 @@ namespace Music.HttpClient2
         private int _serverHttpPort = 80;
 
         public static ServiceUrls Default { get; } = new ServiceUrls();
+        /// <summary>
+        /// 服务器地址与端口取自程序设置(appSettings 的 ServerIpOrName 与 ServerHttpPort)
+        /// </summary>
         public ServiceUrls()
         {
+            var settings = ConfigurationManager.AppSettings;
+            if (!string.IsNullOrWhiteSpace(settings["ServerIpOrName"])) ServerIpOrName = settings["ServerIpOrName"];
+            if (int.TryParse(settings["ServerHttpPort"], out var port)) ServerHttpPort = port;
         }
         public int ServerHttpPort
         {

@@ -1,8 +1,7 @@
 namespace Music.AudioBase.Enum
 {
     /// <summary>
-    /// Prepare also covers the paused state, so there is no separate paused value. Recorded marks a
-    /// recording that has been stopped.
+    /// Recorded marks a recording that has been stopped; Paused marks one that has been paused.
     /// </summary>
     public enum RecordState
     {
@@ -29,6 +28,11 @@ namespace Music.AudioBase.Enum
         /// <summary>
         /// 录音取消
         /// </summary>
-        Canceled
+        Canceled,
+
+        /// <summary>
+        /// 录音暂停
+        /// </summary>
+        Paused
     }
 }

@@ -39,9 +39,9 @@ namespace Music.HttpClient2.File
             // service.
             return HttpFileDownloader.HttpDownloadWithCache(
                 savePath: savePath,
-                attachName: fileInfo.OriginName,
+                fileName: fileInfo.OriginName,
                 url: fileInfo.Url,
-                hash: fileInfo.Hash);
+                correctMd5: fileInfo.Hash);
         }
 
         public Task<FileInfo> GetFileInfoWithCacheAsync(string fileId)

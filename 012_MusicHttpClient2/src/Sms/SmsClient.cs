@@ -10,7 +10,7 @@ namespace Music.HttpClient2.Sms
 
         public static SmsClient Default { get; } = new SmsClient();
 
-        public string SmsUrl { get; set; }
+        public string SmsUrl { get; set; } = "/assist/sms/code";
 
         /// <summary>
         /// Uses ServiceUrls.Default, so the address follows whatever that shared instance holds.
@@ -30,7 +30,7 @@ namespace Music.HttpClient2.Sms
         }
 
         /// <summary>
-        /// Blocks until the service answers. SmsUrl must be set before the call, or it throws.
+        /// Blocks until the service answers. A blank SmsUrl throws.
         /// </summary>
         public bool AskVerificationCode(string userName)
         {

@@ -330,8 +330,7 @@ namespace Music.HttpClient2.Sys
 
         public void LoadExtInfo()
         {
-            var fileVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                AppDomain.CurrentDomain.FriendlyName));
+            var fileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
             FileVersion = fileVersionInfo.FileVersion;
             ProductVersion = fileVersionInfo.ProductVersion;
             MachineName = Environment.MachineName;

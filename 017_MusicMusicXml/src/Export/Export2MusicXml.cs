@@ -991,7 +991,7 @@ namespace Music.MusicXml.Export
             }
 
             // 类型为空的 beam( type == BeamType.None ) 不导出.
-            var lstBeam = note.Beams.FindAll(b => b.Types != BeamType.NONE);
+            var lstBeam = note.Beams.FindAll(b => b.Types != BeamTypes.None);
             if (lstBeam.Count > 0)
             {
                 foreach (Beam beam in lstBeam)
@@ -1102,7 +1102,7 @@ namespace Music.MusicXml.Export
             // Arpeggiate.
             if (note.IsArpeggiate)
             {
-                var xeArpeggiate = new XElement("arpeggiate", note.FermataType);
+                var xeArpeggiate = new XElement("arpeggiate");
                 xeNotations.Add(xeArpeggiate);
             }
 

@@ -86,7 +86,7 @@ namespace Music.MusicXml.FeatureExtract
             // One permutation is used for the master bars and for every staff, so each staff bar
             // stays paired with its master bar. Every staff needs as many bars as there are master
             // bars.
-            var fromto = Enumerable.Range(0,score.MasterBars.Count).Shuffle().ToList();
+            var fromto = MoreEnumerable.Shuffle(Enumerable.Range(0,score.MasterBars.Count)).ToList();
             
             var rearrangedMB = fromto.Select(i=>score.MasterBars[i]).ToList();
             score.MasterBars.Clear();

@@ -546,7 +546,7 @@ namespace Music.MusicXml.FeatureExtract
             if (track.PlaybackInfo != null)
                 track.PlaybackInfo = path.PlaybackInfo.Clone();
             resultScore.AddTrack(track);
-            var staff = new Staff();
+            var staff = new Model.Staff();
             // The bar is cloned so that the staff index reset below does not alter beats in the
             // source score.
             var bar = sourceBar.Clone();

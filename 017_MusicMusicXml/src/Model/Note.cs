@@ -340,7 +340,7 @@ namespace Music.MusicXml.Model
 
         /// <summary>
         /// Id is copied too, so Clone restores its own id afterwards. Bend points, tie and
-        /// hammer/pull links, SlideTarget, IsTieStart, MidiInstrument, IsChoosed and IndexInBeat
+        /// hammer/pull links, SlideTarget, MidiInstrument, IsChoosed and IndexInBeat
         /// are not copied.
         /// </summary>
         public static void CopyTo(Note src,Note dst)
@@ -361,6 +361,7 @@ namespace Music.MusicXml.Model
             dst.SlideType = src.SlideType;
             dst.Vibrato= src.Vibrato;
             dst.IsTieStop = src.IsTieStop;
+            dst.IsTieStart = src.IsTieStart;
             dst.LeftHandFinger=src.LeftHandFinger;
             dst.RightHandFinger=src.RightHandFinger;
             dst.IsFingering=src.IsFingering;

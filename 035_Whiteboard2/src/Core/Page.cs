@@ -12,6 +12,7 @@ using Whiteboard2.Utilities;
 using Whiteboard2.Stroke;
 using Whiteboard2.Stroke.Geo;
 using Whiteboard2.Stroke.Text;
+using DrawingStrokeMode = Whiteboard2.Stroke.StrokeMode;
 
 namespace Whiteboard2.Core
 {
@@ -61,7 +62,7 @@ namespace Whiteboard2.Core
 
 			_strokeFactoriesDictionary.Add("WbCore_MT.Core.StrokeExt", _strokeFactoriesDictionary["WbCore_MT.Src.Core.StrokeExt"]);
 			_strokeFactoriesDictionary.Add("Whiteboard2.Core.StrokeExt", _strokeFactoriesDictionary["WbCore_MT.Src.Core.StrokeExt"]);
-			_strokeFactoriesDictionary.Add("Whiteboard2.Geo.GeoStroke", this._strokeFactoriesDictionary["WbCore_MT.Src.Core.StrokeExt"]);
+			_strokeFactoriesDictionary.Add("Whiteboard2.Geo.GeoStroke", this._strokeFactoriesDictionary["WbCore_MT.Src.Geo.GeoStroke"]);
 
 			BackgroundImageSource = new WhiteBoardImage();
 		}
@@ -198,8 +199,8 @@ namespace Whiteboard2.Core
 					new UndoRedo.StrokesAndUiElementsAddedOrRemoved(
 						UndoRedoService,
 						InkCanvasEditingMode.None,
-						null,
-						new StrokeCollection { strokesList }));
+						new StrokeCollection { strokesList },
+						null));
 			}
 		}
 

@@ -329,6 +329,11 @@ public class StrokeExt : System.Windows.Ink.Stroke
     {
         OnInvalidated(EventArgs.Empty);
     }
+
+    protected void OnPropertyChanged(string propertyName)
+    {
+        OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+    }
     #endregion
 }
 

@@ -22,12 +22,12 @@ public static class ImageHelper
     /// </summary>
     private const string InnerFileNameSpace = "Whiteboard2.Res.Stickers.";
 
-    public static string? GetInnerFilePath(DependencyObject obj)
+    public static string? GetInnerFilePath(this DependencyObject obj)
     {
         return (string)obj.GetValue(InnerFilePathProperty);
     }
 
-    public static void SetInnerFilePath(DependencyObject obj, string strValue)
+    public static void SetInnerFilePath(this DependencyObject obj, string strValue)
     {
         obj.SetValue(InnerFilePathProperty, strValue);
     }
@@ -89,7 +89,7 @@ public static class ImageHelper
         return Convert.ToBase64String(br.ReadBytes((int)ms.Length));
     }
 
-    public static BitmapSource? GetImageSourceFromString(string imageData, out string name)
+    public static BitmapSource? GetImageSourceFromString(this string imageData, out string name)
     {
         name = string.Empty;
         var data = new System.Text.StringBuilder(imageData);

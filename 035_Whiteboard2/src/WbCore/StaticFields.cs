@@ -6,7 +6,7 @@ using MWPoint = System.Windows.Point;
 
 namespace Whiteboard2.WbCore
 {
-    public class StaticFields
+    public static class StaticFields
     {
         public static string GetCurLanguageType()
         {
@@ -117,7 +117,7 @@ namespace Whiteboard2.WbCore
         /// <summary>
         /// 按线型设置画笔
         /// </summary>
-        public static void SetPenStyle(Pen pen, LineType? lineType)
+        public static void SetPenStyle(this Pen pen, LineType? lineType)
         {
             // A null pen or line type leaves the pen unchanged. Only Type05 draws dashed.
             if (pen != null && lineType != null)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using Whiteboard2.Core;
+using Whiteboard2.Core.UndoRedo;
 
 namespace Whiteboard2.WritingTools
 {
@@ -39,6 +40,26 @@ namespace Whiteboard2.WritingTools
 
         public override void OnTouchDown(System.Windows.Input.TouchEventArgs e)
         {
+        }
+
+        /// <summary>
+        /// An action starts with empty sets, so changes made between actions, such as by undo,
+        /// are not taken for erasing. Stylus and touch start with a stylus down.
+        /// </summary>
+        public override void OnStylusDown(System.Windows.Input.StylusDownEventArgs e)
+        {
+            _lazyAddStrokes.Clear();
+            _lazyDelStrokes.Clear();
+        }
+
+        public override void OnMouseDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.StylusDevice == null)
+            {
+                _lazyAddStrokes.Clear();
+                _lazyDelStrokes.Clear();
+            }
+            base.OnMouseDown(e);
         }
 
         public override void OnTouchUp(System.Windows.Input.TouchEventArgs e)
@@ -84,8 +105,16 @@ namespace Whiteboard2.WritingTools
             }
         }
 
+        /// <summary>
+        /// Ends one erase action: what it removed becomes one undo step.
+        /// </summary>
         private void RecordEraseAction()
         {
+            if (_lazyAddStrokes.Count > 0 || _lazyDelStrokes.Count > 0)
+            {
+                HostInkCanvas.Page?.AddUndoCommand(new StrokesAndUiElementsAddedOrRemoved(HostInkCanvas.Page.UndoRedoService,
+                    GetInkCanvasMode, _lazyAddStrokes, _lazyDelStrokes));
+            }
             _lazyAddStrokes?.Clear();
             _lazyDelStrokes?.Clear();
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
+using System.Windows.Ink;
 using System.Windows.Input;
 using Whiteboard2.Core;
 using Whiteboard2.Core.Renderer;

@@ -7,7 +7,7 @@ namespace Music.HttpClient2.Question.College
     /// A college question as the service exchanges it. SoundFileName has no JsonProperty and is
     /// written as "SoundFileName".
     /// </summary>
-    public class Question
+    public partial class Question
     {
         public string SoundFileName { get; set; }
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using BaseExtensions;
 using Music.Common2;
 using Music.Http2;
-using Music.HttpClient2.Question.Model;
 
 namespace Music.HttpClient2.Question.College
 {

@@ -643,7 +643,7 @@ namespace Whiteboard2.Core.Selection
 			if (!_adsorbLocking)//non adsorbing
 			{
 				// Only the first device translates the rect. The others only feed the pinch
-				// distance.
+				// distance, through their last position.
 				if (e.TouchDevice.Id == _lstDeviceInfo[0].Id)//handle move
 				{
 					var dx = pt.X - pDeviceInfo.LastPosition.X;
@@ -657,6 +657,10 @@ namespace Whiteboard2.Core.Selection
 						pDeviceInfo.LastPosition = pt;
 						isChange = true;
 					}
+				}
+				else
+				{
+					pDeviceInfo.LastPosition = pt;
 				}
 				// -1 marks "no pinch baseline", set when a third finger joins. Scaling then stays
 				// off until the count is back to two.

@@ -313,7 +313,7 @@ namespace Whiteboard2.Core.UndoRedo
         /// 构造函数
         /// </summary>
         public StrokesAndUiElementsAddedOrRemoved(CommandStack cmd, InkCanvasEditingMode editingMode, StrokeCollection addedStrokeCollection,
-            StrokeCollection removedStrokeCollection, int count)
+            StrokeCollection removedStrokeCollection, int count = 0)
             : base(cmd)
         {
             // The collections are copied so that later changes by the caller do not alter this

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Ink;
+using System.Windows.Input;
 using System.Windows.Media;
 using Whiteboard2.Core;
 

@@ -17,10 +17,9 @@ namespace Whiteboard2.Stroke.Geo
         public Point PosController { get; set; }
         public LineType? LineType { get; set; }
         /// <summary>
-        /// Has no initializer, so it is 0 until Load or a caller sets it. Draw multiplies the pen
-        /// width by it.
+        /// Draw multiplies the pen width by it; 1 until Load or a caller sets it.
         /// </summary>
-        public double ThicknessRate { get; set; }
+        public double ThicknessRate { get; set; } = 1;
         #endregion
         #region 方法
         
@@ -105,8 +104,7 @@ namespace Whiteboard2.Stroke.Geo
         public override void Save(System.Xml.XmlElement xe)
         {
             var xd = xe.OwnerDocument ?? throw new ApplicationException("无法获取 OwnerDocument");
-            // Written under the element name ShapeCellArc, not the class name.
-            System.Xml.XmlElement cell = xd.CreateElement("ShapeCellArc");
+            System.Xml.XmlElement cell = xd.CreateElement("ShapeCellQuadraticBezier");
             cell.SetAttribute("Pos1", Pos1.ToString());
             cell.SetAttribute("Pos2", Pos2.ToString());
             cell.SetAttribute("PosController", PosController.ToString());

@@ -1,0 +1,10 @@
+namespace Music.MusicXml.Enums
+{
+    /// <summary>
+    /// 重音.
+    /// </summary>
+    public enum AccentuationType
+    {
+        None
+    }
+}

@@ -1,0 +1,10 @@
+namespace Music.MusicXml.Enums
+{
+    /// <summary>
+    /// 自动控制类型.
+    /// </summary>
+    public enum AutomationType
+    {
+        Tempo
+    }
+}

@@ -1,0 +1,13 @@
+namespace Music.MusicXml.Enums
+{
+    /// <summary>
+    /// 符杠类型.
+    /// </summary>
+    public enum BeamTypes
+    {
+        None,
+        Begin,
+        Continue,
+        End
+    }
+}

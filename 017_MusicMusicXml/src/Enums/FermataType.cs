@@ -1,0 +1,10 @@
+namespace Music.MusicXml.Enums
+{
+    /// <summary>
+    /// 延长记号.
+    /// </summary>
+    public enum FermataType
+    {
+        None
+    }
+}

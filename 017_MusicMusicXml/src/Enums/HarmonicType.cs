@@ -1,0 +1,10 @@
+namespace Music.MusicXml.Enums
+{
+    /// <summary>
+    /// 泛音.
+    /// </summary>
+    public enum HarmonicType
+    {
+        None
+    }
+}

@@ -1,0 +1,9 @@
+namespace Whiteboard2.Core.UndoRedo
+{
+    public enum StrokeAttributeChangeType
+    {
+        StrokeSize,
+        Color,
+        Fill
+    }
+}
