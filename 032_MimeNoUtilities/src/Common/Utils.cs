@@ -38,7 +38,7 @@ namespace MimeNo.Utilities.Common
             NativeMethods.MoveWindow(ptr, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, true);
         }
 
-        public static String CreateAndGetDataDirectory(string dirName)
+        public static String CreateAndGetDataDirectory(this string dirName)
         {
             // Per-user data root under LocalApplicationData. The folder is created on first use,
             // and CreateDirectory also creates missing parents.
@@ -52,7 +52,7 @@ namespace MimeNo.Utilities.Common
             return dir;
         }
 
-        public static List<String> GetSubDirNames(string dirName)
+        public static List<String> GetSubDirNames(this string dirName)
         {
             var dirPath = CreateAndGetDataDirectory(dirName);
             var di = new DirectoryInfo(dirPath);
@@ -65,7 +65,7 @@ namespace MimeNo.Utilities.Common
             return diArr.Select(t => t.Name).ToList();
         }
 
-        public static List<String> GetFiles(string dirName)
+        public static List<String> GetFiles(this string dirName)
         {
             var dirPath = CreateAndGetDataDirectory(dirName);
             var di=new DirectoryInfo(dirPath);
@@ -106,13 +106,12 @@ namespace MimeNo.Utilities.Common
 
         public static String GetSize(long size)
         {
-            // Binary units: 1536 gives "1.5K", 1048576 gives "1024K", and 5 GiB gives "5G". Sizes
-            // from 1025 bytes up to 1 GiB take the "M" branch, so 2048 shows "0M".
+            // Binary units: 1536 gives "1.5K", 1048576 gives "1024K", and 5 GiB gives "5G".
             if ((size > 1024 * 1024 * 1024))
             {
                 return   Math.Round(size / (1024 * 1024 * 1024 *1.0),2) + "G";
             }
-            else if ((size > 1024 && size <= 1024*1024*1024))
+            else if ((size > 1024 * 1024 && size <= 1024*1024*1024))
             {
                 return Math.Round(size / (1024 * 1024 * 1.0), 2) + "M"; ;
             }

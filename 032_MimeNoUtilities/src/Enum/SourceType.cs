@@ -7,6 +7,8 @@ namespace MimeNo.Utilities.Enum
     /// <summary>
     /// Values are banded: 1 for textbook resources, 10 for the online library, and 20 to 24 for
     /// local locations, so new local kinds fit after 24.
+    /// MyDocuments, Disk and UObject are the names the resource dialog uses for MyDocument,
+    /// LocalDisk and Removable.
     /// </summary>
     public   enum  SourceType
     {
@@ -19,12 +21,18 @@ namespace MimeNo.Utilities.Enum
         MyComputer = 20,
         [Description("我的文档")]
         MyDocument = 21,
+        [Description("我的文档")]
+        MyDocuments = MyDocument,
         [Description("桌面")]
         Desktop = 22,
         [Description("本地磁盘")]
         LocalDisk = 23,
+        [Description("本地磁盘")]
+        Disk = LocalDisk,
         [Description("可移动磁盘")]
         Removable = 24,
+        [Description("可移动磁盘")]
+        UObject = Removable,
  
     }
 }

@@ -227,7 +227,7 @@ namespace MimeNo.Utilities.Xml
                 , new XAttribute("gName", chapter.GradeName)
                 , new XAttribute("bName", chapter.BookName)
                 , new XAttribute("cName", chapter.ChapterName)
-                , new XAttribute("time", chapter.Time.ToString(CultureInfo.InvariantCulture)));
+                , new XAttribute("time", chapter.Time.ToString("yyyy-MM-dd HH:mm:ss")));
             lstCurrentChapters.Add(e);
             lstCurrentChapters.Save(strFilePath);
         }
