@@ -51,12 +51,14 @@ namespace Music.Audio2.Controls
             {
 
                 case PlayStatus.Playing:
-                    MusicBeat.Pause();
-                    break;
-                case PlayStatus.Pausing:
                     MusicBeat.Resume();
                     break;
+                case PlayStatus.Pausing:
+                    MusicBeat.Pause();
+                    break;
                 case PlayStatus.Stopping:
+                case PlayStatus.Stopped:
+                case PlayStatus.Ready:
                     MusicBeat.Stop();
                     PreparedBeat.Stop();
                     break;

@@ -71,9 +71,7 @@ namespace Music.Audio2.Controls
             CanPlayAccompany = ScorePlayer.IsAccompanyEnable;
             CanPlayMelody = ScorePlayer.IsMelodyEnable;
             ScorePlayer.MelodyEnableChanged += ScorePlayer_MelodyEnableChanged;
-            // Both handlers hang off MelodyEnableChanged; ScorePlayer_AccompanyEnableChanged runs
-            // only when the melody flag changes, not on any accompaniment event.
-            ScorePlayer.MelodyEnableChanged += ScorePlayer_AccompanyEnableChanged;
+            ScorePlayer.AccompanyEnableChanged += ScorePlayer_AccompanyEnableChanged;
 
             // Bars default to -1 in metadata; copying the player's values here replaces that
             // default before any binding reads it.

@@ -487,6 +487,7 @@ namespace Music.Audio2.Controls
                     throw new InvalidOperationException("播放失败,文件 " + AudioFile + " 不存在.");
                 }
 
+                MakeSureMainMidiPlayerExists();
 
                 foreach (var item in MidiPlayerDictionary.Values)
                 {
@@ -503,8 +504,7 @@ namespace Music.Audio2.Controls
                     v.MidiPlayer.Play();
                 });
                 // Runs between the two Play passes, so the channel count is read from
-                // MainMidiPlayer only after the file has been handed to it and started. Requires
-                // at least one player, since MainMidiPlayer is dereferenced without a null check.
+                // MainMidiPlayer only after the file has been handed to it and started.
                 SetVolumesForEachTracks();
                 _midiPlayerDictionary.Values.ToList().ForEach(v => v.MidiPlayer.Play());
                 
