@@ -61,9 +61,9 @@ namespace Music.ImageScore
 
         private int GetLineIndex(Point point)
         {
-            // MinBy yields every line tied for the smallest distance, so First picks the earliest
-            // one, e.g. a pointer exactly midway between two lines. The list must not be empty.
-            var line = _noteLineInfoList.MinBy(v => Math.Abs(v.Y - point.Y)).First();
+            // MinBy picks the earliest of the lines tied for the smallest distance, e.g. a pointer
+            // exactly midway between two lines. The list must not be empty.
+            var line = _noteLineInfoList.MinBy(v => Math.Abs(v.Y - point.Y));
             return _noteLineInfoList.IndexOf(line);
         }
     }

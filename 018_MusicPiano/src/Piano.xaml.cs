@@ -522,6 +522,14 @@ namespace Music.Piano
         }
 
         /// <summary>
+        /// Moves the keys with the scroll bar, whose value is how far the view has moved right.
+        /// </summary>
+        private void SbMove_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            TfgTranslate.X = -e.NewValue;
+        }
+
+        /// <summary>
         /// 获取索引对应的音名字母
         /// </summary>
         private string GetLetter(int index)

@@ -532,6 +532,14 @@ namespace Music.Piano
             this.SbMove.IsEnabled = true;
         }
 
+        /// <summary>
+        /// Moves the keys with the scroll bar, whose value is how far the view has moved right.
+        /// </summary>
+        private void SbMove_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            TfgTranslate.X = -e.NewValue;
+        }
+
         public bool IsPrepare { set; get; }
 
         public int KeySig { set; get; }

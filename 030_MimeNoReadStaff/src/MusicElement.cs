@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Music.MusicXml.Model;
-using System.Net.Configuration;
 
 namespace MimeNo.ReadStaff
 {

@@ -196,7 +196,7 @@ namespace MimeNo.VideoPlayer
                 {
                     for (int i = 0; i < fileInfos.Length; i++)
                     {
-                        if (TryCreateFilePart(fileInfos[i].FullName, i, out FilePart filePart))
+                        if (TryCreateFilePart(fileInfos[i].FullName, MediaFiles.Count, out FilePart filePart))
                         {
                             MediaFiles.Add(filePart);
                         }

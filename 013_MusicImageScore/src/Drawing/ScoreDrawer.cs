@@ -598,7 +598,8 @@ namespace Music.ImageScore.Drawing
                     // semitones.
                     note.Alter += KeyBaseTones[step] - KeyBaseTones[step - 1];
                 }
-                lineIndex--;
+                // Rows run from high to low, so the letter below is the next row down.
+                lineIndex++;
             }
             else if (noteLinesInfoList[lineIndex].RealValue + 2 == note.RealValue)
             {
@@ -618,7 +619,7 @@ namespace Music.ImageScore.Drawing
                     // semitone.
                     note.Alter -= KeyBaseTones[step + 1] - KeyBaseTones[step];
                 }
-                lineIndex++;
+                lineIndex--;
             }
             return lineIndex;
         }
@@ -1121,19 +1122,11 @@ namespace Music.ImageScore.Drawing
             {
 
                 // Each rhythm-pattern first beat starts a new path, so the contour breaks between
-                // patterns. A finished path is added only when the next break or the last summary
-                // is reached.
-                if (noteSummary.IsShowCrown || noteSummary == noteSummaryList.Last())
+                // patterns. A finished path is added when the next break is reached, and the last
+                // one after the last summary.
+                if (noteSummary.IsShowCrown)
                 {
-                    if (path1 != null)
-                    {
-                        path1.Data = Geometry.Parse(sb.ToString());
-
-                        Panel.SetZIndex(path1, zIndex);
-
-                        targetCanvas.Children.Add(path1);
-                        drawingStatus.RowPathsList.Add(path1);
-                    }
+                    AddPath();
                     sb.Clear();
                     path1 = new Path
                     {
@@ -1150,6 +1143,20 @@ namespace Music.ImageScore.Drawing
 
                 sb.Append(noteSummary.CenterPoint.X + " ");
                 sb.Append(noteSummary.CenterPoint.Y + " ");
+            }
+            AddPath();
+
+            void AddPath()
+            {
+                if (path1 != null)
+                {
+                    path1.Data = Geometry.Parse(sb.ToString());
+
+                    Panel.SetZIndex(path1, zIndex);
+
+                    targetCanvas.Children.Add(path1);
+                    drawingStatus.RowPathsList.Add(path1);
+                }
             }
         }
 

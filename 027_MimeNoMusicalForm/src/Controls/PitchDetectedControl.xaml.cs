@@ -138,6 +138,18 @@ namespace MimeNo.MusicalForm.Controls {
         }
         public void Clear() {
         }
+        /// <summary>
+        /// Draws one tracked pitch: position is the fraction of the take reached, so it falls on the
+        /// same x as the notes sung at that moment; pitch is a MIDI note number; time is the take's
+        /// clock in ms. With followPoint, a point leaving the view scrolls it on.
+        /// </summary>
+        public void AddPitchPoint(double position, double pitch, double time, bool followPoint) {
+            var x = position * MidiForm.Width;
+            TrackControl.AddTrackPoint(x, pitch);
+            if (followPoint && (x < ScrollMain.HorizontalOffset || x > ScrollMain.HorizontalOffset + ScrollMain.ViewportWidth)) {
+                ScrollMain.ScrollToHorizontalOffset(x - ScrollMain.ViewportWidth / 4);
+            }
+        }
         public void ScrollToHome() {
             Action action = new Action(() => {
                 ScrollMain.ScrollToHorizontalOffset(0);

@@ -103,7 +103,47 @@ public class TrackCanvas : Canvas
         base.OnRenderSizeChanged(sizeInfo);
     }
 
+    /// <summary>
+    /// Shows the grid and the tracked pitch line; the bitmap is made again whenever Width or
+    /// Height has changed, and the grid is repainted when a redraw is flagged.
+    /// </summary>
+    protected override void OnRender(DrawingContext dc)
+    {
+        base.OnRender(dc);
+        if (double.IsNaN(this.Width) || double.IsNaN(this.Height) || this.Width < 1 || this.Height < 1)
+        {
+            return;
+        }
+        if (this._writeableBitmap == null || this._writeableBitmap.PixelWidth != (int)this.Width || this._writeableBitmap.PixelHeight != (int)this.Height)
+        {
+            // Bgr24 has the same byte order as GDI+ Format24bppRgb, which DrawingBack relies on.
+            this._writeableBitmap = new WriteableBitmap((int)this.Width, (int)this.Height, 96, 96, PixelFormats.Bgr24, null);
+            this._redraw = true;
+        }
+        if (this._redraw)
+        {
+            this.DrawingBack(false);
+        }
+        dc.DrawImage(this._writeableBitmap, new Rect(0, 0, this.Width, this.Height));
+    }
+
     #region [Interface]
+    /// <summary>
+    /// 跟踪绘制一个音高点: x in pixels, pitch as a MIDI note value. The edge line moves to x.
+    /// </summary>
+    public void AddTrackPoint(double x, double pitch)
+    {
+        if (!this._isTracking || this._writeableBitmap == null)
+        {
+            return;
+        }
+        this._position[0] = x;
+        this._position[1] = pitch;
+        this.Line.X1 = x;
+        this.Line.X2 = x;
+        this.DrawingBack(true);
+    }
+
     public void Redrawing(bool isRedraw)
     {
         this._redraw = isRedraw;

@@ -1,3 +1,4 @@
+using System;
 using BaseExtensions;
 using MimeNo.MusicalForm.Model;
 using MimeNo.MusicalForm.Utils;
@@ -48,7 +49,12 @@ public class WavePitchForm : Canvas
     public static readonly DependencyProperty ModWidthProperty = DependencyProperty.Register("ModWidth", typeof(double), typeof(WavePitchForm), new PropertyMetadata(40.0));//列距 画布，一小节x轴方向
     public static readonly DependencyProperty VoiceTypeProperty = DependencyProperty.Register("VoiceType", typeof(int), typeof(WavePitchForm), new PropertyMetadata(1));//声部types
     public static readonly DependencyProperty SampleMidiNoteListProperty =
-            DependencyProperty.Register("SampleMidiNoteList", typeof(List<MidiNote>), typeof(WavePitchForm), new PropertyMetadata(null));//参考音轨的音符
+            DependencyProperty.Register("SampleMidiNoteList", typeof(List<MidiNote>), typeof(WavePitchForm), new PropertyMetadata(null,
+                (d, e) => ((WavePitchForm)d).SampleMidiNoteChanged?.Invoke(d, EventArgs.Empty)));//参考音轨的音符
+    /// <summary>
+    /// 参考音轨的音符改变
+    /// </summary>
+    public event EventHandler SampleMidiNoteChanged;
     private const double DefaultWidth = 1200;//窗口大小
     private const double DefaultModWidth = 40;//默认一小节x轴方向40个像素
     private const double DefaultModHeight = 20;//默认y轴方向20个像素
@@ -139,15 +145,16 @@ public class WavePitchForm : Canvas
     {
         if (this._bitmap == null || this._redraw)
         {
-            // Recreated on redraw so the buffer matches the current Width and Height. Bgr24 has
-            // the same byte order as GDI+ Format24bppRgb, which the wrapper below relies on.
-            this._bitmap = new WriteableBitmap((int)this.Width, (int)this.Height, 96, 96, System.Windows.Media.PixelFormats.Bgr24, null);//24bits rgb颜色格式，w*h个窗口像素点
+            // Recreated on redraw so the buffer matches the current Width and Height. Pbgra32 has
+            // the same byte order as GDI+ Format32bppPArgb, which the wrapper below relies on; with
+            // a transparent Background the track canvas beneath shows through.
+            this._bitmap = new WriteableBitmap((int)this.Width, (int)this.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32, null);//32bits argb颜色格式，w*h个窗口像素点
         }
 
         this._bitmap.Lock();//选用WriteableBitmap主要是想在wpf平台下使用GDI绘图
         using (System.Drawing.Bitmap img = new System.Drawing.Bitmap((int)this.Width, (int)this.Height,
             this._bitmap.BackBufferStride,
-            System.Drawing.Imaging.PixelFormat.Format24bppRgb, this._bitmap.BackBuffer))//img核心
+            System.Drawing.Imaging.PixelFormat.Format32bppPArgb, this._bitmap.BackBuffer))//img核心
         {
             using (System.Drawing.Graphics gs = System.Drawing.Graphics.FromImage(img))//gs核心
             {

@@ -123,12 +123,12 @@ namespace MimeNo.MusicalForm.ViewModel
 		public DelegateCommand PlayExampleWaveCommand { get; }
 
 		/// <summary>
-		/// Only when the score player is Opened or Closed and the file exists; File.Exists gives
+		/// Only when the score player is idle (Stopped, or Uninited before a score) and the file exists; File.Exists gives
 		/// false for a null path.
 		/// </summary>
 		private bool CanPlayExampleWave()
 		{
-			return (ScorePlayer.PlayStatus == Music.AudioBase.Enum.PlayStatus.Opened || ScorePlayer.PlayStatus == Music.AudioBase.Enum.PlayStatus.Closed)
+			return (ScorePlayer.PlayStatus == Music.AudioBase.Enum.PlayStatus.Stopped || ScorePlayer.PlayStatus == Music.AudioBase.Enum.PlayStatus.Uninited)
 				&& File.Exists(this.ExampleWavFile);
 		}
 

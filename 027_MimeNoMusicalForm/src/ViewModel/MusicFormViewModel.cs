@@ -640,7 +640,7 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
             // The tempo score reuses the rhythm accuracy; the service result supplies no separate
             // tempo value here.
             var scoreTempo = scoreRhythm;
-            var scoreComplete = Math.Round((double)result.NoteCount / MidiNotes.Count, 0) * 100;
+            var scoreComplete = Math.Round((double)result.NoteCount / MidiNotes.Count * 100, 0);
             // Emotion is the rounded mean of the other four scores. 80, 70, 70 and 100 give 80.
             var scoreEmotion = Math.Round((scorePitch + scoreRhythm + scoreTempo + scoreComplete) / 4, 0);
 
@@ -972,7 +972,7 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
             item.Score = Score.FromXmlFile(item.StaffXmlFile);
             if (item.Score?.Tracks != null && item.Score.Tracks.Count > 0)
             {
-                item.TrackInfos = new()
+                item.TrackInfos = new List<Track>()
                 {
                     item.Score.Tracks[0]
                 };

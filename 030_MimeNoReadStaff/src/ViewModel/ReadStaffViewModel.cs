@@ -389,7 +389,7 @@ namespace MimeNo.ReadStaff.ViewModel
                 var wavFile = audioFiles.FirstOrDefault(t => t.Substring(0, index + 1) == drumFile.Substring(0, index + 1));
                 if (string.IsNullOrEmpty(xmlFile))
                 {
-                    break;
+                    continue;
                 }
 
                 var score = Score.FromXmlFile(xmlFile, "", true);

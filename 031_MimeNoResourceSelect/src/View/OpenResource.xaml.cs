@@ -24,6 +24,7 @@ using Music.HttpClient2.Classroom;
 using Music.HttpClient2.File;
 using WpfFrame.Commands;
 using WpfFrame.MessageBox;
+using FileInfo = System.IO.FileInfo;
 
 namespace MimeNo.ResourceSelect.View
 {
@@ -705,7 +706,7 @@ namespace MimeNo.ResourceSelect.View
                     }
                     else
                     {
-                        ImageSource iconWithExtension = IconManager.GetIconWithExtension(strExtName);
+                        ImageSource iconWithExtension = IconManager.GetIconWithExtension(myResource.Ext);
                         myResource.Icon = iconWithExtension;
                     }
                     MyResources.Add(myResource);

@@ -115,6 +115,12 @@ namespace WpfFrame.Commands
             _canExecute = canExecute ?? throw new ArgumentNullException(nameof(canExecute));
         }
 
+        public DelegateCommand<T> ObservesProperty<TP>(Expression<Func<TP>> propertyExpression)
+        {
+            Observe(propertyExpression);
+            return this;
+        }
+
         protected override bool CanExecuteCore(object parameter) => _canExecute(Cast(parameter));
 
         protected override void ExecuteCore(object parameter) => _execute(Cast(parameter));
