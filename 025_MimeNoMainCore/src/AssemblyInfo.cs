@@ -9,6 +9,6 @@ using System.Windows.Markup;
     //(used if a resource is not found in the page,
     // app, or any theme specific resource dictionaries)
 )]
-[assembly: XmlnsDefinition("http://xaml.example/Button", "MimeNo.MainCore.CustomControls")]
+[assembly: XmlnsDefinition("http://xaml.example/Button", "MimeNo.MainCore.Controls")]
 [assembly: XmlnsDefinition("http://xaml.example/Converts", "MimeNo.MainCore.Converts")]
-[assembly: XmlnsDefinition("http://xaml.example/Image", "MimeNo.MainCore.CustomControls")]
+[assembly: XmlnsDefinition("http://xaml.example/Image", "MimeNo.MainCore.Controls")]

@@ -12,8 +12,13 @@ using Music.Exceptions;
 using Music.HttpClient2.File;
 using Music.HttpClient2.Sys;
 using Music.Logger2;
+using MimeNo.ClassTools;
+using MimeNo.MainCore.HelpSystem;
 using MimeNo.MainCore.View;
 using MimeNo.MainCore.ViewModel;
+using MimeNo.NumberMusic;
+using MimeNo.QuadeNo;
+using MimeNo.VideoPlayer;
 using MimeNo.MusicalForm.View;
 using MimeNo.MusicalForm.ViewModel;
 using MimeNo.ReadStaff.ViewModel;
@@ -66,6 +71,11 @@ namespace MimeNo.MainShell
                 // that count at once instead of adding them gradually.
                 ThreadPool.SetMinThreads(35, 35);
 
+                // Started by the QuadeNo platform, the program gets its callback URL as the
+                // argument; the Shell then opens QuadeNoLoginView, which signs in with it.
+                if (e.Args.Length > 0)
+                    UserData.CurUserData = UserData.FromSchemaUrl(e.Args[0]);
+
                 base.OnStartup(e);
 
                 // These handlers are attached after bootstrap, so a failure during bootstrap
@@ -86,6 +96,30 @@ namespace MimeNo.MainShell
         protected override Window CreateShell()
         {
             return Container.Resolve<Shell>();
+        }
+
+        /// <summary>
+        /// Every view is registered under the name that NavigationCatalog (or the caller's literal)
+        /// navigates with; the feature views of TeachTypeView included.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<LoginView>();
+            containerRegistry.RegisterForNavigation<ChangePwdView>();
+            containerRegistry.RegisterForNavigation<ChooseClsRoomView>();
+            containerRegistry.RegisterForNavigation<MainView>();
+            containerRegistry.RegisterForNavigation<TeachTypeView>();
+            containerRegistry.RegisterForNavigation<BookSelectView>();
+            containerRegistry.RegisterForNavigation<QuadeNoLoginView>();
+            containerRegistry.RegisterForNavigation<HelpViewer>();
+            containerRegistry.RegisterForNavigation<MimeNo.ImageViewer.ImageViewer>();
+            containerRegistry.RegisterForNavigation<ClassTeaching>();
+            containerRegistry.RegisterForNavigation<NumberMusicPresent>();
+            containerRegistry.RegisterForNavigation<MediaPlayerPresent>();
+            containerRegistry.RegisterForNavigation<ReadStaff.View.ReadStaff>("ReadStaffView");
+            containerRegistry.RegisterForNavigation<MusicForm>("MusicalFormView");
+            containerRegistry.RegisterForNavigation<DrumControl.DrumMachineView>("DrumMachineView");
+            containerRegistry.RegisterForNavigation<StaffView.Staff>("Staff");
         }
 
         protected override void ConfigureViewModelLocator()

@@ -13,6 +13,7 @@ using Music.Common;
 using Music.Exceptions;
 using Music.HttpClient2.Sys;
 using MimeNo.MainCore;
+using MimeNo.QuadeNo;
 using MahApps.Metro.Controls;
 using Prism.Common;
 using Prism.Regions;
@@ -49,7 +50,9 @@ namespace MimeNo.MainShell
             // from the first view.
             _regionManager.AddToRegion(_navigationCatalog.MessageBoxRegion,
                 MessageBoxManager.Default);
-            _regionManager.RequestNavigate(_navigationCatalog.MainRegion, _navigationCatalog.LoginView);
+            // A start from the QuadeNo platform (App got its callback URL) signs in there instead.
+            _regionManager.RequestNavigate(_navigationCatalog.MainRegion,
+                UserData.CurUserData != null ? "QuadeNoLoginView" : _navigationCatalog.LoginView);
         }
 
         private void Shell_Closed(object sender, EventArgs e)

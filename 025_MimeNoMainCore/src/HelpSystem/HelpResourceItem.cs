@@ -11,6 +11,19 @@ namespace MimeNo.MainCore.HelpSystem
     /// </summary>
     public class HelpResourceItem : FileAsyncDownloader
     {
+        public HelpResourceItem()
+        {
+            PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(UpdatingStatus)) OnPropertyChanged(nameof(IsBusy));
+            };
+        }
+
+        /// <summary>
+        /// True while the slide downloads; the help list shows its updating note then.
+        /// </summary>
+        public bool IsBusy => UpdatingStatus == UpdatingStatus.Downloading;
+
         public int Index
         {
             get { return _Index; }

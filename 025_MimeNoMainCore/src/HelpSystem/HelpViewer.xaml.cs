@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Music.Exceptions;
+using Music.Async;
 using Music.HttpClient2;
 using MimeNo.Utilities.Common;
 using Prism.Common;

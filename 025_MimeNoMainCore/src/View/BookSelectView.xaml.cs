@@ -5,6 +5,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Music.Exceptions;
 using MimeNo.MainCore.ViewModel;
 using Prism.Regions;

@@ -1,8 +1,11 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text.RegularExpressions;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using JetBrains.Annotations;
+using MimeNo.MainCore.ViewModel;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Prism.Regions;
 
 namespace MimeNo.MainCore.View
@@ -21,6 +24,13 @@ namespace MimeNo.MainCore.View
             // rejected whole.
             var re = new Regex("[^0-9]+");
             e.Handled = re.IsMatch(e.Text);
+        }
+
+        private void PasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // A PasswordBox cannot bind its Password, so the view model gets it here.
+            if (DataContext is ChangePwdViewModel viewModel)
+                viewModel.Pwd = ((PasswordBox)sender).Password;
         }
     }
 }

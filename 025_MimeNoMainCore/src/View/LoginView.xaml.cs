@@ -1,10 +1,13 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using MimeNo.MainCore.ViewModel;
 using MimeNo.Utilities.Helpers;
 using Prism.Regions;
 
@@ -33,6 +36,13 @@ namespace MimeNo.MainCore.View
             // parameter.
             if (e.Key == Key.Return)
                 BtnLogin.Command.Execute(null);
+        }
+
+        private void PasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // A PasswordBox cannot bind its Password, so the view model gets it here.
+            if (DataContext is LoginViewModel viewModel)
+                viewModel.Password = ((PasswordBox)sender).Password;
         }
     }
 }

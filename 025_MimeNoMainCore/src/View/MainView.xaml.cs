@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using MahApps.Metro.Controls;
 using MoreLinq;
 using MimeNo.MainCore.Events;
@@ -115,9 +116,9 @@ namespace MimeNo.MainCore.View
             }
 
             if (!imageNearMeasurersList.Any()) return;
-            // Picks the image whose centre is nearest baseX. MinBy returns all ties and First
+            // Picks the image whose centre is nearest baseX. Minima returns all ties and First
             // takes the earliest.
-            var targetImage = imageNearMeasurersList.MinBy(x =>
+            var targetImage = imageNearMeasurersList.Minima(x =>
                 Math.Abs((x.RelativeRenderStartX + x.Width / 2) - baseX)).First().Image;
 
             // Same target as before, so no new animation starts and repeated moves don't restart

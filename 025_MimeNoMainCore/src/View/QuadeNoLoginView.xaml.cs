@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using MimeNo.QuadeNo;
 using Music.Exceptions;
 using MimeNo.MainCore.ViewModel;

@@ -139,7 +139,7 @@ namespace MimeNo.MainCore.ViewModel
             {
                 // Only subfolders of the level directory whose names end in "年级" count as grades;
                 // any other folder is ignored.
-                var gradeNames = Utils.GetSubDirNames(User.Default.Level).Where(t => t.EndsWith("年级"));
+                var gradeNames = MimeNo.Utilities.Common.Utils.GetSubDirNames(User.Default.Level).Where(t => t.EndsWith("年级"));
                 grades = new List<GradeViewModel>();
                 grades.AddRange(gradeNames.Select(gradeName => new GradeViewModel(gradeName)));
             }
@@ -220,10 +220,10 @@ namespace MimeNo.MainCore.ViewModel
                 if ((CurrentGradeViewModel?.Books?.Count ?? 0) == 0)
                 {
                     Books = await GetBooks();
-                    // When the cache is used, Books is not reassigned, so the lookup below reads
-                    // whatever Books last held rather than this grade's cached list.
                     CurrentGradeViewModel.Books = Books;
                 }
+                else
+                    Books = CurrentGradeViewModel.Books;
                 if (_userChapter != null)
                     CurrentBook = Books.FirstOrDefault(t => t.Name == _userChapter.BookName) ?? Books.FirstOrDefault();
                 else
@@ -280,7 +280,7 @@ namespace MimeNo.MainCore.ViewModel
             {
                 // Local books are subfolders of Level\Grade ending in "册"; the path mirrors the
                 // folder layout used for chapters.
-                var books = Utils.GetSubDirNames(User.Default.Level + "\\" + CurrentGradeViewModel.Name)
+                var books = MimeNo.Utilities.Common.Utils.GetSubDirNames(User.Default.Level + "\\" + CurrentGradeViewModel.Name)
                     .Where(t => t.EndsWith("册"));
                 foreach (string bookName in books)
                 {
@@ -320,6 +320,8 @@ namespace MimeNo.MainCore.ViewModel
 
                     CurrentBook.LstChapters = Chapters;
                 }
+                else
+                    Chapters = CurrentBook.LstChapters;
 
                 if (_userChapter != null)
                     CurrentChapter = Chapters.FirstOrDefault(t => t.Name == _userChapter.ChapterName) ??
@@ -363,7 +365,7 @@ namespace MimeNo.MainCore.ViewModel
                 // Setting a chapter also sets the shared data directory Level\Grade\Book\Chapter,
                 // so it depends on CurrentGradeViewModel and CurrentBook already being set.
                 if (_currentChapter != null)
-                    Chapter.Default.BaseDir = Utils.CreateAndGetDataDirectory(
+                    Chapter.Default.BaseDir = MimeNo.Utilities.Common.Utils.CreateAndGetDataDirectory(
                         User.Default.Level + "\\" + CurrentGradeViewModel.Name + "\\" + CurrentBook.Name + "\\" +
                         _currentChapter.Name);
 
@@ -385,7 +387,7 @@ namespace MimeNo.MainCore.ViewModel
             if (User.Default.IsLocal)
             {
                 var dirNames =
-                    Utils.GetSubDirNames(User.Default.Level + "\\" + CurrentGradeViewModel.Name + "\\" +
+                    MimeNo.Utilities.Common.Utils.GetSubDirNames(User.Default.Level + "\\" + CurrentGradeViewModel.Name + "\\" +
                                          CurrentBook.Name).Where(t => t.EndsWith("单元"));
                 chapters.AddRange(dirNames.Select(chapter => new Chapter { Name = chapter }));
             }

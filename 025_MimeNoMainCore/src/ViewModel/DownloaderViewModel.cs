@@ -168,7 +168,7 @@ namespace MimeNo.MainCore.ViewModel
             // Each parallel item blocks on t.Result until its download ends. A failure comes back
             // wrapped in an AggregateException, and the list keeps one entry per ID, including
             // empty strings for cancelled items.
-            return Task.Run(() => fileIdList.AsParallel().Select(async fileId => await DownloadFileAsync(savePath, fileId)).Select(t => t.Result).ToList());
+            return Task.Run(() => fileIdList.AsParallel().AsOrdered().Select(async fileId => await DownloadFileAsync(savePath, fileId)).Select(t => t.Result).ToList());
         }
 
         /// <summary>

@@ -1,0 +1,8 @@
+namespace MimeNo.MainCore.Service
+{
+    // Callers import this namespace but use nothing from it; this internal type only makes the
+    // namespace exist in the assembly.
+    internal static class NamespaceHolder
+    {
+    }
+}
