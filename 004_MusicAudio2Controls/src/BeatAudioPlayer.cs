@@ -307,6 +307,8 @@ namespace Music.Audio2.Controls
                 IsPreparing = true;
                 // Audio and the main beat wait until the whole count-in has finished.
                 await PreparedBeat.PlayAsync();
+                // StopBeatAndAudio during the count-in ends the start here.
+                if (!IsPreparing) { return; }
                 IsPreparing = false;
             }
 
@@ -317,9 +319,9 @@ namespace Music.Audio2.Controls
 
         public virtual void StopBeatAndAudio()
         {
-            // The count-in is stopped only while it is running. The main beat and the audio are
-            // always stopped.
-            if (IsPreparing) { PreparedBeat.Stop(); }
+            // The count-in is stopped only while it is running, and then the audio does not start.
+            // The main beat and the audio are always stopped.
+            if (IsPreparing) { PreparedBeat.Stop(); IsPreparing = false; }
             MusicBeat.Stop();
             AudioPlayer.Stop();
         }

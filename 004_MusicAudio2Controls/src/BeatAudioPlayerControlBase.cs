@@ -595,9 +595,9 @@ namespace Music.Audio2.Controls
         {
             if (d is BeatAudioPlayerControlBase self)
             {
-                if (self.PreparedBeatLoopTimes != self.BeatAudioPlayerViewModel.PreparedBeatLoopTimes)
+                if (self.BeatAudioPlayerViewModel.PreparedBeatLoopTimes != (int)e.NewValue)
                 {
-                    self.PreparedBeatLoopTimes = self.BeatAudioPlayerViewModel.PreparedBeatLoopTimes;
+                    self.BeatAudioPlayerViewModel.PreparedBeatLoopTimes = (int)e.NewValue;
                 }
             }
         }

@@ -139,11 +139,13 @@ namespace Music.ImageScore.Commands
                     var end = time + beat.CalculateDuration() * msPerTick;
                     foreach (var note in beat.IsRest ? Enumerable.Empty<Note>() : beat.Notes)
                     {
-                        var tied = note.IsTieStop ? notes.FindLastIndex(n => n.note == note.RealValue) : -1;
+                        // RealValue counts C4 as 48, MIDI as 60.
+                        var key = note.RealValue + 12;
+                        var tied = note.IsTieStop ? notes.FindLastIndex(n => n.note == key) : -1;
                         if (tied >= 0)
                             notes[tied] = (notes[tied].start, end, notes[tied].note);
                         else
-                            notes.Add((time, end, note.RealValue));
+                            notes.Add((time, end, key));
                     }
 
                     time = end;
