@@ -190,17 +190,19 @@ namespace Whiteboard2.Core
 
         protected override void OnMouseWheel(MouseWheelEventArgs e) { base.OnMouseWheel(e); WritingTool?.OnMouseWheel(e); }
 
+        // The gesture takes window points: the pan and zoom it drives move and scale this canvas,
+        // so its own points would shift under the fingers.
         protected override void OnTouchDown(TouchEventArgs e)
         {
             base.OnTouchDown(e);
-            TouchGesture.OnTouchDown(e, e.GetTouchPoint(this));
+            TouchGesture.OnTouchDown(e, e.GetTouchPoint(null));
             WritingTool?.OnTouchDown(e);
         }
 
         protected override void OnTouchMove(TouchEventArgs e)
         {
             base.OnTouchMove(e);
-            TouchGesture.OnTouchMove(e, e.GetTouchPoint(this));
+            TouchGesture.OnTouchMove(e, e.GetTouchPoint(null));
             WritingTool?.OnTouchMove(e);
         }
 

@@ -71,6 +71,17 @@ namespace Whiteboard2.WritingTools
             RecordEraseAction();
         }
 
+        /// <summary>
+        /// A pen raises no touch events, so its action ends at stylus up.
+        /// </summary>
+        public override void OnStylusUp(System.Windows.Input.StylusEventArgs e)
+        {
+            if (e.StylusDevice.TabletDevice?.Type == System.Windows.Input.TabletDeviceType.Stylus)
+            {
+                RecordEraseAction();
+            }
+        }
+
         public override void OnMouseUp(System.Windows.Input.MouseButtonEventArgs e)
         {
             // Mouse events promoted from touch or stylus carry a StylusDevice. Only real mouse
