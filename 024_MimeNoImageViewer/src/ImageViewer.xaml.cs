@@ -25,8 +25,8 @@ namespace MimeNo.ImageViewer
         /// </summary>
         private static readonly string[] SupportedExtensionsList = { ".png", ".jpg", ".jpeg", ".bmp", ".gif", ".tif", ".tiff" };
         /// <summary>
-        /// Lazy, so the player is only created on first use. Dispose sets this to null, after which
-        /// StopAudio does nothing.
+        /// Lazy, so the player is only created on first use. Dispose releases it and starts a new
+        /// Lazy, so a reused view can play again.
         /// </summary>
         private Lazy<WaveEventPlayer> _wavePlayer = new Lazy<WaveEventPlayer>(() => new WaveEventPlayer());
         private ObservableCollection<ImageModel> _images = new ObservableCollection<ImageModel>();
@@ -190,7 +190,8 @@ namespace MimeNo.ImageViewer
             if (this._wavePlayer != null)
             {
                 this._wavePlayer.Value.Dispose();
-                this._wavePlayer = null;
+                // A fresh player for a reused view that plays again after being unloaded.
+                this._wavePlayer = new Lazy<WaveEventPlayer>(() => new WaveEventPlayer());
             }
         }
 
