@@ -21,6 +21,9 @@ namespace WpfFrame.MessageBox
         });
 
         private readonly List<MessageBoxViewModel> _boxes = new List<MessageBoxViewModel>();
+        // Every open box stays in the tree (the ones beneath hidden), so a dialog under a new box is not unloaded
+        private readonly Grid _host = new Grid();
+        private readonly Dictionary<MessageBoxViewModel, ContentControl> _views = new Dictionary<MessageBoxViewModel, ContentControl>();
         private Window _ownWindow;
 
         public static MessageBoxManager Default => LazyDefault.Value;
@@ -31,6 +34,7 @@ namespace WpfFrame.MessageBox
             HorizontalContentAlignment = HorizontalAlignment.Center;
             VerticalContentAlignment = VerticalAlignment.Center;
             Visibility = Visibility.Collapsed;
+            Content = _host;
             Loaded += (s, e) => FillHost();
         }
 
@@ -103,6 +107,7 @@ namespace WpfFrame.MessageBox
             OnUi(() =>
             {
                 _boxes.Remove(box);
+                if (_views.Remove(box, out var view)) _host.Children.Remove(view);
                 ShowTop();
                 return box;
             });
@@ -113,13 +118,17 @@ namespace WpfFrame.MessageBox
         {
             var box = new MessageBoxViewModel(content);
             _boxes.Add(box);
+            _views[box] = new ContentControl
+                { Content = content, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            _host.Children.Add(_views[box]);
             ShowTop();
             return box;
         }
 
         private void ShowTop()
         {
-            Content = _boxes.Count == 0 ? null : _boxes[_boxes.Count - 1].Content;
+            for (var i = 0; i < _boxes.Count; i++)
+                _views[_boxes[i]].Visibility = i == _boxes.Count - 1 ? Visibility.Visible : Visibility.Hidden;
             Visibility = _boxes.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
             if (_boxes.Count > 0 && Parent == null && VisualTreeHelper.GetParent(this) == null)
             {
