@@ -48,9 +48,9 @@ namespace MimeNo.MainShell
             try
             {
                 var curProcess = Process.GetCurrentProcess();
-                // Slashes are normalised so the path compares with MainModule.FileName, ignoring
-                // case.
-                var strAppPath = Assembly.GetExecutingAssembly().Location.Replace("/", "\\");
+                // The program's own executable path, as the other process's MainModule.FileName
+                // gives it (the apphost, not the .dll), compared ignoring case.
+                var strAppPath = curProcess.MainModule?.FileName;
                 // Removing ".vshost" lets a process with that suffix match the plain executable
                 // name.
                 var processes = Process.GetProcessesByName(curProcess.ProcessName.Replace(".vshost", ""));
