@@ -151,10 +151,9 @@ namespace Tests.Http
         }
 
         [Fact]
-        public void UploadThenDownloadWithMd5Check()
+        public void StoredFileDownloadsWithMd5Check()
         {
-            var path = WriteFile("song.xml", "<score-partwise/>");
-            var id = FileClient.Default.UploadFileAndGetFileId(path);
+            var id = _store.Locked(() => _store.AddFile("song.xml", "application/xml", Encoding.UTF8.GetBytes("<score-partwise/>")).Id);
             var save = Path.Combine(_dir, "save");
 
             var local = FileClient.Default.DownloadWithCacheByFileId(id, save);
@@ -195,13 +194,12 @@ namespace Tests.Http
         }
 
         [Fact]
-        public void ErrorLogIsSentAndReadBack()
+        public void ErrorLogIsSentToTheServer()
         {
             Assert.True(OnlineLogger.Default.TryAddErrorLog(new InvalidOperationException("boom"), "MimeNo"));
-            var logs = LogClient.Default.GetLogs(null);
-            var log = Assert.Single(logs.Logs);
-            Assert.Equal("System.InvalidOperationException", log.Type);
-            Assert.Equal("boom", log.LogContentItem.Title);
+            var log = Assert.Single(_store.Logs);
+            Assert.Equal("System.InvalidOperationException", (string)log["type"]);
+            Assert.Contains("boom", ((string)log["content"]).DecodeBase64());
         }
 
         [Fact]

@@ -116,14 +116,6 @@ namespace Server
                     role = u.Role, company = u.Company, degree = u.Degree, sex = u.Sex, image = u.Image
                 });
             }));
-            app.MapPut("/assist/user/switch", (HttpRequest request) => store.Locked(() =>
-            {
-                var user = Auth(request);
-                var role = (string)request.Query["role"];
-                if (role is not ("STUDENT" or "TEACHER" or "PARENT")) throw new ApiError(400, "角色不正确.");
-                user.Role = role;
-                return Ok(role);
-            }));
             app.MapGet("/assist/sms/code", (HttpRequest request) => store.Locked(() =>
             {
                 var phone = (string)request.Query["phoneNum"];
@@ -188,8 +180,6 @@ namespace Server
                 var file = await Upload(request, store);
                 return Ok(FileUrl(request, file));
             });
-            app.MapPost("/assist/file/upload/college", async (HttpRequest request) => Ok((await Upload(request, store)).Id));
-            app.MapPost("/test/file/upload", async (HttpRequest request) => Ok(FileUrl(request, await Upload(request, store))));
             app.MapGet("/assist/file/{id}", (HttpRequest request, string id) => store.Locked(() =>
             {
                 var file = store.File(id) ?? throw new ApiError(404, "文件不存在.");
@@ -244,29 +234,6 @@ namespace Server
                     log["createTime"] = DateTime.Now.ToString("s");
                     store.Logs.Add(log);
                     return Ok(true);
-                });
-            });
-            app.MapPost("/user/log/error/queryPage", async (HttpRequest request) =>
-            {
-                var query = await JsonBody(request);
-                return store.Locked(() =>
-                {
-                    var source = (string)query["sourceSystem"];
-                    var drive = (string)query["driveCode"];
-                    var logs = store.Logs.Where(l => source == null || (string)l["sourceSystem"] == source)
-                        .Where(l => drive == null || string.Equals((string)l["driveCode"], drive, StringComparison.OrdinalIgnoreCase)).ToList();
-                    var size = (int?)query["pageSize"] ?? 30;
-                    var page = Math.Max(1, (int?)query["pageNum"] ?? 1);
-                    return Ok(new { total = logs.Count, items = logs.Skip((page - 1) * size).Take(size).Select(l => l.DeepClone()).ToList() });
-                });
-            });
-            app.MapPost("/user/log/error/delete", async (HttpRequest request) =>
-            {
-                var body = await JsonBody(request);
-                return store.Locked(() =>
-                {
-                    var ids = ((string)body["ids"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
-                    return Ok(store.Logs.RemoveAll(l => ids.Contains((string)l["id"])) > 0);
                 });
             });
         }
