@@ -105,19 +105,6 @@ namespace Whiteboard2
             CommandBindings.Add(new CommandBinding(UiCommands.Undo, (s, e) => UndoRedo(true), (s, e) => e.CanExecute = SelectedPage?.CanUndo == true));
             CommandBindings.Add(new CommandBinding(UiCommands.Redo, (s, e) => UndoRedo(false), (s, e) => e.CanExecute = SelectedPage?.CanRedo == true));
             CommandBindings.Add(new CommandBinding(UiCommands.ShowBackGround, ShowBackGround_Executed, HasPage));
-            CommandBindings.Add(new CommandBinding(UiCommands.Copy, (s, e) => SelectedPage.Copy(), HasPage));
-            CommandBindings.Add(new CommandBinding(UiCommands.Paste, (s, e) => SelectedPage.Paste(), HasPage));
-            CommandBindings.Add(new CommandBinding(UiCommands.Delete, (s, e) =>
-            {
-                var strokes = new System.Windows.Ink.StrokeCollection(InkCanvas.SelectService.SelectedStrokes);
-                InkCanvas.SelectService.Clear();
-                SelectedPage.DeleteStroke(strokes);
-            }, HasPage));
-            InputBindings.Add(new KeyBinding(UiCommands.Copy, Key.C, ModifierKeys.Control));
-            InputBindings.Add(new KeyBinding(UiCommands.Paste, Key.V, ModifierKeys.Control));
-            InputBindings.Add(new KeyBinding(UiCommands.Delete, Key.Delete, ModifierKeys.None));
-            Focusable = true;
-            PreviewMouseDown += (s, e) => Focus();
         }
 
         public InkCanvasExt InkCanvas { get; }

@@ -141,12 +141,11 @@ namespace MimeNo.MainCore.ViewModel
                         return;
                     }
 
-                    // Unlike the list built when no song list is shown, server song elements here
-                    // must also have at least one content file id. Child must therefore be non-null
-                    // for every server element, or this line throws inside the continuation. Local
-                    // elements are folders and have no Child; their files are read on loading.
+                    // Unlike the list built when no song list is shown, song elements here must
+                    // also have at least one content file id. Child must therefore be non-null for
+                    // every server element, or this line throws inside the continuation.
                     SongElements = task.Result.Where(t => t.Feature != FeatureTypeGroup.MelodyCreating)
-                        .Where(t => User.Default.IsLocal || t.Child.ContentFileIds.Any())
+                        .Where(t => t.Child.ContentFileIds.Any())
                         .ToList();
                     Application.Current.Dispatcher.Invoke(() => CurrentSongElement = SongElements.FirstOrDefault());
                 });
@@ -435,9 +434,9 @@ namespace MimeNo.MainCore.ViewModel
                 throw new FriendlyMessageException("歌曲错误.", "Song 不能为 null.");
             }
 
-            // Local songs are built from folder names only and have no Id; only a server song
-            // needs one.
-            if (!User.Default.IsLocal && string.IsNullOrWhiteSpace(song.Id))
+            // In local mode songs are built from folder names only, with no Id set, so this check
+            // throws for every local song.
+            if (string.IsNullOrWhiteSpace(song.Id))
             {
                 throw new FriendlyMessageException("歌曲编号错误.", "song.Id 不能为空.");
             }

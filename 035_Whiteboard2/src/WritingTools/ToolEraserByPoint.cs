@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Ink;
 using Whiteboard2.Core;
-using Whiteboard2.Core.UndoRedo;
 
 namespace Whiteboard2.WritingTools
 {
@@ -46,40 +45,9 @@ namespace Whiteboard2.WritingTools
         {
         }
 
-        /// <summary>
-        /// An action starts with empty sets, so changes made between actions, such as by undo,
-        /// are not taken for erasing. Stylus and touch start with a stylus down.
-        /// </summary>
-        public override void OnStylusDown(System.Windows.Input.StylusDownEventArgs e)
-        {
-            _lazyAddStrokes.Value.Clear();
-            _lazyDelStrokes.Value.Clear();
-        }
-
-        public override void OnMouseDown(System.Windows.Input.MouseButtonEventArgs e)
-        {
-            if (e.StylusDevice == null)
-            {
-                _lazyAddStrokes.Value.Clear();
-                _lazyDelStrokes.Value.Clear();
-            }
-            base.OnMouseDown(e);
-        }
-
         public override void OnTouchUp(System.Windows.Input.TouchEventArgs e)
         {
             RecordEraseAction();
-        }
-
-        /// <summary>
-        /// A pen raises no touch events, so its action ends at stylus up.
-        /// </summary>
-        public override void OnStylusUp(System.Windows.Input.StylusEventArgs e)
-        {
-            if (e.StylusDevice.TabletDevice?.Type == System.Windows.Input.TabletDeviceType.Stylus)
-            {
-                RecordEraseAction();
-            }
         }
 
         public override void OnMouseUp(System.Windows.Input.MouseButtonEventArgs e)
@@ -122,15 +90,10 @@ namespace Whiteboard2.WritingTools
         }
 
         /// <summary>
-        /// Ends one erase action: what it added and removed becomes one undo step.
+        /// Ends one erase action by discarding what was tracked for it.
         /// </summary>
         private void RecordEraseAction()
         {
-            if (_lazyAddStrokes.Value.Count > 0 || _lazyDelStrokes.Value.Count > 0)
-            {
-                HostInkCanvas.Page?.AddUndoCommand(new StrokesAndUiElementsAddedOrRemoved(HostInkCanvas.Page.UndoRedoService,
-                    GetInkCanvasMode, _lazyAddStrokes.Value, _lazyDelStrokes.Value));
-            }
             _lazyAddStrokes.Value.Clear();
             _lazyDelStrokes.Value.Clear();
         }

@@ -17,9 +17,10 @@ namespace Whiteboard2.Stroke.Geo
         public Point PosController { get; set; }
         public LineType? LineType { get; set; }
         /// <summary>
-        /// Draw multiplies the pen width by it; 1 until Load or a caller sets it.
+        /// Has no initializer, so it is 0 until Load or a caller sets it. Draw multiplies the pen
+        /// width by it.
         /// </summary>
-        public double ThicknessRate { get; set; } = 1;
+        public double ThicknessRate { get; set; }
         #endregion
         #region 方法
         
@@ -104,7 +105,8 @@ namespace Whiteboard2.Stroke.Geo
         public override void Save(System.Xml.XmlElement xe)
         {
             var xd = xe.OwnerDocument ?? throw new ApplicationException("无法获取 OwnerDocument");
-            System.Xml.XmlElement cell = xd.CreateElement("ShapeCellQuadraticBezier");
+            // Written under the element name ShapeCellArc, not the class name.
+            System.Xml.XmlElement cell = xd.CreateElement("ShapeCellArc");
             cell.SetAttribute("Pos1", Pos1.ToString());
             cell.SetAttribute("Pos2", Pos2.ToString());
             cell.SetAttribute("PosController", PosController.ToString());
