@@ -708,8 +708,8 @@ namespace MimeNo.ClassTools
                 master.KeySignature = currentKeySig;
             }
 
-            char oldStep = oldKeyNoteValue.Key.ToString().FirstOrDefault();
-            char newStep = newKeyNoteValue.Key.ToString().FirstOrDefault();
+            char oldStep = KeySigStartNoteStep[oldKeyNoteValue.Key].Step;
+            char newStep = KeySigStartNoteStep[newKeyNoteValue.Key].Step;
             // The same letter distance applies to every note, so the spelling stays consistent
             // with the new key. For example, C to G gives +4, so E becomes B.
             var keyNoteChange = LstSteps.IndexOf(newStep) - LstSteps.IndexOf(oldStep);

@@ -181,6 +181,14 @@ namespace Tests.Model
         }
 
         [Fact]
+        public void ToneModeExt_KeySigStartNoteStep_GivesTheTonicLetterOfEveryKey()
+        {
+            // Transposing in class teaching spells the notes from these letters, keys -7 (Cb) to 7 (C#).
+            var letters = Enumerable.Range(-7, 15).Select(k => ToneModeExt.KeySigStartNoteStep[(KeySigType)k].Step);
+            Assert.Equal("CGDAEBFCGDAEBFC", string.Concat(letters));
+        }
+
+        [Fact]
         public void TuningParser_ParsesNoteAndOctave()
         {
             Assert.Equal(52, TuningParser.GetTuningForText("E4"));
