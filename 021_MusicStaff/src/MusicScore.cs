@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -12,8 +13,8 @@ using Music.Staff.Common;
 namespace Music.Staff;
 
 /// <summary>
-/// Shows the staffs of Tracks as the staff renderer draws them, scrolls them, and raises
-/// UpdateBarRhythmic with the bar that is clicked.
+/// Shows the staffs of Tracks as the staff renderer draws them, scrolls them, chooses the note
+/// or rest that is clicked, and raises UpdateBarRhythmic with the bar that is clicked.
 /// </summary>
 public class MusicScore : ScrollViewer, IDisposable
 {
@@ -85,8 +86,33 @@ public class MusicScore : ScrollViewer, IDisposable
         var bar = _renderer.HitTest((float)point.X, (float)point.Y);
         if (bar != null)
         {
+            Choose(bar.HitTestBeat((float)point.X, (float)point.Y));
             UpdateBarRhythmic?.Invoke(this, bar);
         }
+    }
+
+    /// <summary>
+    /// Clears the choice in every shown bar, marks the beat's first note, or the beat itself when
+    /// it is a rest, as chosen, and redraws.
+    /// </summary>
+    private void Choose(Beat beat)
+    {
+        foreach (var b in _renderer.BarRenders.SelectMany(r => r.Bar.Voices).SelectMany(v => v.Beats))
+        {
+            b.IsResChosen = false;
+            b.Notes.ForEach(n => n.IsChoosed = false);
+        }
+
+        if (beat?.IsRest == true)
+        {
+            beat.IsResChosen = true;
+        }
+        else if (beat?.Notes.Count > 0)
+        {
+            beat.Notes[0].IsChoosed = true;
+        }
+
+        InvalidateTracks();
     }
 
     public void Dispose()

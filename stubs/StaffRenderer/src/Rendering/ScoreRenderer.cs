@@ -1,6 +1,7 @@
 // Stand-in for the staff engraving renderer behind Music.Staff.MusicScore: it lays every staff's
-// bars out in one row (one row per staff), draws each bar as an empty staff and finds the bar
-// under a point. No notes, clefs or other engraving are drawn.
+// bars out in one row (one row per staff), draws each bar as an empty staff with the chosen beat
+// shaded, and finds the bar under a point and, by its time position in the bar's box, the beat.
+// No notes, clefs or other engraving are drawn.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
