@@ -103,7 +103,7 @@ namespace Music.Audio2.Controls
                     return;
                 }
 
-                // The pause, resume and stop commands are read from this view model. Raising their
+                // The pause and resume commands are read from this view model. Raising their
                 // names makes bindings fetch the new instances.
                 _audioPlayerViewModel = value;
                 this.OnPropertyChanged(nameof(PauseCommand));
@@ -138,6 +138,10 @@ namespace Music.Audio2.Controls
             this.BeatAudioPlayerViewModel.IsBeatEnableChanged += BeatAudioPlayer_IsBeatEnableChanged;
 
             this.BeatAudioPlayerViewModel.PropertyChanged += BeatAudioPlayer_PropertyChanged;
+
+            // Stop ends the count-in too, so it is open while the count-in runs.
+            StopCommand = new WpfFrame.Commands.DelegateCommand(Stop, () => IsPreparing || AudioPlayer != null && AudioPlayer.CanStop)
+                .ObservesProperty(() => IsPreparing).ObservesProperty(() => AudioPlayer.CanStop);
 
             // Unloaded can fire more than once over a control's life, for example when it is
             // removed and re-added.
@@ -248,7 +252,8 @@ namespace Music.Audio2.Controls
         { }
 
         /// <summary>
-        /// Pause, Resume and Stop go straight to the player and do nothing while no player is set.
+        /// Pause and Resume go straight to the player, Stop through the beat view model so that it
+        /// ends the count-in too; all three do nothing while no player is set.
         /// </summary>
         public void Pause()
         {
@@ -276,7 +281,7 @@ namespace Music.Audio2.Controls
 
         public void Stop()
         {
-            AudioPlayer?.Stop();
+            if (AudioPlayer != null) { this.BeatAudioPlayerViewModel.StopBeatAndAudio(); }
         }
 
         private void AudioPlayer_Stopped(object sender, EventArgs e)
@@ -651,13 +656,14 @@ namespace Music.Audio2.Controls
         }
 
         /// <summary>
-        /// PlayCommand comes from the beat view model and covers the count-in. The other three come
-        /// from AudioPlayerViewModel and are re-announced when it changes.
+        /// PlayCommand comes from the beat view model and StopCommand calls Stop; both cover the
+        /// count-in. Pause and Resume come from AudioPlayerViewModel and are re-announced when it
+        /// changes.
         /// </summary>
         public WpfFrame.Commands.DelegateCommand PlayCommand => this.BeatAudioPlayerViewModel.PlayBeatAndAudioAsyncCommand;
         public WpfFrame.Commands.DelegateCommand PauseCommand => this.AudioPlayerViewModel.PauseCommand;
         public WpfFrame.Commands.DelegateCommand ResumeCommand => this.AudioPlayerViewModel.ResumeCommand;
-        public WpfFrame.Commands.DelegateCommand StopCommand => this.AudioPlayerViewModel.StopCommand;
+        public WpfFrame.Commands.DelegateCommand StopCommand { get; }
 
         /// <summary>
         /// Unloaded fires when the control leaves the visual tree, so playback does not outlive the
