@@ -13,10 +13,14 @@ namespace MimeNo.DrumControl
     /// <summary>
     /// The drum machine screen: a grid of drums by steps over DrumPatternEditor, with play, tempo,
     /// save and export. Navigation parameters: FilePath (the .drum file to open), CanChangeSpeed
-    /// (the tempo can be changed) and CanBeat (the steps can be hit and cleared).
+    /// (the tempo can be changed) and CanBeat (the steps can be hit and cleared). Placed in another
+    /// screen (ReadStaff's tone groups), it shows the file bound to FilePath.
     /// </summary>
     public partial class DrumMachineView : UserControl, INavigationAware
     {
+        public static readonly DependencyProperty FilePathProperty = DependencyProperty.Register(nameof(FilePath),
+            typeof(string), typeof(DrumMachineView), new PropertyMetadata(null, (d, e) => ((DrumMachineView)d).Open((string)e.NewValue)));
+
         private readonly DrumPatternEditor _editor = new DrumPatternEditor(DrumConsts.DefaultBeatCount, DrumConsts.DefaultTempo);
 
         private Border[,] _cells = new Border[0, 0];
@@ -30,6 +34,13 @@ namespace MimeNo.DrumControl
             SliderTempo.ValueChanged += SliderTempo_OnValueChanged;
             _editor.DrumChanged += (sender, e) => BuildGrid();
             _editor.PlayingEvent += (sender, e) => Dispatcher.BeginInvoke(new Action(() => ShowStep(e)));
+            Unloaded += (sender, e) => Stop();
+        }
+
+        public string FilePath
+        {
+            get => (string)GetValue(FilePathProperty);
+            set => SetValue(FilePathProperty, value);
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)
@@ -44,11 +55,18 @@ namespace MimeNo.DrumControl
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            Stop();
             SliderTempo.IsEnabled = !(navigationContext.Parameters["CanChangeSpeed"] is bool canChangeSpeed) || canChangeSpeed;
             GridDrums.IsHitTestVisible = !(navigationContext.Parameters["CanBeat"] is bool canBeat) || canBeat;
+            Open(navigationContext.Parameters["FilePath"] as string);
+        }
 
-            if (navigationContext.Parameters["FilePath"] is string filePath && !string.IsNullOrWhiteSpace(filePath))
+        /// <summary>
+        /// Stops and shows the .drum file, or the default drum set when there is none.
+        /// </summary>
+        private void Open(string filePath)
+        {
+            Stop();
+            if (!string.IsNullOrWhiteSpace(filePath))
             {
                 _editor.LoadDrums(filePath, true);
             }
