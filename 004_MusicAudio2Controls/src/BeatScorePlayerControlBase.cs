@@ -40,6 +40,9 @@ namespace Music.Audio2.Controls
                 e.NewValue is Score value)
             {
                 target.ScorePlayer.Score = value;
+                // The count-in and the metronome follow the score's time signature.
+                target.TimeSignatureNumerator = value.MasterBars[0].TimeSignatureNumerator;
+                target.TimeSignatureDenominator = value.MasterBars[0].TimeSignatureDenominator;
                 target.OnScoreChanged((Score)e.OldValue, value);
             }
         }

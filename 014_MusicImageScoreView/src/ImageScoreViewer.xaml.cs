@@ -70,9 +70,6 @@ namespace Music.ImageScore.View
 
         protected override void OnScoreChanged(Score oldValue, Score newValue)
         {
-            // The count-in and the metronome follow the score's time signature.
-            TimeSignatureNumerator = newValue.MasterBars[0].TimeSignatureNumerator;
-            TimeSignatureDenominator = newValue.MasterBars[0].TimeSignatureDenominator;
             DrawScore();
         }
 
