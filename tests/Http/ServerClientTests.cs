@@ -17,6 +17,7 @@ using Music.HttpClient2.Sms;
 using Music.HttpClient2.Sys;
 using Music.HttpClient2.User;
 using Music.Logger2;
+using Music.MusicXml.Model;
 using Server;
 using Xunit;
 
@@ -55,6 +56,15 @@ namespace Tests.Http
             Directory.CreateDirectory(_dir);
             var seedFile = Path.Combine(_dir, "seed.json");
             File.WriteAllText(seedFile, Seed);
+            await StartServer(seedFile);
+            TokenBox.Default.Token = null;
+            FileClient.Default.UploadUrl = "/assist/file/upload";
+        }
+
+        /// <summary>Starts the server (again) with the given seed and points the clients at it.</summary>
+        private async Task StartServer(string seedFile)
+        {
+            if (_app != null) await _app.DisposeAsync();
             (_app, _store) = await StandInServer.StartAsync("http://127.0.0.1:0", seedFile);
             var port = new Uri(_app.Urls.First()).Port;
             foreach (var urls in new[] { ServiceUrls.Default, LogClient.Default.ServiceUrls })
@@ -62,9 +72,18 @@ namespace Tests.Http
                 urls.ServerIpOrName = "127.0.0.1";
                 urls.ServerHttpPort = port;
             }
-            TokenBox.Default.Token = null;
-            FileClient.Default.UploadUrl = "/assist/file/upload";
         }
+
+        /// <summary>The shipped example seed, stubs/Server/seed.json, found from the test output upwards.</summary>
+        private static string ShippedSeed()
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "Server", "seed.json"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "stubs", "Server", "seed.json");
+        }
+
+        private static byte[] SeededBytes(string seedFile, string path) =>
+            File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(seedFile), path));
 
         public async Task DisposeAsync()
         {
@@ -209,6 +228,34 @@ namespace Tests.Http
             var found = SupportClient.Default.GetHelpResourceAndCount("help-a");
             Assert.Equal(2, found.Total);
             Assert.Equal(new[] { "first", "second" }, found.Items.Select(i => i.Title));
+        }
+
+        [Fact]
+        public async Task ShippedSeedElementDownloadsItsFiles()
+        {
+            var seed = ShippedSeed();
+            await StartServer(seed);
+            // As 025 does from the chapter on: its teach types, the elements of one, the element's content files.
+            var teachType = CatalogClient.Default.GetCatalog("c1").Single(t => t.Name == "知识与技能");
+            var element = CatalogClient.Default.GetCatalog(teachType.Id).Single(e => e.Name == "快乐识谱");
+            var save = Path.Combine(_dir, "内容");
+            var files = element.Child.ContentFileIds.Select(id => FileClient.Default.DownloadWithCacheByFileId(id, save)).ToList();
+
+            // The layout that the staff-reading screen reads: the pitch list, "0" single-tone audio, a "1" tone group.
+            Assert.Equal(new[] { "tones.txt", "0C.wav", "1a.drum", "1a.xml", "1a.wav" }, files.Select(Path.GetFileName));
+            Assert.Equal(SeededBytes(seed, "files/song.xml"), File.ReadAllBytes(files[3]));
+            Assert.Equal(2, Score.FromXmlFile(files[3], "", true).MasterBars.Count);
+        }
+
+        [Fact]
+        public async Task ShippedSeedHelpAnswersBeforeSignIn()
+        {
+            var seed = ShippedSeed();
+            await StartServer(seed);
+            // No token: help is asked for from the login and password views.
+            var help = SupportClient.Default.GetHelpResourceAndCount("LOGIN").Items.Single();
+            var local = HttpFileDownloader.HttpDownloadWithCache(Path.Combine(_dir, "help"), "login.png", help.FileUrl, help.Md5);
+            Assert.Equal(SeededBytes(seed, "files/blank.png"), File.ReadAllBytes(local));
         }
     }
 }

@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -213,14 +212,24 @@ namespace Server
                 });
             });
 
-            // ---- help resources
+            // ---- help resources: asked for before sign-in too (the login and password views), so no token is needed;
+            // an entry's seeded fileId gives its fileUrl and mdCode
             app.MapPost("/assist/support/search", (HttpRequest request) => store.Locked(() =>
             {
-                Auth(request);
                 var name = (string)request.Query["fileName"];
                 var size = int.TryParse(request.Query["pageSize"], out var n) ? n : 10;
                 var items = store.HelpResources.Where(h => (string)h["fileName"] == name)
-                    .OrderBy(h => (int?)h["sort"] ?? 0).ToList();
+                    .OrderBy(h => (int?)h["sort"] ?? 0).Select(h =>
+                    {
+                        var item = (JsonObject)h.DeepClone();
+                        var file = store.File((string)h["fileId"]);
+                        if (file != null)
+                        {
+                            item["fileUrl"] = FileUrl(request, file);
+                            item["mdCode"] = file.Md5;
+                        }
+                        return item;
+                    }).ToList();
                 return Ok(new { total = items.Count, items = items.Take(size).ToList() });
             }));
 
@@ -263,8 +272,7 @@ namespace Server
             using var memory = new MemoryStream();
             await part.CopyToAsync(memory);
             var name = string.IsNullOrWhiteSpace(request.Query["attachName"]) ? part.FileName : (string)request.Query["attachName"];
-            if (!new FileExtensionContentTypeProvider().TryGetContentType(name, out var type)) type = "application/octet-stream";
-            return store.Locked(() => store.AddFile(name, type, memory.ToArray()));
+            return store.Locked(() => store.AddFile(name, Store.ContentType(name), memory.ToArray()));
         }
 
         private static string FileUrl(HttpRequest request, StoredFile file) =>

@@ -1,5 +1,6 @@
 // Stand-in for the program's server: the in-memory data behind the stand-in endpoints.
-// Users come from the seed file or from the server's own register call; nothing is written to disk.
+// Users come from the seed file or from the server's own register call; files come from uploads or from the seed
+// file's list (read from paths relative to the seed file); nothing is written to disk.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.StaticFiles;
 
 namespace Server
 {
@@ -41,12 +43,21 @@ namespace Server
         public string Md5 { get; set; }
     }
 
+    /// <summary>A file that the seed names by id: its name, and its path relative to the seed file.</summary>
+    public class SeededFile
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Path { get; set; }
+    }
+
     public class Seed
     {
         public List<UserRecord> Users { get; set; } = new();
         public List<JsonObject> Catalogues { get; set; } = new();
         public List<JsonObject> Creating { get; set; } = new();
         public List<JsonObject> HelpResources { get; set; } = new();
+        public List<SeededFile> Files { get; set; } = new();
     }
 
     public class Store
@@ -65,7 +76,16 @@ namespace Server
             _data = string.IsNullOrEmpty(seedFile)
                 ? new Seed()
                 : JsonSerializer.Deserialize<Seed>(System.IO.File.ReadAllText(seedFile), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            // Seeded files are kept under the ids that the seed names, beside uploaded ones.
+            foreach (var file in _data.Files)
+            {
+                var path = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(seedFile)), file.Path);
+                AddFile(file.Name, ContentType(file.Name), System.IO.File.ReadAllBytes(path), file.Id);
+            }
         }
+
+        public static string ContentType(string name) =>
+            new FileExtensionContentTypeProvider().TryGetContentType(name, out var type) ? type : "application/octet-stream";
 
         public T Locked<T>(Func<T> func)
         {
@@ -92,11 +112,12 @@ namespace Server
         public UserRecord UserByToken(string token) =>
             token != null && _tokens.TryGetValue(token, out var id) ? _data.Users.FirstOrDefault(u => u.Id == id) : null;
 
-        public StoredFile AddFile(string name, string contentType, byte[] bytes)
+        /// <summary>Keeps a file under the given id, or under a new one.</summary>
+        public StoredFile AddFile(string name, string contentType, byte[] bytes, string id = null)
         {
             var file = new StoredFile
             {
-                Id = Guid.NewGuid().ToString("N"), Name = name, ContentType = contentType, Bytes = bytes,
+                Id = id ?? Guid.NewGuid().ToString("N"), Name = name, ContentType = contentType, Bytes = bytes,
                 Md5 = Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant()
             };
             _files[file.Id] = file;
