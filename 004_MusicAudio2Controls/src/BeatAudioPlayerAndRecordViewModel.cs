@@ -52,12 +52,17 @@ public class BeatAudioPlayerAndRecordViewModel : NotificationObject, IDisposable
         {
             if (Equals(_beatAudioPlayerViewModel, value))
                 return;
-            // Only the AudioPlayerChanged handler is detached from the old view model here; the
-            // PlayStarted and Stopped handlers on its current player stay attached.
+            // The AudioPlayerChanged handler and the PlayStarted and Stopped handlers on its
+            // current player are detached from the old view model here.
             if (_beatAudioPlayerViewModel != null)
             {
                 _beatAudioPlayerViewModel.AudioPlayerChanged -=
                     _beatAudioPlayerViewModel_AudioPlayerChanged;
+                if (_beatAudioPlayerViewModel.AudioPlayer != null)
+                {
+                    _beatAudioPlayerViewModel.AudioPlayer.PlayStarted -= AudioPlayer_PlayStarted;
+                    _beatAudioPlayerViewModel.AudioPlayer.Stopped -= AudioPlayer_Stopped;
+                }
             }
             _beatAudioPlayerViewModel = value;
             OnPropertyChanged(nameof(BeatAudioPlayerViewModel));
@@ -226,6 +231,16 @@ public class BeatAudioPlayerAndRecordViewModel : NotificationObject, IDisposable
 
         public void Dispose()
         {
+            if (_beatAudioPlayerViewModel != null)
+            {
+                _beatAudioPlayerViewModel.AudioPlayerChanged -=
+                    _beatAudioPlayerViewModel_AudioPlayerChanged;
+                if (_beatAudioPlayerViewModel.AudioPlayer != null)
+                {
+                    _beatAudioPlayerViewModel.AudioPlayer.PlayStarted -= AudioPlayer_PlayStarted;
+                    _beatAudioPlayerViewModel.AudioPlayer.Stopped -= AudioPlayer_Stopped;
+                }
+            }
             Recorder?.Dispose();
         }
 }
