@@ -36,8 +36,19 @@ namespace Music.Audio2.Controls
 
         public DrawingControlBase()
         {
-            // Lets subclasses stop drawing once the UI dispatcher begins shutting down.
+            // Lets subclasses stop drawing once the control is unloaded or the UI dispatcher
+            // begins shutting down.
             Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
+            Loaded += (s, e) =>
+            {
+                Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted;
+                Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
+            };
+            Unloaded += (s, e) =>
+            {
+                Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted;
+                IsUnloaded = true;
+            };
         }
 
         private void Dispatcher_ShutdownStarted(object sender, EventArgs e)
