@@ -68,13 +68,18 @@ namespace Music.Audio2.Controls
             midiPlayer.Volume = Volume;
             midiPlayer.Tempo = Tempo;
             var midiPlayerRelatedDataSets = new MidiPlayerRelatedDataSets(midiPlayer, false);
+            var previousMainMidiPlayer = MainMidiPlayer;
             _midiPlayerDictionary.Add(key, midiPlayerRelatedDataSets);
 
-            // Only the first player added becomes the main one, and only its PlayComplete reaches
-            // MidiPlayer_PlayComplete. The other players' completion raises nothing here.
-            if (_midiPlayerDictionary.Count == 1)
+            // Only the main player (the entry the dictionary enumerates first) has its PlayComplete
+            // reach MidiPlayer_PlayComplete. The other players' completion raises nothing here.
+            if (MainMidiPlayer != previousMainMidiPlayer)
             {
-                midiPlayer.PlayComplete += MidiPlayer_PlayComplete;
+                if (previousMainMidiPlayer != null)
+                {
+                    previousMainMidiPlayer.PlayComplete -= MidiPlayer_PlayComplete;
+                }
+                MainMidiPlayer.PlayComplete += MidiPlayer_PlayComplete;
 
                 MainMidiPlayerChanged?.Invoke(this, EventArgs.Empty);
 
