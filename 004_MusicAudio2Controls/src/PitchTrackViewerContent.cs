@@ -136,7 +136,8 @@ namespace Music.Audio2.Controls
         private void ReloadDrawingBitmap()
         {
             DrawingBitmap?.Dispose();
-            // A zero size leaves the disposed bitmap in DrawingBitmap.
+            // A zero size leaves no bitmap, and drawing is skipped until one exists.
+            DrawingBitmap = null;
             if (Width > 0 && Height > 0)
             {
                 DrawingBitmap = new WpfFrame.DrawingBitmap(Width, Height)
@@ -185,7 +186,7 @@ namespace Music.Audio2.Controls
         public void RedrawAllPitch()
         {
             // An empty list leaves the image as is; Clear already blanks the image.
-            if (!PitchList.Any()) return;
+            if (DrawingBitmap == null || !PitchList.Any()) return;
 
             ClearImage();
             var points = new List<Point>(PitchList.Count);
@@ -200,8 +201,9 @@ namespace Music.Audio2.Controls
 
             lock (DrawingBitmap.LockObject)
             {
-                // DrawLines needs at least two points, so a single kept pitch throws here.
-                DrawingBitmap.Graphics.DrawLines(TrackLinePen, points.ToArray());
+                // DrawLines needs at least two points, so a single kept pitch draws no line.
+                if (points.Count > 1)
+                    DrawingBitmap.Graphics.DrawLines(TrackLinePen, points.ToArray());
                 DrawingBitmap.Refresh();
             }
         }
@@ -227,6 +229,7 @@ namespace Music.Audio2.Controls
         /// <param name="newPoint"></param>
         private void LinkPitchPoints(Point previousPoint, Point newPoint)
         {
+            if (DrawingBitmap == null) return;
             lock (DrawingBitmap.LockObject)
             {
                 DrawingBitmap.Graphics.DrawLine(TrackLinePen, previousPoint, newPoint);
@@ -246,6 +249,7 @@ namespace Music.Audio2.Controls
         private void ClearImage()
         {
             // No Refresh follows, so the cleared image shows only at the next draw.
+            if (DrawingBitmap == null) return;
             lock (DrawingBitmap.LockObject)
             {
                 DrawingBitmap.Graphics.Clear(Color.Transparent);
