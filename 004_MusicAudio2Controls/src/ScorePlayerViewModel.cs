@@ -78,6 +78,8 @@ namespace Music.Audio2.Controls
                     // CanExecute guards against a null player; a direct Execute call without that
                     // check would throw here.
                     ScorePlayer.SetLoopStartByBar(barId);
+                    OnPropertyChanged(nameof(LoopStartBarId));
+                    OnPropertyChanged(nameof(LoopEndBarId));
                 },
                 (barId) => ScorePlayer != null
                 ).ObservesProperty(() => ScorePlayer);
@@ -86,6 +88,8 @@ namespace Music.Audio2.Controls
                 (barId) =>
                 {
                     ScorePlayer.SetLoopEndByBar(barId);
+                    OnPropertyChanged(nameof(LoopStartBarId));
+                    OnPropertyChanged(nameof(LoopEndBarId));
                 },
                 (barId) => ScorePlayer != null
                 ).ObservesProperty(() => ScorePlayer);
