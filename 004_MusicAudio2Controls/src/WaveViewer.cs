@@ -218,8 +218,8 @@ public class WaveViewer : DrawingControlBase
         {
             // Pixels per stored value: width divided by the number of values that fit in
             // TimeLength. For a width of 800, 44100 Hz, 10 s and 2 channels this gives 800 /
-            // 220500. A zero rate or length yields infinity, which DrawWaveData rejects.
-            WidthPerPoint = ActualWidth / (RecordSampleRate * TimeLength.TotalSeconds / ChannelCount);
+            // 882000. A zero rate or length yields infinity, which DrawWaveData rejects.
+            WidthPerPoint = ActualWidth / (RecordSampleRate * TimeLength.TotalSeconds * ChannelCount);
         });
     }
 
