@@ -53,6 +53,7 @@ namespace Music.Controls2
         {
             if (d is TempoChanger control)
             {
+                control.CoerceValue(ValueProperty);
                 control.UpdateAngleByValue();
                 control.UpdateButtonEnable();
             }
@@ -88,6 +89,7 @@ namespace Music.Controls2
         {
             if (d is TempoChanger control)
             {
+                control.CoerceValue(ValueProperty);
                 control.UpdateAngleByValue();
                 control.UpdateButtonEnable();
             }
