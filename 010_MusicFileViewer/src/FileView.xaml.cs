@@ -79,13 +79,14 @@ namespace Music.FileViewer
                 });
                 return;
             }
+            var downloader = _curFileAsyncDownloader;
             FFMEMediaPlayer.Dispatcher?.InvokeAsync(() =>
             {
-                // The lambda reads _curFileAsyncDownloader when it runs, not when it is queued, so
-                // a DataContext change in between can make it null here.
-                FFMEMediaPlayer.Source = new System.Uri(_curFileAsyncDownloader.LocalFileFullName);
+                // The lambda uses the downloader captured when it was queued, so a DataContext
+                // change in between does not affect it.
+                FFMEMediaPlayer.Source = new System.Uri(downloader.LocalFileFullName);
                 // Audio still loads the source but keeps the player hidden.
-                FFMEMediaPlayer.Visibility = _curFileAsyncDownloader.IsVideo ? Visibility.Visible : Visibility.Hidden;
+                FFMEMediaPlayer.Visibility = downloader.IsVideo ? Visibility.Visible : Visibility.Hidden;
             });
         }
 
