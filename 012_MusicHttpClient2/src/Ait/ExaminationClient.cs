@@ -198,7 +198,7 @@ namespace Music.HttpClient2.Ait
             // Reading the result as bool? lets a null response come back as false instead of
             // failing deserialization.
             var result = HttpHelper.HttpPostJson<bool?>($"{_serviceUrls.ServiceAddress}{ExamUpdateUrl}",
-                $"{{\"examId\":\"{examId}\",\"name\":\"{name}\"}}",
+                $"{{\"examId\":{JsonConvert.ToString(examId)},\"name\":{JsonConvert.ToString(name)}}}",
                 _tokenBox.Token, 300000);
             return result != null && result.Value;
         }
@@ -414,7 +414,7 @@ namespace Music.HttpClient2.Ait
             if (string.IsNullOrWhiteSpace(ClassSaveClassUrl)) throw new ApplicationException("ClassSaveClassUrl 未配置.");
             return HttpHelper
                 .HttpPostJson<ClassVo>($"{_serviceUrls.ServiceAddress}{ClassSaveClassUrl}",
-                    $"{{\"className\":\"{className}\",\"examId\":\"{examId}\",\"grade\":\"{grade}\"}}",
+                    $"{{\"className\":{JsonConvert.ToString(className)},\"examId\":{JsonConvert.ToString(examId)},\"grade\":{JsonConvert.ToString(grade)}}}",
                     _tokenBox.Token, 300000).Id;
         }
 
@@ -475,7 +475,7 @@ namespace Music.HttpClient2.Ait
             // is present.
             return HttpHelper
                 .HttpPostJson<ClassVo>($"{_serviceUrls.ServiceAddress}{ClassSaveClassUrl}",
-                    $"{{\"className\":\"{className}\",\"classId\":\"{classId}\",\"examId\":\"{examId}\",\"grade\":\"{grade}\"}}",
+                    $"{{\"className\":{JsonConvert.ToString(className)},\"classId\":{JsonConvert.ToString(classId)},\"examId\":{JsonConvert.ToString(examId)},\"grade\":{JsonConvert.ToString(grade)}}}",
                     _tokenBox.Token, 300000).Id;
         }
 
