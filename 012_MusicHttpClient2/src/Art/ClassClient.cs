@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Music.Http2;
@@ -49,11 +50,10 @@ namespace Music.HttpClient2.Art
         /// <param name="schoolName">学校名</param>
         public string CreateClass(string className, string schoolName)
         {
-            // className and schoolName are put into the query string without escaping, so a name
-            // containing '&', '#' or '=' changes the parameters the service receives.
+            // className and schoolName are escaped before being put into the query string.
             return HttpHelper.HttpPost<string>(
                 _serviceUrls.ServiceAddress +
-                $"/assist/art/class/create?className={className}&schoolName={schoolName}",
+                $"/assist/art/class/create?className={Uri.EscapeDataString(className ?? string.Empty)}&schoolName={Uri.EscapeDataString(schoolName ?? string.Empty)}",
                 _tokenBox.Token
             );
         }
