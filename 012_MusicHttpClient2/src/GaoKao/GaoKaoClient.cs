@@ -43,7 +43,7 @@ namespace Music.HttpClient2.GaoKao
             // questionIds is sent as one string, which is passed through unchanged.
             var idObj = HttpHelper.HttpPostJson<AddedExamId>(
                 $"{_serviceUrls.ServiceAddress}/senior/gaokao/exam/addExam",
-                $"{{\"examName\":\"{examName}\",\"questionIds\":\"{questionIds}\"}}",
+                $"{{\"examName\":{JsonConvert.ToString(examName ?? string.Empty)},\"questionIds\":\"{questionIds}\"}}",
                 _tokenBox.Token,
                 timeOut: 300000);
 
@@ -87,7 +87,7 @@ namespace Music.HttpClient2.GaoKao
         {
             return HttpHelper.HttpPostJson<bool>(
                 $"{_serviceUrls.ServiceAddress}/senior/gaokao/exam/updateExam",
-                $"{{\"examId\":\"{examId}\",\"examName\":\"{examName}\",\"questionIds\":\"{questionIds}\"}}",
+                $"{{\"examId\":\"{examId}\",\"examName\":{JsonConvert.ToString(examName ?? string.Empty)},\"questionIds\":\"{questionIds}\"}}",
                 _tokenBox.Token,
                 timeOut: 300000);
         }
