@@ -48,9 +48,9 @@ namespace Music.HttpClient2.Question.College
                     // Appends a column-style letter to each option title, then trims again so a
                     // blank title becomes just the letter.
                     question.Options[i].Title += GetString(i);
-                    // Content is trimmed without a null check, so an option that arrives without
-                    // content throws here and the whole question fails to load.
-                    question.Options[i].Content = question.Options[i].Content.Trim();
+                    // Content is trimmed when present; an option that arrives without content
+                    // keeps its null content.
+                    question.Options[i].Content = question.Options[i].Content?.Trim();
                     question.Options[i].Title = question.Options[i].Title.Trim();
                 }
             }
