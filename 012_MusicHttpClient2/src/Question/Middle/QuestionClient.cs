@@ -96,10 +96,10 @@ namespace Music.HttpClient2.Question.Middle
                 throw new ApplicationException("ScoreUrl 未配置.");
             }
 
-            // The query values are not URL-encoded. An answerFileUrl that carries its own '&' or
-            // '?' would split into extra parameters.
+            // Only answerFileUrl is URL-encoded, so its own '&' or '?' stays inside the url
+            // parameter. The other query values are sent as they are.
             var result = HttpHelper.HttpPost<ScoreResult>(
-                $"{_serviceUrls.ServiceAddress}{ScoreUrl}?qId={questionId}&url={answerFileUrl}&tempo={tempo}", _tokenBox.Token);
+                $"{_serviceUrls.ServiceAddress}{ScoreUrl}?qId={questionId}&url={Uri.EscapeDataString(answerFileUrl)}&tempo={tempo}", _tokenBox.Token);
 
             // Scoring returns only a summary, so the full detail is a JSON file downloaded from
             // resultUrl and decoded as UTF-8.
