@@ -37,7 +37,7 @@ namespace Music.HttpClient2.Sys
         /// 令牌
         /// </summary>
         public TokenBox TokenBox { get; set; }
-        private LogClient() : this(new ServiceUrls(), TokenBox.Default)
+        private LogClient() : this(ServiceUrls.Default, TokenBox.Default)
         {
 
         }
