@@ -9,6 +9,8 @@ namespace Music.Logger2
     /// </summary>
     public class LocalFileLogger: ILogger
     {
+        private static readonly object FileLock = new object();
+
         /// <summary>
         /// Runs the synchronous write on a thread-pool thread; the task never faults, since
         /// failures come back as false.
@@ -34,22 +36,25 @@ namespace Music.Logger2
                 // One file per local calendar day, named like 2024-03-05.log, so entries written
                 // after midnight go to a new file.
                 var filePath = Path.Combine(LogDirectory, $"{DateTime.Today:yyyy-MM-dd}.log");
-                if (!File.Exists(filePath))
+                lock (FileLock)
                 {
-                    // The stream from File.Create is disposed at once so the handle does not block
-                    // the appends below.
-                    File.Create(filePath).Dispose();
+                    if (!File.Exists(filePath))
+                    {
+                        // The stream from File.Create is disposed at once so the handle does not block
+                        // the appends below.
+                        File.Create(filePath).Dispose();
+                    }
+                    // Each field is a separate append that opens and closes the file; the lock keeps
+                    // entries from concurrent callers in this process together.
+                    File.AppendAllText(filePath, "===========================" + Environment.NewLine);
+                    File.AppendAllText(filePath, $"threadId:{threadId}" + Environment.NewLine);
+                    File.AppendAllText(filePath, "sourceSystem:" + sourceSystem + Environment.NewLine);
+                    // A null exception throws here and is reported as false, after the earlier header
+                    // lines are already written.
+                    File.AppendAllText(filePath, "Message:" + exception.Message + Environment.NewLine);
+                    File.AppendAllText(filePath, "moreContent:" + moreContent + Environment.NewLine);
+                    File.AppendAllText(filePath, "StackTrace:" + exception.StackTrace + Environment.NewLine);
                 }
-                // Each field is a separate append that opens and closes the file, so entries from
-                // concurrent callers can interleave line by line.
-                File.AppendAllText(filePath, "===========================" + Environment.NewLine);
-                File.AppendAllText(filePath, $"threadId:{threadId}" + Environment.NewLine);
-                File.AppendAllText(filePath, "sourceSystem:" + sourceSystem + Environment.NewLine);
-                // A null exception throws here and is reported as false, after the earlier header
-                // lines are already written.
-                File.AppendAllText(filePath, "Message:" + exception.Message + Environment.NewLine);
-                File.AppendAllText(filePath, "moreContent:" + moreContent + Environment.NewLine);
-                File.AppendAllText(filePath, "StackTrace:" + exception.StackTrace + Environment.NewLine);
                 return true;
             }
             catch (Exception)
@@ -81,16 +86,19 @@ namespace Music.Logger2
                     Directory.CreateDirectory(LogDirectory);
                 }
                 var filePath = Path.Combine(LogDirectory, $"{DateTime.Today:yyyy-MM-dd}.log");
-                if (!File.Exists(filePath))
+                lock (FileLock)
                 {
-                    File.Create(filePath).Dispose();
+                    if (!File.Exists(filePath))
+                    {
+                        File.Create(filePath).Dispose();
+                    }
+                    File.AppendAllText(filePath, "===========================" + Environment.NewLine);
+                    File.AppendAllText(filePath, $"threadId:{threadId}" + Environment.NewLine);
+                    File.AppendAllText(filePath, "sourceSystem:" + sourceSystem + Environment.NewLine);
+                    File.AppendAllText(filePath, "type:" + type + Environment.NewLine);
+                    File.AppendAllText(filePath, "title:" + title + Environment.NewLine);
+                    File.AppendAllText(filePath, "content:" + content + Environment.NewLine);
                 }
-                File.AppendAllText(filePath, "===========================" + Environment.NewLine);
-                File.AppendAllText(filePath, $"threadId:{threadId}" + Environment.NewLine);
-                File.AppendAllText(filePath, "sourceSystem:" + sourceSystem + Environment.NewLine);
-                File.AppendAllText(filePath, "type:" + type + Environment.NewLine);
-                File.AppendAllText(filePath, "title:" + title + Environment.NewLine);
-                File.AppendAllText(filePath, "content:" + content + Environment.NewLine);
                 return true;
             }
             catch (Exception)
