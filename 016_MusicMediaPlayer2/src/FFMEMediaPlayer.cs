@@ -65,6 +65,11 @@ namespace Music.MediaPlayer2
         /// </summary>
         private bool _isClosing = false;
 
+        /// <summary>
+        /// Set when Unloaded closed the media, so Loaded opens Source again.
+        /// </summary>
+        private bool _closedOnUnload = false;
+
         private static bool CanDebug { get; set; }
         #region 依赖属性
 
@@ -293,6 +298,7 @@ namespace Music.MediaPlayer2
 
             // Closing on Unloaded stops decoding once the control leaves the visual tree.
             Unloaded += FFMEMediaPlayer_Unloaded;
+            Loaded += FFMEMediaPlayer_Loaded;
 
             UpdateDefaultStyle();
 
@@ -305,7 +311,22 @@ namespace Music.MediaPlayer2
         {
             if (_ffmeMediaElement != null)
             {
+                _closedOnUnload = true;
                 await Close();
+            }
+        }
+
+        private async void FFMEMediaPlayer_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_closedOnUnload && _ffmeMediaElement != null)
+            {
+                _closedOnUnload = false;
+                // The close started by Unloaded may still be running when the control comes back.
+                await WaitForClose();
+                if (Source != null && !_ffmeMediaElement.IsOpen && !_ffmeMediaElement.IsOpening)
+                {
+                    await Open(Source);
+                }
             }
         }
 
