@@ -543,7 +543,7 @@ namespace Music.MusicXml.FeatureExtract
                 TranspositionPitch = path.TranspositionPitch,
                 DisplayTranspositionPitch = path.DisplayTranspositionPitch
             };
-            if (track.PlaybackInfo != null)
+            if (path.PlaybackInfo != null)
                 track.PlaybackInfo = path.PlaybackInfo.Clone();
             resultScore.AddTrack(track);
             var staff = new Model.Staff();
