@@ -58,7 +58,7 @@ namespace Music.MusicXml.Model
             newBeat.PreviousBeat = after;
             newBeat.ParentVoice = this;
             after.NextBeat = newBeat;
-            Beats.Insert(after.Index + 1, newBeat);
+            InsertBeat(after.Index + 1, newBeat);
         }
 
         public void AddBeat(Beat beat)
