@@ -42,7 +42,7 @@ namespace Music.MusicXml.Utils
         public static int ValueToTicks(int duration)
         {
             if (duration < 0) // Percussion durations are in reciprocal form
-                duration = 1 / -duration;
+                return QuarterTimeInTick * 4 * -duration;
 
             return (int)(QuarterTimeInTick * (4f / duration));
         }
