@@ -266,7 +266,7 @@ namespace Music.Piano
                 _lazyActiveTouchNoteNumbers.Value[deviceid] = notenumber;
                 if (notenumber != _touchCurNoteNumber)
                 {
-                    Release(_touchCurNoteNumber);
+                    if (!_lazyActiveTouchNoteNumbers.Value.ContainsValue(_touchCurNoteNumber)) Release(_touchCurNoteNumber);
                     Play(notenumber);
                     _touchCurNoteNumber = notenumber;
                 }
@@ -290,7 +290,7 @@ namespace Music.Piano
                 Release(notenumber);
             }
 
-            if (_touchCurNoteNumber > 0 && _touchCurNoteNumber != notenumber)
+            if (_touchCurNoteNumber > 0 && _touchCurNoteNumber != notenumber && !_lazyActiveTouchNoteNumbers.Value.ContainsValue(_touchCurNoteNumber))
             {
                 Release(_touchCurNoteNumber);
                 _touchCurNoteNumber = 0;
