@@ -822,6 +822,8 @@ namespace Music.Piano
             if (index < 0 || index >= this._pianoKeys.Count)
                 return;
 
+            ReleaseTone(noteNumber);
+
             switch (noteNumber % 12)
             {
                 case 1:
