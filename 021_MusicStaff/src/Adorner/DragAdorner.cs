@@ -114,9 +114,9 @@ public class DragAdorner : System.Windows.Documents.Adorner
             }
             else
             {
-                // The divisor is truncated to int while the remainder uses the exact spacing, so
-                // at non-integer scales the row chosen can drift near the edges.
-                line = Convert.ToInt32(Math.Floor((_mousePoint.Y - y) / (int)_noteHeight));
+                // The divisor uses the same exact spacing as the remainder below, so the row
+                // chosen matches at any scale.
+                line = Convert.ToInt32(Math.Floor((_mousePoint.Y - y) / _noteHeight));
                 if (_mousePoint.Y - y - line * _noteHeight >= _noteHeight / 2)
                 {
                     // Row 5 lies below the bottom staff line, so the upper half of that row snaps
