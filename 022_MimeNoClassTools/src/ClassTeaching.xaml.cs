@@ -280,9 +280,9 @@ namespace MimeNo.ClassTools
         {
             if (IsAccompany)
             {
-                // In accompaniment mode only the first track is listed, and only when the current
-                // list already holds more than one. Otherwise the list is emptied.
-                if (TrackInfos != null && Score != null && TrackInfos.Count() > 1)
+                // In accompaniment mode only the first track is listed, and only when the score
+                // holds more than one. Otherwise the list is emptied.
+                if (Score?.Tracks != null && Score.Tracks.Count > 1)
                 {
                     var trackInfo = new List<Track>
                     {
