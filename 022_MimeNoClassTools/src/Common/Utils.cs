@@ -154,8 +154,14 @@ namespace MimeNo.ClassTools.Common
             }
             // Clears from the innermost list outward: the voice's beats, then the voices, then the
             // tracks. It follows the same first-of-each path that GetBeats reads.
-            s.Tracks?[0].Staffs?[0].Bars[0].Voices?[0].Beats?.Clear();
-            s.Tracks?[0].Staffs?[0].Bars[0].Voices?.Clear();
+            try
+            {
+                s.Tracks?[0].Staffs?[0].Bars[0].Voices?[0].Beats?.Clear();
+                s.Tracks?[0].Staffs?[0].Bars[0].Voices?.Clear();
+            }
+            catch
+            {
+            }
             s.Tracks?.Clear();
         }
 
