@@ -144,13 +144,13 @@ namespace MimeNo.ClassTools
                     key = (KeySigType)keySig;
                 }
 
-                // Every item starts unchecked, including the current key. The choice is read from
+                // Only the current key starts checked. The choice is read from
                 // IsChecked on the items, and CurKeySig is never changed after construction.
                 var keyValue = new KeyValueObject()
                 {
                     Key = (int)key,
                     Value = key.GetDescription(),
-                    IsChecked = false
+                    IsChecked = t == cur
                 };
                 keyValueObjects.Add(keyValue);
             }
