@@ -214,7 +214,14 @@ namespace MimeNo.MainCore.HelpSystem
             // Navigation without a usable helpResourceId leaves the current content as it is.
             if (helpResourceId != null && !string.IsNullOrWhiteSpace(helpResourceId))
             {
-                await LoadHelpResourceAsync(helpResourceId);
+                try
+                {
+                    await LoadHelpResourceAsync(helpResourceId);
+                }
+                catch (Exception exception)
+                {
+                    await ExceptionHandler.Default.HandleException(exception);
+                }
             }
         }
     }
