@@ -71,8 +71,10 @@ namespace MimeNo.MainCore.View
                     _viewModel.BindBook().ContinueWith(t =>
                     {
                         // The continuation runs only when BindBook faults (OnlyOnFaulted).
-                        if (t.Exception != null) throw t.Exception;
-                        throw new FriendlyMessageException("教材选择出错.", "_viewModel.BindBook() 方法调用失败.");
+                        Exception exception = t.Exception != null
+                            ? t.Exception
+                            : new FriendlyMessageException("教材选择出错.", "_viewModel.BindBook() 方法调用失败.");
+                        Dispatcher.InvokeAsync(() => ExceptionHandler.Default.HandleException(exception));
                     }, TaskContinuationOptions.OnlyOnFaulted);
                 else
                     Dispatcher.InvokeAsync(() =>
