@@ -148,13 +148,13 @@ namespace MimeNo.MainCore.View
 
             _currentMagnifiedImage = targetImage;
 
-            // Grows the new image to 513 x 703. Height uses FillBehavior.Stop, so it returns to
-            // its base value after 0.3 s, while width holds 513.
+            // Grows the new image to 513 x 703. Height and width both hold their end values
+            // after 0.3 s.
             var magnifyAnimation = new DoubleAnimation
             {
                 From = _currentMagnifiedImage.ActualHeight,
                 To = 703,
-                FillBehavior = FillBehavior.Stop,
+                FillBehavior = FillBehavior.HoldEnd,
                 Duration = new Duration(TimeSpan.FromSeconds(0.3))
             };
             var magnifyWidthAnimation = new DoubleAnimation
