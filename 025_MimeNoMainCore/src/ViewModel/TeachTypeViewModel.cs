@@ -69,7 +69,7 @@ namespace MimeNo.MainCore.ViewModel
         {
             ReturnToMainViewCommand = new DelegateCommand(ReturnToMainView);
 
-            const bool isActive = true;
+            const bool isActive = false;
             ShowExampleCommand = new DelegateCommand(async () => await ShowExample()) { IsActive = isActive };
         }
 
@@ -134,18 +134,18 @@ namespace MimeNo.MainCore.ViewModel
                             CurrentSongElement = null;
                             await ExceptionHandler.Default.HandleException(e);
                         });
-                        // Called from the continuation's thread, not from the dispatcher. The
+                        // Marshalled to the dispatcher. The
                         // failure leaves the screen and returns to the main view after clearing
                         // the element list.
-                        ReturnToMainView();
+                        Application.Current.Dispatcher.Invoke(() => ReturnToMainView());
                         return;
                     }
 
                     // Unlike the list built when no song list is shown, song elements here must
-                    // also have at least one content file id. Child must therefore be non-null for
-                    // every server element, or this line throws inside the continuation.
+                    // also have at least one content file id when loaded from the server. Elements
+                    // without Child are skipped there; local elements are kept.
                     SongElements = task.Result.Where(t => t.Feature != FeatureTypeGroup.MelodyCreating)
-                        .Where(t => t.Child.ContentFileIds.Any())
+                        .Where(t => User.Default.IsLocal || t.Child?.ContentFileIds.Any() == true)
                         .ToList();
                     Application.Current.Dispatcher.Invoke(() => CurrentSongElement = SongElements.FirstOrDefault());
                 });
@@ -187,6 +187,7 @@ namespace MimeNo.MainCore.ViewModel
 
                 if (_currentSongElement == null)
                 {
+                    ShowExampleCommand.IsActive = false;
                     return;
                 }
 
@@ -435,8 +436,8 @@ namespace MimeNo.MainCore.ViewModel
             }
 
             // In local mode songs are built from folder names only, with no Id set, so this check
-            // throws for every local song.
-            if (string.IsNullOrWhiteSpace(song.Id))
+            // applies to server songs only.
+            if (!User.Default.IsLocal && string.IsNullOrWhiteSpace(song.Id))
             {
                 throw new FriendlyMessageException("歌曲编号错误.", "song.Id 不能为空.");
             }
