@@ -27,7 +27,8 @@ public class WavePitchForm : Canvas
             if (this._beatCountPerStaff != value)
             {
                 // InvalidateVisual only queues a render, so storing the value afterwards still
-                // reaches it. The grid reads _beatCountPerStaff only while _redraw is set.
+                // reaches it. The grid reads _beatCountPerStaff on each render.
+                this._redraw = true;
                 this.InvalidateVisual();
             }
             this._beatCountPerStaff = value;
@@ -143,6 +144,7 @@ public class WavePitchForm : Canvas
     /// </summary>
     protected override void OnRender(DrawingContext dc)
     {
+        base.OnRender(dc);
         if (this._bitmap == null || this._redraw)
         {
             // Recreated on redraw so the buffer matches the current Width and Height. Pbgra32 has
@@ -168,7 +170,7 @@ public class WavePitchForm : Canvas
                 }
                 gs.FillRectangle(this.BackGround, new System.Drawing.RectangleF(0, 0, (float)img.Width, (float)img.Height));                
             
-                if (_redraw) OnDrawLine(gs);//绘制背景网格
+                OnDrawLine(gs);//绘制背景网格
                 
                 gs.Flush();
             }
@@ -178,13 +180,12 @@ public class WavePitchForm : Canvas
 
         dc.DrawImage(this._bitmap, new Rect(0, 0, this.Width, this.Height));
 
-        if (_redraw)//音符渲染
+        this.DrawNormalPitchBord(this.SampleMidiNoteList, dc);//音符渲染
+        if (_redraw)
         {
-            this.DrawNormalPitchBord(this.SampleMidiNoteList, dc);
             // Cleared only after both the grid and the notes have used it in this pass.
             _redraw = false;
         }
-        base.OnRender(dc);
     }
     /// <summary>
     /// PitchBord
