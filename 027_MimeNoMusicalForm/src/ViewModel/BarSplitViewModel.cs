@@ -48,7 +48,9 @@ namespace MimeNo.MusicalForm.ViewModel
 				.ObservesProperty(() => ScorePlayer.PlayStatus)
 				.ObservesProperty(() => this.IsPreparing);
 
-			this.PlayExampleWaveCommand = new DelegateCommand(this.PlayExampleWave, this.CanPlayExampleWave);
+			this.PlayExampleWaveCommand = new DelegateCommand(this.PlayExampleWave, this.CanPlayExampleWave)
+				.ObservesProperty(() => ScorePlayer.PlayStatus)
+				.ObservesProperty(() => this.ExampleWavFile);
 
 			this.UnLoadCommand = new DelegateCommand(this.UnLoad);
 
