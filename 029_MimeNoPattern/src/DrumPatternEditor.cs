@@ -336,11 +336,12 @@ namespace MimeNo.Pattern
             this._waveOut = new DirectSoundOut();
 
 
-            // Each Play call builds a new sequencer that takes the current Tempo and PlayerVolume.
+            // Each Play call builds a new sequencer that takes the current Tempo, PlayerVolume and PerBeatSteps.
             this._patternSequencer = new DrumPatternSampleProvider(_pattern)
             {
                 Tempo = this.Tempo,
                 Volume = this.PlayerVolume,
+                PerBeatSteps = this.PerBeatSteps,
             };
 
 
@@ -405,7 +406,7 @@ namespace MimeNo.Pattern
                                      PlayCommand.Pause
                                      );
 
-            this._waveOut.Pause();
+            this._waveOut?.Pause();
         }
 
         /// <summary>
