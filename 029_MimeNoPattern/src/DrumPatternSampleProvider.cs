@@ -110,7 +110,7 @@ namespace MimeNo.Pattern
             // stream never ends.
             while(read < count)
             {
-                buffer[read++] = 0;
+                buffer[offset + read++] = 0;
             }
 
             return(read);
