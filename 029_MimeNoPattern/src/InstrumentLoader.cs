@@ -90,7 +90,7 @@ namespace MimeNo.Pattern
             try
             {
                 var json = JsonConvert.SerializeObject(instrumentList);
-                File.WriteAllText(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\drums.json", json);
+                File.WriteAllText(Path.Combine(Environment.CurrentDirectory, file ?? "drums.json"), json);
             }
             catch (Exception e)
             {
