@@ -50,6 +50,7 @@ namespace MimeNo.Pattern.Model
         {
             return new Instrument
             {
+                DrumInst = this.DrumInst,
                 Name = this.Name,
                 WavFile = this.WavFile,
                 ImageFile =this.ImageFile,
