@@ -275,7 +275,7 @@ namespace MimeNo.Pattern.Model
             }
             else
             {
-                // Rhythm mode keeps only instruments marked both default-used and IsRhythm.
+                // Rhythm mode fills in only instruments marked both default-used and IsRhythm.
                 var list = InstrumentLoader.Instance.Instruments.Where(item => item.DefaultUsed && item.IsRhythm).ToList();
                 foreach (var instance in list)
                 {
@@ -293,6 +293,11 @@ namespace MimeNo.Pattern.Model
                         AudioTracks.Add(curAT);
                     }
                 }
+            }
+            foreach (var readTrack in readTracks)
+            {
+                if (!AudioTracks.Contains(readTrack) && (!isRhythm || InstrumentLoader.Instance.GetInstrument(readTrack.TrackName).IsRhythm))
+                    AudioTracks.Add(readTrack);
             }
 
             
