@@ -603,8 +603,8 @@ namespace MimeNo.ResourceSelect.View
             };
             MyFileSources.Add(desktop);
             desktop = null;
-            // Fixed and network drives come first. CD drives are skipped, and removable drives are
-            // added after them without a size.
+            // Fixed and network drives come first, with a size only when ready. CD drives are
+            // skipped, and removable drives are added after them without a size.
             IEnumerable<DriveInfo> drivesInfos = DriveInfo.GetDrives().Where(d => d != null && d.DriveType != DriveType.CDRom && d.DriveType != DriveType.Removable);
             string strDescription = SourceType.Disk.GetDescription();
             foreach (DriveInfo drivesInfo in drivesInfos)
@@ -614,7 +614,7 @@ namespace MimeNo.ResourceSelect.View
                     Title = strDescription + "(" + drivesInfo.Name.Trim('\\') + ")",
                     SourceType = SourceType.Disk,
                     Path = drivesInfo.Name,
-                    Description = Utils.GetSize(drivesInfo.TotalSize - drivesInfo.TotalFreeSpace) + "/" + Utils.GetSize(drivesInfo.TotalSize)
+                    Description = drivesInfo.IsReady ? Utils.GetSize(drivesInfo.TotalSize - drivesInfo.TotalFreeSpace) + "/" + Utils.GetSize(drivesInfo.TotalSize) : string.Empty
                 };
                 MyFileSources.Add(file);
                 file = null;
