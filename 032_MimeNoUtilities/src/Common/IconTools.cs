@@ -245,9 +245,11 @@ namespace MimeNo.Utilities.Common
                 size == ShellIconSize.LargeIcon ? lg : null, 
                 size == ShellIconSize.SmallIcon ? lg : null, 1) > 0)
             {
-                // Icon.FromHandle does not take ownership, so this handle is never released by the
-                // Icon.
-                return Icon.FromHandle(lg[0]);
+                // Icon.FromHandle does not take ownership, so the clone gets its own handle and the
+                // extracted one is destroyed here.
+                var icon = (Icon)Icon.FromHandle(lg[0]).Clone();
+                NativeMethods.DestroyIcon(lg[0]);
+                return icon;
             }
 
             return null;
