@@ -238,7 +238,7 @@ namespace MimeNo.VideoPlayer
             // source is assigned.
             FfmeMediaPlayer.AutoPlay = play;
 
-            FfmeMediaPlayer.Source = new Uri(fileName);
+            FfmeMediaPlayer.Source = new Uri(file.FullName);
         }
 
         private bool _isVideoFileOpened;
