@@ -201,7 +201,7 @@ namespace Whiteboard2.Core
             // Saved as the enum name, such as "Ellipse", and read back by the case-sensitive
             // Enum.Parse, where an unknown name throws.
             xeda.SetAttribute("StylusTip", this.StylusTip.ToString());
-            xeda.SetAttribute("StylusTipTransform", this.StylusTipTransform.ToString());
+            xeda.SetAttribute("StylusTipTransform", this.StylusTipTransform.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xeda.SetAttribute("IsHighlighter", this.IsHighlighter.ToString());
 
             // The attributes sit on a new DrawingAttributes child of xe, so Load must be given
