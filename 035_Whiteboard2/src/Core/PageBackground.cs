@@ -257,7 +257,7 @@ namespace Whiteboard2.Core
 			this.GeometryColor = other.GeometryColor;
 			this.GeometryHeight = other.GeometryHeight;
 			this.GeometryWidth = other.GeometryWidth;
-			this.Brush = other.Brush;
+			this.Brush = other.Brush?.Clone();
 			this.GeometryTemplateKey = other.GeometryTemplateKey;
 		}
 
@@ -268,6 +268,8 @@ namespace Whiteboard2.Core
 				case BackGroundLayoutTypes.Adaptive:
 					imgBrush.TileMode = TileMode.None;
 					imgBrush.Stretch = Stretch.Uniform;
+					imgBrush.ClearValue(TileBrush.ViewportProperty);
+					imgBrush.ClearValue(TileBrush.ViewportUnitsProperty);
 					break;
 
 				case BackGroundLayoutTypes.Original:
@@ -295,6 +297,8 @@ namespace Whiteboard2.Core
 				case BackGroundLayoutTypes.Stretch:
 					imgBrush.TileMode = TileMode.None;
 					imgBrush.Stretch = Stretch.Fill;
+					imgBrush.ClearValue(TileBrush.ViewportProperty);
+					imgBrush.ClearValue(TileBrush.ViewportUnitsProperty);
 					break;
 			}
 		}
