@@ -25,7 +25,7 @@ namespace Whiteboard2.Core.Selection
         public static readonly RoutedEvent RotatingEvent = EventManager.RegisterRoutedEvent(
             "Rotating",
             RoutingStrategy.Bubble,
-            typeof(RotateStartEventHandler),
+            typeof(RotatingEventHandler),
             typeof(RotateThumb));
 
         public event RotatingEventHandler Rotating
@@ -37,7 +37,7 @@ namespace Whiteboard2.Core.Selection
         public static readonly RoutedEvent RotateEndEvent = EventManager.RegisterRoutedEvent(
             "RotateEnd",
             RoutingStrategy.Bubble,
-            typeof(RotateStartEventHandler),
+            typeof(RotateEndEventHandler),
             typeof(RotateThumb));
 
         public event RotateEndEventHandler RotateEnd

@@ -87,8 +87,8 @@ namespace Whiteboard2.Core.Selection
 			AddHandler(Thumb.DragDeltaEvent, new RoutedEventHandler(ThumbDragDelta));
 			AddHandler(Thumb.DragCompletedEvent, new RoutedEventHandler(ThumbDragCompleted));
 			AddHandler(RotateThumb.RotateStartEvent, new RotateThumb.RotateStartEventHandler(RotateThumb_RotateStart));
-			AddHandler(RotateThumb.RotatingEvent, new RotateThumb.RotateStartEventHandler(RotateThumb_Rotating));
-			AddHandler(RotateThumb.RotateEndEvent, new RotateThumb.RotateStartEventHandler(RotateThumb_RotateEnd));
+			AddHandler(RotateThumb.RotatingEvent, new RotateThumb.RotatingEventHandler(RotateThumb_Rotating));
+			AddHandler(RotateThumb.RotateEndEvent, new RotateThumb.RotateEndEventHandler(RotateThumb_RotateEnd));
 #pragma warning restore CA1416 // 验证平台兼容性
 			AddVisualChild(_chrome);
 			_copyRect = new Rectangle();
