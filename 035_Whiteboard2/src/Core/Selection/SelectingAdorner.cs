@@ -62,7 +62,7 @@ namespace Whiteboard2.Core.Selection
             _ptStart = null;
             _ptEnd = null;
             IsRunning = false;
-            if (Parent != null)
+            if (VisualParent != null)
             {
                 Host!.AdornerLayer.Remove(this);
             }
@@ -153,7 +153,7 @@ namespace Whiteboard2.Core.Selection
         {
             IsRunning = true;
             _ptStart = sPoint;
-            if (Parent == null)
+            if (VisualParent == null)
             {
                 Host!.AdornerLayer.Add(this);
             }
