@@ -319,10 +319,8 @@ namespace Whiteboard2.Core.UndoRedo
             // The collections are copied so that later changes by the caller do not alter this
             // history entry. Either one may be null, meaning nothing was added or removed.
             _editingMode = editingMode;
-            if (addedStrokeCollection != null)
-                _addedStrokeCollection = new StrokeCollection(addedStrokeCollection);
-            if (removedStrokeCollection != null)
-                _removedStrokeCollection = new StrokeCollection(removedStrokeCollection);
+            _addedStrokeCollection = addedStrokeCollection != null ? new StrokeCollection(addedStrokeCollection) : new StrokeCollection();
+            _removedStrokeCollection = removedStrokeCollection != null ? new StrokeCollection(removedStrokeCollection) : new StrokeCollection();
             _count = count;
         }
 
