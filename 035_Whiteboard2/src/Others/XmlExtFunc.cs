@@ -19,7 +19,8 @@ namespace Whiteboard2.Others
             {
                 // A null element throws before TryParse runs and is caught, so d keeps
                 // defaultValue. Parsing follows the current culture.
-                double.TryParse(xe.GetAttribute(strName).Trim(), out d);
+                if (!double.TryParse(xe.GetAttribute(strName).Trim(), out d))
+                    d = defaultValue;
             }
             catch (Exception)
             {
