@@ -311,17 +311,17 @@ namespace Whiteboard2.Stroke.Geo
 
                 var pt = new StylusPoint(0.0, 0.0, 0.5f);
 
-                if (double.TryParse(p[0], out double x))
+                if (double.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x))
                 {
                     pt.X = x;
                 }
 
-                if (double.TryParse(p[1], out x))
+                if (double.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
                 {
                     pt.Y = x;
                 }
 
-                if (float.TryParse(p[2], out float pressureFactor))
+                if (float.TryParse(p[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float pressureFactor))
                 {
                     pt.PressureFactor = pressureFactor;
                 }
@@ -345,17 +345,17 @@ namespace Whiteboard2.Stroke.Geo
                 ret.Clockwise = sweep;
             }
 
-            if (double.TryParse(xe.GetAttribute("RadiusX"), out double res))
+            if (double.TryParse(xe.GetAttribute("RadiusX"), NumberStyles.Float, CultureInfo.InvariantCulture, out double res))
             {
                 ret.RadiusX = res;
             }
 
-            if (double.TryParse(xe.GetAttribute("RadiusY"), out res))
+            if (double.TryParse(xe.GetAttribute("RadiusY"), NumberStyles.Float, CultureInfo.InvariantCulture, out res))
             {
                 ret.RadiusY = res;
             }
 
-            if (double.TryParse(xe.GetAttribute("Angle"), out res))
+            if (double.TryParse(xe.GetAttribute("Angle"), NumberStyles.Float, CultureInfo.InvariantCulture, out res))
             {
                 ret.Angle = res;
             }
@@ -385,7 +385,7 @@ namespace Whiteboard2.Stroke.Geo
 
         public override Rect GetBounds()
         {
-            if (Math.Abs(Angle - 360) < 0.0001)
+            if (Math.Abs(Math.Abs(Angle) - 360) < 0.0001)
             {
                 // Pen width and height pad the radius. For example, radius 100 with width 2 and
                 // height 2 gives r 104 and a 208-square box around the centre.
@@ -436,7 +436,7 @@ namespace Whiteboard2.Stroke.Geo
             xeStroke.SetAttribute("RadiusX", RadiusX.ToString(CultureInfo.InvariantCulture));
             xeStroke.SetAttribute("RadiusY", RadiusY.ToString(CultureInfo.InvariantCulture));
             xeStroke.SetAttribute("Angle", Angle.ToString(CultureInfo.InvariantCulture));
-            xeStroke.SetAttribute("Center", CenterPoint.ToPoint().ToString());
+            xeStroke.SetAttribute("Center", CenterPoint.ToPoint().ToString(CultureInfo.InvariantCulture));
             base.DrawingAttributesExt.WriteToXml(xeStroke);
 
             XmlElement xeStrokeArc = xmlDoc.CreateElement("PtPath");
@@ -445,11 +445,11 @@ namespace Whiteboard2.Stroke.Geo
             {
                 if (sb.Length == 0)
                 {
-                    sb.AppendFormat("{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
                 }
                 else
                 {
-                    sb.AppendFormat(";{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, ";{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
                 }
             }
 
