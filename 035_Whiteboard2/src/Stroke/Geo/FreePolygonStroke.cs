@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Windows;
 using System.Windows.Ink;
@@ -111,7 +112,7 @@ namespace Whiteboard2.Stroke.Geo
         public override string StrokeClass => "WbCore_MT.Src.Geo.FreePolygonStroke";
         /// <summary>
         /// Writes a OneStroke element whose PtPath holds "x,y,pressure" triples joined by ';', e.g.
-        /// "10,20,0.5;30,40,0.5". Numbers use the current culture, as the TryParse calls in Parse
+        /// "10,20,0.5;30,40,0.5". Numbers use the invariant culture, as the TryParse calls in Parse
         /// do.
         /// </summary>
         public override void WriteToXml(XmlElement xe)
@@ -133,11 +134,11 @@ namespace Whiteboard2.Stroke.Geo
                 // Only the first triple is written without a leading separator.
                 if (stringBuilder.Length == 0)
                 {
-                    stringBuilder.AppendFormat("{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
                 }
                 else
                 {
-                    stringBuilder.AppendFormat(";{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ";{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
                 }
             }
             xmlElement3.SetAttribute("path", stringBuilder.ToString());
@@ -236,15 +237,15 @@ namespace Whiteboard2.Stroke.Geo
             {
                 var source = text.Split(',');
                 var stylusPoint = new StylusPoint(0.0, 0.0, 0.5f);
-                if (double.TryParse(source[0], out double result))
+                if (double.TryParse(source[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result))
                 {
                     stylusPoint.X = result;
                 }
-                if (double.TryParse(source[1], out result))
+                if (double.TryParse(source[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                 {
                     stylusPoint.Y = result;
                 }
-                if (float.TryParse(source[2], out var result2))
+                if (float.TryParse(source[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result2))
                 {
                     stylusPoint.PressureFactor = result2;
                 }
