@@ -46,7 +46,7 @@ namespace Whiteboard2.Stroke.Geo
                 var da = e.NewValue as DrawingAttributesExt;
                 geoPresenter.InitDrawingAttributesEvent(da);
             }
-            geoPresenter.InvalidateArrange();
+            geoPresenter.InvalidateVisual();
         }
         private void Da_AttributeChanged(object sender, PropertyDataChangedEventArgs e) => InvalidateVisual();
         private void InitDrawingAttributesEvent(DrawingAttributesExt da) => da.AttributeChanged += Da_AttributeChanged;
