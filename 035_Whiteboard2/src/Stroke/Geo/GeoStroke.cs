@@ -153,7 +153,8 @@ namespace Whiteboard2.Stroke.Geo
                 return;
             }
             // Near-zero angles skip the transform push.
-            if (Math.Abs(_mTransform.Angle) > 0.0001)
+            var pushed = Math.Abs(_mTransform.Angle) > 0.0001;
+            if (pushed)
             {
                 dc.PushTransform(_mTransform);
             }
@@ -164,6 +165,10 @@ namespace Whiteboard2.Stroke.Geo
                 {
                     shapeCellBase.Draw(InnerDrawingAttributes, dc, StartPoint.ToPoint(), EndPoint.ToPoint());
                 }
+            }
+            if (pushed)
+            {
+                dc.Pop();
             }
         }
         public override string StrokeClass => "WbCore_MT.Src.Geo.GeoStroke";
@@ -190,11 +195,11 @@ namespace Whiteboard2.Stroke.Geo
             {
                 if (stringBuilder.Length == 0)
                 {
-                    stringBuilder.AppendFormat("{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
                 }
                 else
                 {
-                    stringBuilder.AppendFormat(";{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ";{0},{1},{2}", stylusPoint.X, stylusPoint.Y, stylusPoint.PressureFactor);
                 }
             }
             xmlElement2.SetAttribute("path", stringBuilder.ToString());
@@ -291,15 +296,15 @@ namespace Whiteboard2.Stroke.Geo
             {
                 var source = text.Split(',');
                 var stylusPoint = new StylusPoint(0.0, 0.0, 0.5f);
-                if (double.TryParse(source[0], out var result))
+                if (double.TryParse(source[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
                 {
                     stylusPoint.X = result;
                 }
-                if (double.TryParse(source[1], out result))
+                if (double.TryParse(source[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                 {
                     stylusPoint.Y = result;
                 }
-                if (float.TryParse(source[2], out var result2))
+                if (float.TryParse(source[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result2))
                 {
                     stylusPoint.PressureFactor = result2;
                 }
@@ -350,15 +355,15 @@ namespace Whiteboard2.Stroke.Geo
             {
                 var source = text.Split(',');
                 var stylusPoint = new StylusPoint(0.0, 0.0, 0.5f);
-                if (double.TryParse(source[0], out var result))
+                if (double.TryParse(source[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
                 {
                     stylusPoint.X = result;
                 }
-                if (double.TryParse(source[1], out result))
+                if (double.TryParse(source[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                 {
                     stylusPoint.Y = result;
                 }
-                if (float.TryParse(source[2], out var result2))
+                if (float.TryParse(source[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result2))
                 {
                     stylusPoint.PressureFactor = result2;
                 }
