@@ -49,7 +49,7 @@ namespace Whiteboard2.Stroke.Geo
                 string tmpValue = xe.GetAttribute("ThicknessRate");
                 if (!string.IsNullOrWhiteSpace(tmpValue.Trim()))
                 {
-                    this._thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"));
+                    this._thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch
