@@ -606,7 +606,7 @@ namespace Whiteboard2.Stroke.Geo
                 // catch path gives -1 and a null type.
                 int.TryParse(xe.GetAttribute("LineType").Trim(), out lt);
                 // TryParse writes 0 into the field on failure, hence the reset to 1.
-                if (!double.TryParse(xe.GetAttribute("ThicknessRate").Trim(), out ThicknessRate))
+                if (!double.TryParse(xe.GetAttribute("ThicknessRate").Trim(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out ThicknessRate))
                 {
                     ThicknessRate = 1d;
                 }
@@ -648,8 +648,8 @@ namespace Whiteboard2.Stroke.Geo
             {
                 cell.SetAttribute("LineType", ((int)MyLineType.Value).ToString());
             }
-            cell.SetAttribute("Pos1", Pos1.ToString());
-            cell.SetAttribute("Pos2", Pos2.ToString());
+            cell.SetAttribute("Pos1", Pos1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            cell.SetAttribute("Pos2", Pos2.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xe.AppendChild(cell);
         }
 
