@@ -69,7 +69,7 @@ namespace Whiteboard2.Stroke.Geo
                 ltxt = xe.GetAttribute("ThicknessRate");
                 if (!string.IsNullOrWhiteSpace(ltxt.Trim()))
                 {
-                    _thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"));
+                    _thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch
@@ -101,7 +101,7 @@ namespace Whiteboard2.Stroke.Geo
             {
                 cell.SetAttribute("LineType", ((int)MyLineType).ToString());
             }
-            cell.SetAttribute("Pos", Points.ToString());
+            cell.SetAttribute("Pos", Points.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xe.AppendChild(cell);
         }
 
