@@ -68,7 +68,7 @@ namespace Whiteboard2.Stroke.Geo
                 ltxt = xe.GetAttribute("ThicknessRate");
                 if (!string.IsNullOrWhiteSpace(ltxt.Trim()))
                 {
-                    _thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"));
+                    _thicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch
