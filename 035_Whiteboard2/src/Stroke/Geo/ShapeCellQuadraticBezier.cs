@@ -76,7 +76,7 @@ namespace Whiteboard2.Stroke.Geo
                 ltxt = xe.GetAttribute("ThicknessRate");
                 if (!string.IsNullOrWhiteSpace(ltxt.Trim()))
                 {
-                    ThicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"));
+                    ThicknessRate = double.Parse(xe.GetAttribute("ThicknessRate"), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch
@@ -107,9 +107,9 @@ namespace Whiteboard2.Stroke.Geo
             var xd = xe.OwnerDocument ?? throw new ApplicationException("无法获取 OwnerDocument");
             // Written under the element name ShapeCellArc, not the class name.
             System.Xml.XmlElement cell = xd.CreateElement("ShapeCellArc");
-            cell.SetAttribute("Pos1", Pos1.ToString());
-            cell.SetAttribute("Pos2", Pos2.ToString());
-            cell.SetAttribute("PosController", PosController.ToString());
+            cell.SetAttribute("Pos1", Pos1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            cell.SetAttribute("Pos2", Pos2.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            cell.SetAttribute("PosController", PosController.ToString(System.Globalization.CultureInfo.InvariantCulture));
             // Unlike the other shapes, ThicknessRate is always written here, even at 1.
             cell.SetAttribute("ThicknessRate", ThicknessRate.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (LineType != null)
