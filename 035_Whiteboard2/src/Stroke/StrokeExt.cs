@@ -6,6 +6,7 @@ using Whiteboard2.Core;
 using System.Windows.Ink;
 using Whiteboard2.Utilities;
 using System.Text;
+using System.Globalization;
 using System.Xml;
 using Color = System.Windows.Media.Color;
 using StrokeCollection = System.Windows.Ink.StrokeCollection;
@@ -147,8 +148,8 @@ public class StrokeExt : System.Windows.Ink.Stroke
     public StrokeExt(StylusPointCollection points, DrawingAttributesExt attr) : base(points, attr!)
     {
         DrawingAttributesExt = attr;
-        // A new stroke takes the next id. The internal constructor keeps a given id and does not
-        // advance the counter.
+        // A new stroke takes the next id. The internal constructor keeps a given id and moves the
+        // counter past it.
         Id = InitId();
     }
 
@@ -156,6 +157,10 @@ public class StrokeExt : System.Windows.Ink.Stroke
     {
         DrawingAttributesExt = attr;
         Id = id;
+        lock (Locker)
+        {
+            if (_lastId <= id) _lastId = id + 1;
+        }
     }
 
     private void DrawingAttributesExt_FillColorChanged(object? sender, EventArgs e)
@@ -221,9 +226,9 @@ public class StrokeExt : System.Windows.Ink.Stroke
         // "10,20,0.5;11,21,0.5".
         foreach (var sp in this.StylusPoints)
             if (strPath.Length == 0)
-                strPath.AppendFormat(@"{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
+                strPath.AppendFormat(CultureInfo.InvariantCulture, @"{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
             else
-                strPath.AppendFormat(@";{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
+                strPath.AppendFormat(CultureInfo.InvariantCulture, @";{0},{1},{2}", sp.X, sp.Y, sp.PressureFactor);
         xStrokePath.SetAttribute("path", strPath.ToString());
         xStroke.AppendChild(xStrokePath);
         strPath.Clear();
@@ -270,13 +275,13 @@ public class StrokeExt : System.Windows.Ink.Stroke
             // Fields that fail to parse keep the defaults (0, 0, 0.5). A point with fewer than
             // three fields throws, and so does an empty path.
             var sp = new StylusPoint(0, 0, 0.5f);
-            if (double.TryParse(pt[0], out double tmp)) sp.X = tmp;
-            if (double.TryParse(pt[1], out tmp)) sp.Y = tmp;
-            if (float.TryParse(pt[2], out float tmpF)) sp.PressureFactor = tmpF;
+            if (double.TryParse(pt[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double tmp)) sp.X = tmp;
+            if (double.TryParse(pt[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp)) sp.Y = tmp;
+            if (float.TryParse(pt[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float tmpF)) sp.PressureFactor = tmpF;
             sts.Add(sp);
         }
 
-        // Keeps the saved id. The id counter is not advanced.
+        // Keeps the saved id. The id counter is moved past it.
         return new StrokeExt(sts, attr, strokeId) {StrokeType = strokeType};
     }
     #endregion
@@ -301,6 +306,11 @@ public class StrokeExt : System.Windows.Ink.Stroke
         {
             // The clone gets a fresh id, not the original's.
             stroke.Id = InitId();
+            stroke._drawingAttributesExt = null;
+            stroke._innerDrawingAttributes = null;
+            var attr = DrawingAttributesExt?.Clone();
+            stroke.DrawingAttributesExt = attr;
+            if (attr != null) stroke.DrawingAttributes = attr;
             return stroke;
         }
 
