@@ -118,8 +118,8 @@ namespace Whiteboard2.Stroke.Text
         private double _fontSize = 30;
 
         /// <summary>
-        /// Angle reads and writes this transform. Its centre is updated only at the end of
-        /// Transform.
+        /// Angle reads and writes this transform. Its centre is updated at the end of
+        /// Transform and when a stroke is loaded.
         /// </summary>
         RotateTransform _transFrom = new RotateTransform();
 
@@ -207,7 +207,7 @@ namespace Whiteboard2.Stroke.Text
 
             //旋转角度
             var angle = xe.TryToGetDoubleAttribute("RotateAngle", 0d);
-            // Numbers are read with the current culture, the same culture WriteToXml formats them
+            // Numbers are read with the invariant culture, the same culture WriteToXml formats them
             // with.
             var stylusPoints = new StylusPointCollection();
             if (!(xe.SelectSingleNode("PtPath") is XmlElement xeStrokePoints))
@@ -226,17 +226,17 @@ namespace Whiteboard2.Stroke.Text
                     ','
                 });
                 var stylusPoint = new StylusPoint(0, 0, 0.5f);
-                if (double.TryParse(array2[0], out double x))
+                if (double.TryParse(array2[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double x))
                 {
                     stylusPoint.X = x;
                 }
 
-                if (double.TryParse(array2[1], out x))
+                if (double.TryParse(array2[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x))
                 {
                     stylusPoint.Y = x;
                 }
 
-                if (float.TryParse(array2[2], out float pressureFactor))
+                if (float.TryParse(array2[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float pressureFactor))
                 {
                     stylusPoint.PressureFactor = pressureFactor;
                 }
@@ -253,6 +253,8 @@ namespace Whiteboard2.Stroke.Text
 
             //赋值旋转角度
             textStroke._transFrom.Angle = angle;
+            textStroke._transFrom.CenterX = textStroke.CenterPoint.X;
+            textStroke._transFrom.CenterY = textStroke.CenterPoint.Y;
 
             if (xe.SelectSingleNode("TextContent") is XmlElement xmlElementText)
             {
@@ -262,7 +264,7 @@ namespace Whiteboard2.Stroke.Text
                 textStroke.CultureInfo = new CultureInfo(xmlElementText.GetAttribute("CultureInfo"));
                 textStroke.FlowDirection = (FlowDirection)Enum.Parse(typeof(FlowDirection),
                     xmlElementText.GetAttribute("FlowDirection"));
-                textStroke.FontSize = double.Parse(xmlElementText.GetAttribute("FontSize"));
+                textStroke.FontSize = double.Parse(xmlElementText.GetAttribute("FontSize"), CultureInfo.InvariantCulture);
                 textStroke.FontFamily = xmlElementText.GetAttribute("FontFamily");
             }
             else
@@ -282,6 +284,8 @@ namespace Whiteboard2.Stroke.Text
             {
                 throw new ApplicationException("Clone 失败,得到的对象类型不为 TextStroke");
             }
+
+            p._transFrom = this._transFrom.Clone();
 
             p.Text = this.Text;
             p.CultureInfo = this.CultureInfo;
@@ -356,18 +360,18 @@ namespace Whiteboard2.Stroke.Text
             base.DrawingAttributesExt.WriteToXml(xmlElement);
 
 
-            // Points use the current culture, e.g. "10,20,0.5;210,120,0.5".
+            // Points use the invariant culture, e.g. "10,20,0.5;210,120,0.5".
             XmlElement xmlElement2 = ownerDocument.CreateElement("PtPath");
             StringBuilder stringBuilder = new StringBuilder();
             foreach (StylusPoint styPoint in StylusPoints)
             {
                 if (stringBuilder.Length == 0)
                 {
-                    stringBuilder.AppendFormat("{0},{1},{2}", styPoint.X, styPoint.Y, styPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2}", styPoint.X, styPoint.Y, styPoint.PressureFactor);
                 }
                 else
                 {
-                    stringBuilder.AppendFormat(";{0},{1},{2}", styPoint.X, styPoint.Y, styPoint.PressureFactor);
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ";{0},{1},{2}", styPoint.X, styPoint.Y, styPoint.PressureFactor);
                 }
             }
 
@@ -428,6 +432,7 @@ namespace Whiteboard2.Stroke.Text
                 dc.DrawText(ToFormattedText(this.InnerDrawingAttributes.Color, et.X - st.X, et.Y - st.Y), st);
                 dc.DrawRectangle(null, pen, rect);
             }
+            dc.Pop();
             dc.Pop();
         }
 
