@@ -89,14 +89,14 @@ public static class Common
         {
             // The probe point sits one pixel inside the screen's top-left corner.
             var curPt = new Point(screen.WorkingArea.X + 1, screen.WorkingArea.Y + 1);
-            if (curPt.X > bottomRight.X)
+            if (screen.WorkingArea.Right > bottomRight.X)
                 bottomRight.X = Math.Max(screen.WorkingArea.Right, bottomRight.X);
-            else if (curPt.X < topLeft.X)
+            if (curPt.X < topLeft.X)
                 topLeft.X = Math.Min(screen.WorkingArea.X, topLeft.X);
 
-            if (curPt.Y > bottomRight.Y)
+            if (screen.WorkingArea.Bottom > bottomRight.Y)
                 bottomRight.Y = Math.Max(screen.WorkingArea.Bottom, bottomRight.Y);
-            else if (curPt.Y < bottomRight.Y)
+            if (curPt.Y < bottomRight.Y)
                 topLeft.Y = Math.Min(screen.WorkingArea.Y, topLeft.Y);
         }
 
