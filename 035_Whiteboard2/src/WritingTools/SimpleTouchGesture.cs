@@ -340,6 +340,11 @@ namespace Whiteboard2.WritingTools
                 GestureState = GestureStates.Standby;
                 OnCompleted();
             }
+            else if (IsPanning() && GestureState != GestureStates.Pan)
+            {
+                GestureState = GestureStates.Pan;
+                _panStartPoint = _touchPointList.First(v => v.IsMainPoint).LastPoint;
+            }
         }
 
         private bool IsPanning()
