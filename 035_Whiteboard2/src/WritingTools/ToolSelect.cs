@@ -50,7 +50,8 @@ public class ToolSelect : WritingToolBase
     {
         // Mouse events promoted from stylus or touch carry a StylusDevice, so they are skipped
         // here and touch is handled only in the OnTouch handlers.
-        if (e.StylusDevice == null && e.LeftButton == MouseButtonState.Pressed)
+        if (e.StylusDevice == null && e.LeftButton == MouseButtonState.Pressed
+            && Enable && !HostInkCanvas.SelectingAdorner.IsRunning && _usingDevice == null)
         {
             HostInkCanvas.SelectingAdorner.Enable(e.GetPosition(HostInkCanvas));
             _usingDevice = e.Device;
