@@ -85,7 +85,7 @@ namespace Music.HttpClient2.UserV2
             catch (Exception)
             {
             }
-            var paramsStr = "{\"username\":\"" + userName + "\",\"password\":\"" + password +
+            var paramsStr = "{\"username\":" + JsonConvert.ToString(userName ?? string.Empty) + ",\"password\":\"" + password +
                                      "\",\"deviceType\":\"pc\",\"deviceId\":\"" + deviceId + "\"}";
             var token = HttpHelper.HttpPostJson<string>(
                 ServiceUrls.ServiceAddress + LoginUrl, paramsStr);
@@ -124,7 +124,7 @@ namespace Music.HttpClient2.UserV2
             {
                 throw new ApplicationException("SetUserDetailUrl 未配置.");
             }
-            var parmasStr = $"{{ \"company\": \"{company}\", \"idNum\": \"{idNum}\", \"username\": \"{username}\", \"sex\": {(int) gender}}}";
+            var parmasStr = $"{{ \"company\": {JsonConvert.ToString(company ?? string.Empty)}, \"idNum\": \"{idNum}\", \"username\": {JsonConvert.ToString(username ?? string.Empty)}, \"sex\": {(int) gender}}}";
             return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + SetUserDetailUrl,
                 parmasStr, TokenBox.Token, 300000);
         }
@@ -151,7 +151,7 @@ namespace Music.HttpClient2.UserV2
             {
                 throw new ApplicationException("SetUserDetailUrl 未配置.");
             }
-            var parmasStr = "{ \"company\": \"" + company + "\"}";
+            var parmasStr = "{ \"company\": " + JsonConvert.ToString(company ?? string.Empty) + "}";
             return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + SetUserDetailUrl,
                 parmasStr, TokenBox.Token, 300000);
         }
