@@ -134,6 +134,14 @@ namespace Tests.Http
         }
 
         [Fact]
+        public void QuadenoRegistrationKeepsQuotesInTheCompanyName()
+        {
+            Assert.True(QuadenoClient.Default.Register("q-2", "张三", "abc", "\"红星\"小学"));
+            TokenBox.Default.Token = QuadenoClient.Default.Login("q-2");
+            Assert.Equal("\"红星\"小学", UserClient.Default.GetCurrentUserDetail().Company);
+        }
+
+        [Fact]
         public void ChangePasswordWithSmsCode()
         {
             Assert.True(SmsClient.Default.AskVerificationCode("13800000001"));
