@@ -79,6 +79,21 @@ namespace Tests.Model
         }
 
         [Fact]
+        public void Voice_InsertBeatAfterAMiddleBeat_RenumbersSoRemoveKeepsOrder()
+        {
+            var voice = new Voice();
+            var beats = Enumerable.Range(0, 3).Select(_ => ScoreGenerate.CreateBeat(Duration.Quarter)).ToList();
+            beats.ForEach(voice.AddBeat);
+            var inserted = ScoreGenerate.CreateBeat(Duration.Eighth);
+
+            voice.InsertBeat(beats[1], inserted);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, voice.Beats.Select(b => b.Index));
+            voice.RemoveBeat(inserted);
+            Assert.Equal(beats, voice.Beats);
+            Assert.Equal(new[] { 0, 1, 2 }, voice.Beats.Select(b => b.Index));
+        }
+
+        [Fact]
         public void ToXmlText_WritesMusicXml30WithTheNotes()
         {
             var text = ScoreGenerate.CreateScore(Codes).ToXmlText();
