@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Whiteboard2.Others
@@ -18,8 +19,8 @@ namespace Whiteboard2.Others
             try
             {
                 // A null element throws before TryParse runs and is caught, so d keeps
-                // defaultValue. Parsing follows the current culture.
-                if (!double.TryParse(xe.GetAttribute(strName).Trim(), out d))
+                // defaultValue. Parsing uses the invariant culture that the strokes write.
+                if (!double.TryParse(xe.GetAttribute(strName).Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
                     d = defaultValue;
             }
             catch (Exception)
