@@ -397,24 +397,24 @@ namespace Whiteboard2.Core
 					else if (String.Equals(xeCurrent.Name, "Image", StringComparison.OrdinalIgnoreCase) && xeCurrent.HasAttributes)
 					{
 						double imageWidth;
-						if (Double.TryParse(xeCurrent.GetAttribute("Width"), out imageWidth) == false)
+						if (Double.TryParse(xeCurrent.GetAttribute("Width"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out imageWidth) == false)
 						{
 							continue;
 						}
 						double imageHeight;
-						if (Double.TryParse(xeCurrent.GetAttribute("Height"), out imageHeight) == false)
+						if (Double.TryParse(xeCurrent.GetAttribute("Height"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out imageHeight) == false)
 						{
 							continue;
 						}
 
 						double left;
-						if (Double.TryParse(xeCurrent.GetAttribute("Left"), out left) == false)
+						if (Double.TryParse(xeCurrent.GetAttribute("Left"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out left) == false)
 						{
 							continue;
 						}
 
 						double top;
-						if (Double.TryParse(xeCurrent.GetAttribute("Top"), out top) == false)
+						if (Double.TryParse(xeCurrent.GetAttribute("Top"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out top) == false)
 						{
 							continue;
 						}
