@@ -132,8 +132,8 @@ namespace Whiteboard2.Stroke.Geo
             XmlDocument doc = xe.OwnerDocument;
             if (doc == null) throw new System.ApplicationException("无法获取 OwnerDocument");
             XmlElement xeShape = doc.CreateElement("ShapeCellArc");
-            xeShape.SetAttribute("Pos1", this._pos1.ToString());
-            xeShape.SetAttribute("Pos2", this._pos2.ToString());
+            xeShape.SetAttribute("Pos1", this._pos1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            xeShape.SetAttribute("Pos2", this._pos2.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xeShape.SetAttribute("ThicknessRate", this._thicknessRate.ToString((System.IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
             // LineType is left out when unset, so reloading gives null again.
             if (this._myLineType.HasValue)
@@ -141,7 +141,7 @@ namespace Whiteboard2.Stroke.Geo
                 xeShape.SetAttribute("LineType", ((int)this._myLineType.Value).ToString());
             }
             xeShape.SetAttribute("IsLargeArc", this._isLargeArc.ToString());
-            xeShape.SetAttribute("Radius", _radius.ToString());
+            xeShape.SetAttribute("Radius", _radius.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xeShape.SetAttribute("Clockwise", _clockwise.ToString());
             xe.AppendChild(xeShape);
 		}
