@@ -90,8 +90,8 @@ namespace Whiteboard2.Stroke.Geo
             XmlDocument doc = xParent.OwnerDocument;
             if (doc == null) throw new System.ApplicationException("无法获取 OwnerDocument");
             XmlElement xeShape = doc.CreateElement("ShapeCellEllipse");
-            xeShape.SetAttribute("Pos1", this._pos1.ToString());
-            xeShape.SetAttribute("Pos2", this._pos2.ToString());
+            xeShape.SetAttribute("Pos1", this._pos1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            xeShape.SetAttribute("Pos2", this._pos2.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xeShape.SetAttribute("ThicknessRate", this._thicknessRate.ToString((System.IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
             if (this._myLineType.HasValue)
             {
