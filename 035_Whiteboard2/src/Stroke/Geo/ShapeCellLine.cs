@@ -74,8 +74,8 @@ namespace Whiteboard2.Stroke.Geo
             {
                 xeLine.SetAttribute("ThicknessRate", this._thicknessRate.ToString((System.IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
             }
-            xeLine.SetAttribute("Pos1", Pos1.ToString());
-            xeLine.SetAttribute("Pos2", Pos2.ToString());
+            xeLine.SetAttribute("Pos1", Pos1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            xeLine.SetAttribute("Pos2", Pos2.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xe.AppendChild(xeLine);
 		}
 
