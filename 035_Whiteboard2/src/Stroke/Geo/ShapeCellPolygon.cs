@@ -100,7 +100,7 @@ namespace Whiteboard2.Stroke.Geo
             {
                 cell.SetAttribute("LineType", ((int)MyLineType).ToString());
             }
-            cell.SetAttribute("Pos", Points.ToString());
+            cell.SetAttribute("Pos", Points.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xe.AppendChild(cell);
         }
 
