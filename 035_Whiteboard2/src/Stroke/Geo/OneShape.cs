@@ -183,7 +183,7 @@ namespace Whiteboard2.Stroke.Geo
             this.DescriptionCh = xe.GetAttribute("DescriptionCH");
             this.DescriptionEn = xe.GetAttribute("DescriptionEN");
             // TryParse writes 0 into the field on failure, so the default is set again afterwards.
-            if (!double.TryParse(xe.GetAttribute("ThicknessRate"), out _thicknessRate))
+            if (!double.TryParse(xe.GetAttribute("ThicknessRate"), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _thicknessRate))
             {
                 this.ThicknessRate = 1;
             }
