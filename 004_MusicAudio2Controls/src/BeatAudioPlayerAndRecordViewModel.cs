@@ -231,16 +231,8 @@ public class BeatAudioPlayerAndRecordViewModel : NotificationObject, IDisposable
 
         public void Dispose()
         {
-            if (_beatAudioPlayerViewModel != null)
-            {
-                _beatAudioPlayerViewModel.AudioPlayerChanged -=
-                    _beatAudioPlayerViewModel_AudioPlayerChanged;
-                if (_beatAudioPlayerViewModel.AudioPlayer != null)
-                {
-                    _beatAudioPlayerViewModel.AudioPlayer.PlayStarted -= AudioPlayer_PlayStarted;
-                    _beatAudioPlayerViewModel.AudioPlayer.Stopped -= AudioPlayer_Stopped;
-                }
-            }
+            // Setting null detaches the handlers from the player view model and its player.
+            BeatAudioPlayerViewModel = null;
             Recorder?.Dispose();
         }
 }

@@ -14,7 +14,6 @@ using Music.HttpClient2.Classroom;
 using Music.HttpClient2.File;
 using Music.HttpClient2.Oauth;
 using Music.HttpClient2.Sms;
-using Music.HttpClient2.Sys;
 using Music.HttpClient2.User;
 using Music.Logger2;
 using Music.MusicXml.Model;
@@ -67,11 +66,8 @@ namespace Tests.Http
             if (_app != null) await _app.DisposeAsync();
             (_app, _store) = await StandInServer.StartAsync("http://127.0.0.1:0", seedFile);
             var port = new Uri(_app.Urls.First()).Port;
-            foreach (var urls in new[] { ServiceUrls.Default, LogClient.Default.ServiceUrls })
-            {
-                urls.ServerIpOrName = "127.0.0.1";
-                urls.ServerHttpPort = port;
-            }
+            ServiceUrls.Default.ServerIpOrName = "127.0.0.1";
+            ServiceUrls.Default.ServerHttpPort = port;
         }
 
         /// <summary>The shipped example seed, stubs/Server/seed.json, found from the test output upwards.</summary>
