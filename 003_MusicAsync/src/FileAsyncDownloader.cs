@@ -421,14 +421,14 @@ namespace Music.Async
 			{
 				string extensionName = CurFileExtensionName.ToLower();
 
-				bool isAudio = extensionName == "wmv"
+				bool isVideo = extensionName == "wmv"
 								|| extensionName == "avi"
 								|| extensionName == "mp4"
 								|| extensionName == "mkv"
 								|| extensionName == "mpg"
 								|| extensionName == "mpeg"
 								;
-				return isAudio;
+				return isVideo;
 			}
 		}
 		public bool IsWhiteBoard
