@@ -21,12 +21,12 @@ namespace Music.AudioBase
         /// <summary>
         /// Tempo转换到BPM
         /// </summary>
-        /// <param name="tempo2Bpm"></param>
+        /// <param name="tempo"></param>
         /// <returns></returns>
-        public static int Tempo2Bpm(int tempo2Bpm)
+        public static int Tempo2Bpm(int tempo)
         {
             // Inverse of Bpm2Tempo, also truncated. For example, 500000 gives 120.
-            return 60000000 / tempo2Bpm;
+            return 60000000 / tempo;
         }
     }
 }
