@@ -303,7 +303,7 @@ namespace Music.Audio2.NAudioExt
         /// <returns></returns>
         public static float[] ByteArrayToFloatArray(this byte[] sampleBytes, WaveFormat waveFormat)
         {
-            var automaticGainControl = new List<float[]>();
+            var sampleSets = new List<float[]>();
             // Number of samples per channel. The loops below step i by Channels and also multiply
             // by BlockAlign, so this only lines up for mono data.
             var channelVolumeLimited = sampleBytes.Length * 8 / waveFormat.Channels / waveFormat.BitsPerSample;
@@ -322,7 +322,7 @@ namespace Music.Audio2.NAudioExt
                             singleSamples[j] = value / 32768f;
                         }
 
-                        automaticGainControl.Add(singleSamples);
+                        sampleSets.Add(singleSamples);
                     }
 
                     break;
@@ -343,7 +343,7 @@ namespace Music.Audio2.NAudioExt
                                                / 8388608f;
                         }
 
-                        automaticGainControl.Add(singleSamples);
+                        sampleSets.Add(singleSamples);
                     }
 
                     break;
@@ -363,7 +363,7 @@ namespace Music.Audio2.NAudioExt
                                     waveFormat.BlockAlign * (j + i));
                             }
 
-                            automaticGainControl.Add(singleSamples);
+                            sampleSets.Add(singleSamples);
                         }
                     }
                     else
@@ -378,7 +378,7 @@ namespace Music.Audio2.NAudioExt
                                 singleSamples[j] = (float)(value / 2147483648.0);
                             }
 
-                            automaticGainControl.Add(singleSamples);
+                            sampleSets.Add(singleSamples);
                         }
                     }
 
@@ -388,7 +388,7 @@ namespace Music.Audio2.NAudioExt
 
             // Only the first channel of each sample set is returned; an unsupported bit depth
             // returns an empty array.
-            return automaticGainControl.Select(i => i.FirstOrDefault()).ToArray();
+            return sampleSets.Select(i => i.FirstOrDefault()).ToArray();
         }
 
         /// <summary>
