@@ -306,14 +306,14 @@ namespace Music.Audio2.NAudioExt
             var sampleSets = new List<float[]>();
             // Number of samples per channel. The loops below step i by Channels and also multiply
             // by BlockAlign, so this only lines up for mono data.
-            var channelVolumeLimited = sampleBytes.Length * 8 / waveFormat.Channels / waveFormat.BitsPerSample;
+            var samplesPerChannel = sampleBytes.Length * 8 / waveFormat.Channels / waveFormat.BitsPerSample;
 
             switch (waveFormat.BitsPerSample)
             {
                 //WAV 文件的 byte[] 数据读取实际上用的是 短整型 ，对应的是 C# 中的 short （16 位）。
                 case 16:
                 {
-                    for (var i = 0; i < channelVolumeLimited; i += waveFormat.Channels)
+                    for (var i = 0; i < samplesPerChannel; i += waveFormat.Channels)
                     {
                         var singleSamples = new float[waveFormat.Channels];
                         for (var j = 0; j < waveFormat.Channels; j++)
@@ -330,7 +330,7 @@ namespace Music.Audio2.NAudioExt
                 //24位
                 case 24:
                 {
-                    for (var i = 0; i < channelVolumeLimited; i += waveFormat.Channels)
+                    for (var i = 0; i < samplesPerChannel; i += waveFormat.Channels)
                     {
                         var singleSamples = new float[waveFormat.Channels];
                         for (var j = 0; j < waveFormat.Channels; j++)
@@ -354,7 +354,7 @@ namespace Music.Audio2.NAudioExt
                     if (waveFormat.Encoding == WaveFormatEncoding.IeeeFloat)
                     {
                         //自带float
-                        for (var i = 0; i < channelVolumeLimited; i += waveFormat.Channels)
+                        for (var i = 0; i < samplesPerChannel; i += waveFormat.Channels)
                         {
                             var singleSamples = new float[waveFormat.Channels];
                             for (var j = 0; j < waveFormat.Channels; j++)
@@ -368,7 +368,7 @@ namespace Music.Audio2.NAudioExt
                     }
                     else
                     {
-                        for (var i = 0; i < channelVolumeLimited; i += waveFormat.Channels)
+                        for (var i = 0; i < samplesPerChannel; i += waveFormat.Channels)
                         {
                             var singleSamples = new float[waveFormat.Channels];
                             for (var j = 0; j < waveFormat.Channels; j++)
