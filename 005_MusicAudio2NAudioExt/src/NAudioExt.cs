@@ -338,8 +338,8 @@ namespace Music.Audio2.NAudioExt
                             var offset = waveFormat.BlockAlign * (j + i);
                             // Little-endian 24-bit value; the sbyte cast on the top byte extends
                             // the sign. Division by 2^23 scales it to [-1, 1).
-                            singleSamples[j] = (int)((sbyte)sampleBytes[offset + 2] << 16 |
-                                                     sampleBytes[offset + 1] << 8 | sampleBytes[offset]) 
+                            singleSamples[j] = ((sbyte)sampleBytes[offset + 2] << 16 |
+                                                sampleBytes[offset + 1] << 8 | sampleBytes[offset]) 
                                                / 8388608f;
                         }
 
