@@ -234,13 +234,12 @@ namespace Music.Audio2.NAudioExt
         /// <returns></returns>
         public static WavSample GetWavSample(this byte[] sampleBytes, WaveFormat waveFormat)
         {
-            var rt = new WavSample
+            return new WavSample
             {
                 Data = sampleBytes,
                 PitchInfo = sampleBytes.GetSamplePitchInfo(),
                 Volume = sampleBytes.GetVolume(waveFormat) * 100
             };
-            return rt;
         }
 
         /// <summary>
