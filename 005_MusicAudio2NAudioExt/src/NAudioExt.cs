@@ -492,8 +492,7 @@ namespace Music.Audio2.NAudioExt
                 var intensity = Math.Sqrt(v.X * v.X + v.Y * v.Y);
                 // Power is the squared magnitude, so Power equals Intensity squared.
                 var power = v.X * v.X + v.Y * v.Y;
-                var fftResult = new FftResult(frequency, intensity, power);
-                return fftResult;
+                return new FftResult(frequency, intensity, power);
             }).ToList();
         }
 
