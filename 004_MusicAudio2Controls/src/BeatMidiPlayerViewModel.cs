@@ -31,7 +31,7 @@ namespace Music.Audio2.Controls
         public override void Dispose()
         {
             base.Dispose();
-            ((InnerMidiPlayer)MidiPlayer).Dispose();
+            MidiPlayer.Dispose();
         }
     }
 }
