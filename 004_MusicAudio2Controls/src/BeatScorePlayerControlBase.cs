@@ -154,7 +154,7 @@ namespace Music.Audio2.Controls
                 // The guard stops the player event from bouncing back when the dependency property
                 // was set from ScorePlayer_AccompanyEnableChanged.
                 if (target.ScorePlayer.IsAccompanyEnable != value)
-                    target.ScorePlayer.IsAccompanyEnable = (bool)e.NewValue;
+                    target.ScorePlayer.IsAccompanyEnable = value;
             }
         }
 
