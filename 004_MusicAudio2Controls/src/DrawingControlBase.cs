@@ -76,7 +76,7 @@ namespace Music.Audio2.Controls
             BitmapWidth = (int)ActualWidth == 0 ? 1 : (int)ActualWidth;
             BitmapHeight = (int)ActualHeight == 0 ? 1 : (int)ActualHeight;
 
-            var newDrawingBitmap = new DrawingBitmap(
+            return new DrawingBitmap(
                 new WriteableBitmap(BitmapWidth, BitmapHeight, 96d, 96d, PixelFormats.Bgra32, null))
             {
                 Graphics =
@@ -85,7 +85,6 @@ namespace Music.Audio2.Controls
                     CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighSpeed
                 }
             };
-            return newDrawingBitmap;
         }
     }
 }
