@@ -166,8 +166,8 @@ namespace Music.Audio2.Controls
                 // 50. PitchesLength of zero throws DivideByZeroException.
                 var pitchWidth = ((PitchList.Count) * Width / PitchesLength);
                 // With Height 200, pitch 3.5 and PitchHeight 20, y = (int)(200 - 70) = 130.
-                var pitchHeight1 = (int)(Height - previousPitch * PitchHeight);
-                previousPoint = new Point(pitchWidth, pitchHeight1);
+                var y = (int)(Height - previousPitch * PitchHeight);
+                previousPoint = new Point(pitchWidth, y);
             }
             else
             {
@@ -194,8 +194,8 @@ namespace Music.Audio2.Controls
             {
                 var pitch = PitchList[i];
                 var pitchWidth = (i * Width / PitchesLength);
-                var pitchHeight1 = (int)(Height - pitch * PitchHeight);
-                var linePoint1 = new Point(pitchWidth, pitchHeight1);
+                var y = (int)(Height - pitch * PitchHeight);
+                var linePoint1 = new Point(pitchWidth, y);
                 points.Add(linePoint1);
             }
 
@@ -217,8 +217,8 @@ namespace Music.Audio2.Controls
             // RedrawAllPitch places index i at i, so redrawn lines land one step left of
             // incrementally drawn ones.
             var pitchWidth = (PitchList.Count + 1) * Width / PitchesLength;
-            var pitchHeight1 = (int)(Height - pitch * PitchHeight);
-            var newPoint = new Point(pitchWidth, pitchHeight1);
+            var y = (int)(Height - pitch * PitchHeight);
+            var newPoint = new Point(pitchWidth, y);
             LinkPitchPoints(previousPoint, newPoint);
         }
 
