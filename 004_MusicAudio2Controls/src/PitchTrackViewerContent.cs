@@ -164,10 +164,10 @@ namespace Music.Audio2.Controls
                 var previousPitch = PitchList.Last();
                 // Integer math: with 10 pitches, Width 500 and PitchesLength 100, x = 10*500/100 =
                 // 50. PitchesLength of zero throws DivideByZeroException.
-                var pitchWidth = ((PitchList.Count) * Width / PitchesLength);
+                var x = ((PitchList.Count) * Width / PitchesLength);
                 // With Height 200, pitch 3.5 and PitchHeight 20, y = (int)(200 - 70) = 130.
                 var y = (int)(Height - previousPitch * PitchHeight);
-                previousPoint = new Point(pitchWidth, y);
+                previousPoint = new Point(x, y);
             }
             else
             {
@@ -193,9 +193,9 @@ namespace Music.Audio2.Controls
             for (var i = 0; i < PitchList.Count; i++)
             {
                 var pitch = PitchList[i];
-                var pitchWidth = (i * Width / PitchesLength);
+                var x = (i * Width / PitchesLength);
                 var y = (int)(Height - pitch * PitchHeight);
-                var linePoint1 = new Point(pitchWidth, y);
+                var linePoint1 = new Point(x, y);
                 points.Add(linePoint1);
             }
 
@@ -216,9 +216,9 @@ namespace Music.Audio2.Controls
             // The new point sits one step right of the previous one, at index Count+1;
             // RedrawAllPitch places index i at i, so redrawn lines land one step left of
             // incrementally drawn ones.
-            var pitchWidth = (PitchList.Count + 1) * Width / PitchesLength;
+            var x = (PitchList.Count + 1) * Width / PitchesLength;
             var y = (int)(Height - pitch * PitchHeight);
-            var newPoint = new Point(pitchWidth, y);
+            var newPoint = new Point(x, y);
             LinkPitchPoints(previousPoint, newPoint);
         }
 
