@@ -195,8 +195,7 @@ namespace Music.Audio2.Controls
                 var pitch = PitchList[i];
                 var x = (i * Width / PitchesLength);
                 var y = (int)(Height - pitch * PitchHeight);
-                var linePoint1 = new Point(x, y);
-                points.Add(linePoint1);
+                points.Add(new Point(x, y));
             }
 
             lock (DrawingBitmap.LockObject)
