@@ -281,15 +281,15 @@ namespace Music.Audio2.Controls
 
         public bool CanChangeAccompanyEnable => true;
 
-        private bool _canPlayAccompany = true;
+        private bool _isAccompanyEnable = true;
 
         public bool IsAccompanyEnable
         {
-            get { return _canPlayAccompany; }
+            get { return _isAccompanyEnable; }
             set
             {
-                if (_canPlayAccompany == value) return;
-                _canPlayAccompany = value;
+                if (_isAccompanyEnable == value) return;
+                _isAccompanyEnable = value;
                 OnPropertyChanged();
 
                 foreach (var item in MidiPlayerDictionary.Values)
