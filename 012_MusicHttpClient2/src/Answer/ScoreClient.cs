@@ -52,10 +52,10 @@ namespace Music.HttpClient2.Answer
         /// the recording URL.
         /// </summary>
         public ScoreResultDetail GetScoreResultDetailByFileUrls(string xmlFileUrl, string wavFileUrl, string tempo,string scoreType="SING") {
-			string json = GetScoreResultUrlByFileUrls(xmlFileUrl, wavFileUrl, tempo,scoreType);
+			string resultJsonUrl = GetScoreResultUrlByFileUrls(xmlFileUrl, wavFileUrl, tempo,scoreType);
 			// The scoring call returns a URL to the result JSON, not the result itself. A second
 			// download fetches the result.
-			return ScoreResultDetailFromUrl(json);
+			return ScoreResultDetailFromUrl(resultJsonUrl);
 		}
 
 		public Task<ScoreResultDetail> ScoreResultDetailFromUrlAsync(string resultJsonUrl) {
