@@ -47,7 +47,7 @@ namespace Music.HttpClient2.Question.College
 
                     // Appends a column-style letter to each option title, then trims again so a
                     // blank title becomes just the letter.
-                    question.Options[i].Title += GetString(i);
+                    question.Options[i].Title += GetColumnLetters(i);
                     // Content is trimmed when present; an option that arrives without content
                     // keeps its null content.
                     question.Options[i].Content = question.Options[i].Content?.Trim();
@@ -62,7 +62,7 @@ namespace Music.HttpClient2.Question.College
         /// Turns a zero-based index into spreadsheet-style letters: 0 is "A", 25 is "Z", 26 is "AA"
         /// and 27 is "AB". Negative input is not expected.
         /// </summary>
-        private static string GetString(int col)
+        private static string GetColumnLetters(int col)
         {
             var div = col / 26;
             var mod = col % 26;
@@ -70,7 +70,7 @@ namespace Music.HttpClient2.Question.College
             // The div - 1 makes the scheme bijective: 26 gives div 1 and mod 0, so "A" + "A". A
             // plain base-26 conversion would give "BA" instead.
             return div > 0
-                ? GetString(div - 1) + ((char)(mod + 65)).ToString()
+                ? GetColumnLetters(div - 1) + ((char)(mod + 65)).ToString()
                 : ((char)(mod + 65)).ToString();
         }
 
