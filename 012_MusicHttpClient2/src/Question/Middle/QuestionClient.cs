@@ -32,7 +32,7 @@ namespace Music.HttpClient2.Question.Middle
 
         public Task<List<Grade>> GetGradesAsync()
         {
-            return Task.Run((Func<List<Grade>>)GetGrades);
+            return Task.Run(GetGrades);
         }
 
         public List<Grade> GetGrades()
@@ -47,7 +47,7 @@ namespace Music.HttpClient2.Question.Middle
 
         public Task<Question> GetQuestionAsync(string id)
         {
-            return Task.Run((Func<Question>)(() => GetQuestion(id)));
+            return Task.Run(() => GetQuestion(id));
         }
 
         public Question GetQuestion(string id)
