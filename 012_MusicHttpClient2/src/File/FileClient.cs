@@ -73,9 +73,7 @@ namespace Music.HttpClient2.File
         public FileInfo GetFileInfo(string fileId)
         {
             // Unlike the other calls, this request sends no token.
-            var fileInfo = HttpHelper.HttpGet<FileInfo>($"{_serviceUrls.ServiceAddress}/assist/file/{fileId}");
-
-            return fileInfo;
+            return HttpHelper.HttpGet<FileInfo>($"{_serviceUrls.ServiceAddress}/assist/file/{fileId}");
         }
 
         public Task<string> UploadFileAsync(string fileFullName, string attachName = "", int timeOut = 60000)
