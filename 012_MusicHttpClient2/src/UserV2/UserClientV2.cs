@@ -62,8 +62,8 @@ namespace Music.HttpClient2.UserV2
             {
                 throw new ApplicationException("RegisterUrl 未配置.");
             }
-            var parmasStr = $"{{ \"checkCode\": \"{checkCode}\", \"password\": \"{password}\", \"phoneNum\": \"{phoneNum}\", \"sex\": {(int)gender}}}";
-            return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + RegisterUrl, parmasStr);
+            var paramsStr = $"{{ \"checkCode\": \"{checkCode}\", \"password\": \"{password}\", \"phoneNum\": \"{phoneNum}\", \"sex\": {(int)gender}}}";
+            return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + RegisterUrl, paramsStr);
         }
 
         public Task<string> LoginAsync(string userName, string password)
@@ -124,9 +124,9 @@ namespace Music.HttpClient2.UserV2
             {
                 throw new ApplicationException("SetUserDetailUrl 未配置.");
             }
-            var parmasStr = $"{{ \"company\": {JsonConvert.ToString(company ?? string.Empty)}, \"idNum\": \"{idNum}\", \"username\": {JsonConvert.ToString(username ?? string.Empty)}, \"sex\": {(int) gender}}}";
+            var paramsStr = $"{{ \"company\": {JsonConvert.ToString(company ?? string.Empty)}, \"idNum\": \"{idNum}\", \"username\": {JsonConvert.ToString(username ?? string.Empty)}, \"sex\": {(int) gender}}}";
             return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + SetUserDetailUrl,
-                parmasStr, TokenBox.Token, 300000);
+                paramsStr, TokenBox.Token, 300000);
         }
 
 
@@ -151,9 +151,9 @@ namespace Music.HttpClient2.UserV2
             {
                 throw new ApplicationException("SetUserDetailUrl 未配置.");
             }
-            var parmasStr = "{ \"company\": " + JsonConvert.ToString(company ?? string.Empty) + "}";
+            var paramsStr = "{ \"company\": " + JsonConvert.ToString(company ?? string.Empty) + "}";
             return HttpHelper.HttpPostJson<bool>(ServiceUrls.ServiceAddress + SetUserDetailUrl,
-                parmasStr, TokenBox.Token, 300000);
+                paramsStr, TokenBox.Token, 300000);
         }
 
         public Task<bool> ChangePasswordAsync(string userName, string checkCode, string password)
