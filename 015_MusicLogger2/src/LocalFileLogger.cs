@@ -17,11 +17,10 @@ namespace Music.Logger2
         /// </summary>
         public Task<bool> TryAddErrorLogAsync(Exception exception, string sourceSystem, int threadId = -1, string moreContent = "")
         {
-            var task = Task.Run(() =>
+            return Task.Run(() =>
             {
                 return TryAddErrorLog(exception, sourceSystem, threadId, moreContent);
             });
-            return task;
         }
         public bool TryAddErrorLog(Exception exception, string sourceSystem, int threadId = -1, string moreContent = "")
         {
@@ -66,11 +65,10 @@ namespace Music.Logger2
         }
         public Task<bool> TryAddErrorLogAsync(string type, string title, string content, string sourceSystem, int threadId = -1)
         {
-            var task = Task.Run(() =>
+            return Task.Run(() =>
             {
                 return TryAddErrorLog(type, title, content, sourceSystem, threadId);
             });
-            return task;
 
         }
         /// <summary>
