@@ -23,7 +23,7 @@ namespace Music.Resources.Attached
         /// to null.
         /// </summary>
         public static object GetTextBoxTitle(DependencyObject element) =>
-            (object)element.GetValue(TextBoxTitleProperty);
+            element.GetValue(TextBoxTitleProperty);
 
         // 搜索提示
         public static readonly DependencyProperty HintProperty =
