@@ -11,15 +11,15 @@ namespace Music.Resources.ConvertData
                               object parameter, CultureInfo culture)
         {
             //如果parameter为“1” 则反向显示
-            bool bParameter = false;
+            bool isInverse = false;
             // Any value other than the text "1", after trimming, keeps the normal direction.
             if (parameter != null && parameter.ToString().Trim() == "1")
             {
-                bParameter = true;
+                isInverse = true;
             }
             // A null value counts as blank. A non-string value throws here.
             string strValue = (string)value;
-            if (bParameter)
+            if (isInverse)
             {
                 // Blank means null, empty or whitespace only.
                 return string.IsNullOrWhiteSpace(strValue) ? Visibility.Visible : Visibility.Collapsed;
