@@ -75,8 +75,8 @@ namespace Music.PitchTrack4CS
                 {
                     Initialize32();
 
-                    byte[] samples64 = new byte[2048];
-                    ComputePitchByByte32(samples64, 2048, new double[3]);
+                    byte[] samples32 = new byte[2048];
+                    ComputePitchByByte32(samples32, 2048, new double[3]);
                 }
                 // Set only after the warm-up call, so a throw during start-up leaves the engine to
                 // be retried next time.
@@ -109,8 +109,8 @@ namespace Music.PitchTrack4CS
                 }
                 else // 32位
                 {
-                    byte[] samples64 = new byte[50000];
-                    ComputePitchByByte32(samples64, 50000, pitchTrack);
+                    byte[] samples32 = new byte[50000];
+                    ComputePitchByByte32(samples32, 50000, pitchTrack);
                 }
             }
         }
