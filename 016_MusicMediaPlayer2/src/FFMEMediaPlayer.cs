@@ -392,7 +392,7 @@ namespace Music.MediaPlayer2
                 _playerProgressSlider.SetBinding(RangeBase.LargeChangeProperty, bindingStep);
                 _playerProgressSlider.SetBinding(RangeBase.SmallChangeProperty, bindingStep);
 
-                var bindingePlaybackEndTime = new Binding
+                var bindingPlaybackEndTime = new Binding
                 {
                     Path = new PropertyPath(nameof(_ffmeMediaElement.PlaybackEndTime)),
                     Source = _ffmeMediaElement,
@@ -400,15 +400,15 @@ namespace Music.MediaPlayer2
                 };
                 // The range is in seconds; for example, an end time of 3 min 20 s gives a Maximum
                 // of 200.
-                _playerProgressSlider.SetBinding(RangeBase.MaximumProperty, bindingePlaybackEndTime);
+                _playerProgressSlider.SetBinding(RangeBase.MaximumProperty, bindingPlaybackEndTime);
 
-                var bindingePlaybackStartTime = new Binding
+                var bindingPlaybackStartTime = new Binding
                 {
                     Path = new PropertyPath(nameof(_ffmeMediaElement.PlaybackStartTime)),
                     Source = _ffmeMediaElement,
                     Converter = _timeSpanToSecondsConverter
                 };
-                _playerProgressSlider.SetBinding(RangeBase.MinimumProperty, bindingePlaybackStartTime);
+                _playerProgressSlider.SetBinding(RangeBase.MinimumProperty, bindingPlaybackStartTime);
 
                 var bindingPosition = new Binding
                 {
