@@ -29,17 +29,17 @@ namespace Music.ImageScore.View
             }
         }
 
-        private System.Action ca;
+        private System.Action _closeAction;
 
         public System.Action CloseAction
         {
-            get => ca;
+            get => _closeAction;
             set
             {
                 // Delegate equality compares target and method, so assigning an equivalent
                 // delegate raises no notification.
-                if (Equals(ca, value)) return;
-                ca = value;
+                if (Equals(_closeAction, value)) return;
+                _closeAction = value;
                 OnPropertyChanged();
             }
         }
