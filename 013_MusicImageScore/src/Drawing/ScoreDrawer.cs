@@ -20,7 +20,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using BooleanDataType = System.Boolean;
 using Bar = Music.MusicXml.Model.Bar;
 using Duration = Music.MusicXml.Enums.Duration;
 using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
@@ -838,7 +837,7 @@ namespace Music.ImageScore.Drawing
         /// <param name="isBarTickLine"></param>
         /// <param name="isBeatTickLine"></param>
         /// <param name="zIndex"></param>
-        private static void AddVerticalLine(Canvas targetCanvas, Double scale, Int32 barCountPerRow, Double lineStokeThick, Double lineSpacing, Int32 noteLineNum, BooleanDataType isShowTickLine, Double x, Double y1, Double y2, DrawingStatus drawingStatus, Int32 barIndex = 0, Boolean isTickLine = false, Boolean isBarTickLine = false, Boolean isBeatTickLine = false, Int32 zIndex = 0)
+        private static void AddVerticalLine(Canvas targetCanvas, Double scale, Int32 barCountPerRow, Double lineStokeThick, Double lineSpacing, Int32 noteLineNum, Boolean isShowTickLine, Double x, Double y1, Double y2, DrawingStatus drawingStatus, Int32 barIndex = 0, Boolean isTickLine = false, Boolean isBarTickLine = false, Boolean isBeatTickLine = false, Int32 zIndex = 0)
         {
             if (isTickLine)
             {
