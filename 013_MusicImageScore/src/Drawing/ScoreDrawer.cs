@@ -360,7 +360,7 @@ namespace Music.ImageScore.Drawing
                     Label jianPuNum = AddToneNumber(drawingParameters.TargetCanvas, drawingParameters.FontSize, drawingParameters.Scale, Constant.LazyLstSingNames.Value[drawingStatus.NoteLinesInfoList[i].JianPuNumber - 1], drawingParameters.ScaledRowMargin.Left, noteLineY - drawingParameters.ScaledTextHeight / 2, drawingParameters.ScaledNoteLineTitleWidth, drawingParameters.ScaledTextHeight, drawingStatus.NoteLinesInfoList[i].JianPuNumber, drawingParameters.ToneNumberZIndex);
                     drawingStatus.LineHeadLabels.Add(jianPuNum);
                     // This is the dots' left X, centring a dot in the title column.
-                    Double dotRadius = drawingParameters.ScaledRowMargin.Left + drawingParameters.ScaledNoteLineTitleWidth / 2 - drawingParameters.ScaledNoteDotRadius / 2;
+                    Double dotX = drawingParameters.ScaledRowMargin.Left + drawingParameters.ScaledNoteLineTitleWidth / 2 - drawingParameters.ScaledNoteDotRadius / 2;
                     for (Int32 dot = 0; dot < Math.Abs(drawingStatus.NoteLinesInfoList[i].Dots); dot++)
                     {
                         Double dotY;//八度点的纵坐标
@@ -375,7 +375,7 @@ namespace Music.ImageScore.Drawing
                             dotY = noteLineY + drawingParameters.FontSize / 2 + dot * drawingParameters.ScaledNoteDotRadius;
                         }
 
-                        Ellipse ellipse = AddDot(drawingParameters.TargetCanvas, dotRadius, dotY, drawingParameters.ScaledNoteDotRadius, drawingParameters.ScaledNoteDotRadius, drawingStatus.NoteLinesInfoList[i].JianPuNumber, drawingParameters.ToneNumberDotZIndex);
+                        Ellipse ellipse = AddDot(drawingParameters.TargetCanvas, dotX, dotY, drawingParameters.ScaledNoteDotRadius, drawingParameters.ScaledNoteDotRadius, drawingStatus.NoteLinesInfoList[i].JianPuNumber, drawingParameters.ToneNumberDotZIndex);
                         drawingStatus.LineHeadDotEllipses.Add(ellipse);
                     }
                 }
