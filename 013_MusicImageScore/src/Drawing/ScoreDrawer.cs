@@ -402,10 +402,10 @@ namespace Music.ImageScore.Drawing
             Double barStartX = drawingParameters.ScaledNoteLineStartX + barIndexInCurRow * drawingParameters.PerBarWidth;
             Double barEndX = barStartX + drawingParameters.PerBarWidth;
             var point1 = new Point(barStartX, drawingParameters.ScaledRowMargin.Top);
-            var poin2 = new Point(barEndX, drawingParameters.BarBottomY);
+            var point2 = new Point(barEndX, drawingParameters.BarBottomY);
             // These bounds run from the top margin to the bottom of the line bands. The start and
             // end flags are placed by them.
-            drawingStatus.BarBoundsDictionary.Add(bar, new BarBound(point1, poin2, bar));
+            drawingStatus.BarBoundsDictionary.Add(bar, new BarBound(point1, point2, bar));
 
             /* 添加小节id号按钮。 */
             var barBtn = AddBarIdButton(drawingParameters, bar, (barStartX + barEndX) / 2, (drawingParameters.ScaledRowMargin.Top - drawingParameters.ScaledTextHeight) * 0.5);
