@@ -1167,22 +1167,22 @@ namespace Music.ImageScore.Drawing
         private static Image AddAccidentalShapes(Canvas targetCanvas, Double x, Double y, Double width, Double height, Boolean isSharp)
         {
             Image image = new Image();
-            BitmapImage bi3 = new BitmapImage();
-            bi3.BeginInit();
+            BitmapImage bitmapImage = new BitmapImage();
+            bitmapImage.BeginInit();
             if (isSharp)
             {
-                bi3.UriSource = new Uri(@"Resources/Sharp.png", UriKind.Relative);
+                bitmapImage.UriSource = new Uri(@"Resources/Sharp.png", UriKind.Relative);
             }
             else
             {
-                bi3.UriSource = new Uri(@"Resources/flat.png", UriKind.Relative);
+                bitmapImage.UriSource = new Uri(@"Resources/flat.png", UriKind.Relative);
             }
 
-            bi3.EndInit();
+            bitmapImage.EndInit();
             image.Stretch = Stretch.Fill;
             image.Width = width;
             image.Height = height;
-            image.Source = bi3;
+            image.Source = bitmapImage;
             // Created hidden at Z-index 20, above the other shapes; it stays hidden until
             // something sets Visibility.
             image.Visibility = Visibility.Hidden;
