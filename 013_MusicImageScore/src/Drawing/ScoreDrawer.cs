@@ -357,8 +357,8 @@ namespace Music.ImageScore.Drawing
                 {
                     // The sing-name list is indexed by degree number minus 1, so JianPuNumber must
                     // be 1..7.
-                    Label jianPuNum = AddToneNumber(drawingParameters.TargetCanvas, drawingParameters.FontSize, drawingParameters.Scale, Constant.LazyLstSingNames.Value[drawingStatus.NoteLinesInfoList[i].JianPuNumber - 1], drawingParameters.ScaledRowMargin.Left, noteLineY - drawingParameters.ScaledTextHeight / 2, drawingParameters.ScaledNoteLineTitleWidth, drawingParameters.ScaledTextHeight, drawingStatus.NoteLinesInfoList[i].JianPuNumber, drawingParameters.ToneNumberZIndex);
-                    drawingStatus.LineHeadLabels.Add(jianPuNum);
+                    Label labelJianPuNum = AddToneNumber(drawingParameters.TargetCanvas, drawingParameters.FontSize, drawingParameters.Scale, Constant.LazyLstSingNames.Value[drawingStatus.NoteLinesInfoList[i].JianPuNumber - 1], drawingParameters.ScaledRowMargin.Left, noteLineY - drawingParameters.ScaledTextHeight / 2, drawingParameters.ScaledNoteLineTitleWidth, drawingParameters.ScaledTextHeight, drawingStatus.NoteLinesInfoList[i].JianPuNumber, drawingParameters.ToneNumberZIndex);
+                    drawingStatus.LineHeadLabels.Add(labelJianPuNum);
                     // This is the dots' left X, centring a dot in the title column.
                     Double dotX = drawingParameters.ScaledRowMargin.Left + drawingParameters.ScaledNoteLineTitleWidth / 2 - drawingParameters.ScaledNoteDotRadius / 2;
                     for (Int32 dot = 0; dot < Math.Abs(drawingStatus.NoteLinesInfoList[i].Dots); dot++)
