@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Music.MusicXml.Model;
+using Music.MusicXml.Utils;
 
 namespace Music.ImageScore.Commands
 {
@@ -129,7 +130,7 @@ namespace Music.ImageScore.Commands
 
         public List<(double start, double end, int note)> GetNotes(Bar startBar, Bar endBar)
         {
-            var msPerTick = 60000.0 / (960 * Tempo);
+            var msPerTick = 60000.0 / (Utils.QuarterTimeInTick * Tempo);
             var notes = new List<(double start, double end, int note)>();
             double time = 0;
             foreach (var bar in Track.Staffs[0].Bars.Where(b => b.IndexInStaff >= startBar.IndexInStaff && b.IndexInStaff <= endBar.IndexInStaff))

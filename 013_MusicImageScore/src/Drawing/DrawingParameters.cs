@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Music.MusicXml.Model;
+using Music.MusicXml.Utils;
 
 namespace Music.ImageScore.Drawing;
 
@@ -124,7 +125,7 @@ public class DrawingParameters
     /// <summary>
     ///     表示最短时值的单位时值
     /// </summary>
-    public double MinDurationTime => 4.0 / MinDuration * 960;
+    public double MinDurationTime => 4.0 / MinDuration * Utils.QuarterTimeInTick;
 
     /// <summary>
     ///     每拍中的小刻度线的数量
@@ -134,7 +135,7 @@ public class DrawingParameters
     /// <summary>
     ///     表示每拍的时值
     /// </summary>
-    public double PerBeatTime => 4.0 / TimeSignatureDenominator * 960;
+    public double PerBeatTime => 4.0 / TimeSignatureDenominator * Utils.QuarterTimeInTick;
 
     /// <summary>
     ///     缩放后的音符圆点半径

@@ -9,6 +9,7 @@ using Music.MusicXml.FeatureExtract;
 using Music.MusicXml.GdiRender.Rendering;
 using Music.MusicXml.Model;
 using Music.MusicXml.Objects.MediaObjects;
+using Music.MusicXml.Utils;
 using MoreLinq;
 using System;
 using System.Collections.Generic;
@@ -278,7 +279,7 @@ namespace Music.ImageScore.Drawing
 
             // 960 ticks per quarter note. Denominator 4 gives 960, 8 gives 480 and 16 gives 240. 2
             // is special-cased to 1920, because 2 >> 2 is 0. Example: 3/4 is 3 * 960 = 2880 ticks.
-            Int32 oneBeatTickLength = denominator == 2 ? 960 * 2 : 960 / (denominator >> 2);
+            Int32 oneBeatTickLength = denominator == 2 ? Utils.QuarterTimeInTick * 2 : Utils.QuarterTimeInTick / (denominator >> 2);
             Int32 beatCount = numerator;
             return beatCount * oneBeatTickLength;
         }
