@@ -1072,7 +1072,7 @@ namespace Music.MusicXml.Export
             var xeNotations = new XElement("notations");
 
             // Articulations.
-            CreateArticulations(xeNotations, note.Aritcalations);
+            CreateArticulations(xeNotations, note.Articulations);
 
             // Tie.
             CreateTie(xeNotations, note, "tied");

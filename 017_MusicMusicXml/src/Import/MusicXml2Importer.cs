@@ -619,7 +619,7 @@ namespace Music.MusicXml.Import
             var articulations = notations.Element("articulations");
             if (articulations != null)
             {
-                note.Aritcalations = articulations.Elements().Select(e => e.Name.LocalName).ToList();
+                note.Articulations = articulations.Elements().Select(e => e.Name.LocalName).ToList();
             }
             if (notations.Element("tuplet") != null)
             {

@@ -320,7 +320,7 @@ namespace Music.MusicXml.Model
 
         public bool IsArpeggiate { get; set; }
 
-        public List<string> Aritcalations { get; set; }
+        public List<string> Articulations { get; set; }
 
         public List<Ornaments> Ornaments { get; set; }
 
@@ -428,10 +428,10 @@ namespace Music.MusicXml.Model
             dst.FermataType = src.FermataType;
             dst.IsArpeggiate = src.IsArpeggiate;
 
-            dst.Aritcalations = null;
-            if(src.Aritcalations!=null)
+            dst.Articulations = null;
+            if(src.Articulations!=null)
             {
-                dst.Aritcalations = src.Aritcalations.Clone();
+                dst.Articulations = src.Articulations.Clone();
 
             }
 
