@@ -159,18 +159,18 @@ namespace Music.MusicXml.Export
             {
                 // The same builder serves both margin kinds; only the type attribute tells them
                 // apart.
-                CreateEvenPageMargins(xePageLayout, "even", score.EvenPageMargins);
+                CreatePageMargins(xePageLayout, "even", score.EvenPageMargins);
             }
 
             if (score.OddPageMargins != null)
             {
-                CreateEvenPageMargins(xePageLayout, "odd", score.OddPageMargins);
+                CreatePageMargins(xePageLayout, "odd", score.OddPageMargins);
             }
 
             root.Add(xePageLayout);
         }
 
-        private static void CreateEvenPageMargins(XElement root, string marginsType, PageMargins pageMargins)
+        private static void CreatePageMargins(XElement root, string marginsType, PageMargins pageMargins)
         {
             XElement xePageMargins = new XElement("page-margins", new XAttribute("type", marginsType));
             xePageMargins.Add(new XElement("left-margin", pageMargins.LeftMargin));
