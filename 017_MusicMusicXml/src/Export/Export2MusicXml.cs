@@ -26,8 +26,8 @@ namespace Music.MusicXml.Export
             {
                 // compatible with java.
 
-                var xxScore = CompatibilityFixer.FixCompatibility(score);
-                xxScore.ExportToXmlFile(xmlFile);
+                var fixedScore = CompatibilityFixer.FixCompatibility(score);
+                fixedScore.ExportToXmlFile(xmlFile);
 
                 return;
             }
