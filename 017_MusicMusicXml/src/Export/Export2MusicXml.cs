@@ -1300,14 +1300,14 @@ namespace Music.MusicXml.Export
             }
 
             XAttribute xaNumber = null;
-            var xeName = isSlide ? "slide" : "glissando";
+            var elementName = isSlide ? "slide" : "glissando";
 
             if (number > 0)
             {
                 xaNumber = new XAttribute("number", number);
             }
 
-            var xeNode = new XElement(xeName, new XAttribute("type", strType), xaNumber);
+            var xeNode = new XElement(elementName, new XAttribute("type", strType), xaNumber);
 
             root.Add(xeNode);
         }
