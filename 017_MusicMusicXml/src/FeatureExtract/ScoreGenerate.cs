@@ -529,22 +529,22 @@ namespace Music.MusicXml.FeatureExtract
             resultScore.MasterBars.Add(masterBar);
             // The source bar must already be attached to a staff, track and master bar, or these
             // reads throw a NullReferenceException.
-            var path = sourceBar.ParentStaff.ParentTrack;
+            var sourceTrack = sourceBar.ParentStaff.ParentTrack;
             var track = new Track(0)
             {
-                Id = path.Id,
-                Name = path.Name,
-                Capo = path.Capo,
-                Index = path.Index,
-                ShortName = path.ShortName,
-                StaffTuning = (int[])path.StaffTuning.Clone(),
-                IsPercussion = path.IsPercussion,
-                Divisions = path.Divisions,
-                TranspositionPitch = path.TranspositionPitch,
-                DisplayTranspositionPitch = path.DisplayTranspositionPitch
+                Id = sourceTrack.Id,
+                Name = sourceTrack.Name,
+                Capo = sourceTrack.Capo,
+                Index = sourceTrack.Index,
+                ShortName = sourceTrack.ShortName,
+                StaffTuning = (int[])sourceTrack.StaffTuning.Clone(),
+                IsPercussion = sourceTrack.IsPercussion,
+                Divisions = sourceTrack.Divisions,
+                TranspositionPitch = sourceTrack.TranspositionPitch,
+                DisplayTranspositionPitch = sourceTrack.DisplayTranspositionPitch
             };
-            if (path.PlaybackInfo != null)
-                track.PlaybackInfo = path.PlaybackInfo.Clone();
+            if (sourceTrack.PlaybackInfo != null)
+                track.PlaybackInfo = sourceTrack.PlaybackInfo.Clone();
             resultScore.AddTrack(track);
             var staff = new Model.Staff();
             // The bar is cloned so that the staff index reset below does not alter beats in the
