@@ -323,8 +323,8 @@ namespace Music.MusicXml.FeatureExtract
         public static float GetToneNumber(char noteStep, int noteOctave, NoteAccidentalMode noteAccidentalMode)
         {
             var stepToneNumber = GetStepToneNumber(noteStep);
-            var noteAcccidentalMode = AccidentalToToneNumber(noteAccidentalMode);
-            return stepToneNumber + noteOctave * 6 + noteAcccidentalMode;
+            var accidentalToneNumber = AccidentalToToneNumber(noteAccidentalMode);
+            return stepToneNumber + noteOctave * 6 + accidentalToneNumber;
         }
 
         /// <summary>
