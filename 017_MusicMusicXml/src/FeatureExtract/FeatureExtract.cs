@@ -163,30 +163,30 @@ namespace Music.MusicXml.FeatureExtract
         {
             // Maps the alteration to an accidental. A natural is shown only when it is forced, so
             // plain notes stay None.
-            AccidentalType strAccidental = Model.AccidentalType.None;
+            AccidentalType accidental = Model.AccidentalType.None;
             // Alter is rounded to an integer. Values outside -2..2 fall through as None.
             switch (Convert.ToInt32(n.Alter))
             {
                 case 0:
                     if (n.AccidentalMode == Model.NoteAccidentalMode.ForceNatural)
-                        strAccidental = Model.AccidentalType.Natural;
+                        accidental = Model.AccidentalType.Natural;
                     break;
                 case 1:
-                    strAccidental = Model.AccidentalType.Sharp;
+                    accidental = Model.AccidentalType.Sharp;
                     break;
                 case 2:
-                    strAccidental = Model.AccidentalType.DoubleSharp;
+                    accidental = Model.AccidentalType.DoubleSharp;
                     break;
                 case -1:
-                    strAccidental = Model.AccidentalType.Flat;
+                    accidental = Model.AccidentalType.Flat;
                     break;
                 case -2:
-                    strAccidental = Model.AccidentalType.DoubleFlat;
+                    accidental = Model.AccidentalType.DoubleFlat;
                     break;
             }
             // The key is octave, then step, then the accidental's numeric value concatenated.
             // Tones and intervals compare notes by this string.
-            return $"{n.Octave}{n.Step}{(int)strAccidental}";
+            return $"{n.Octave}{n.Step}{(int)accidental}";
         }
         #region 属性完善
         /// <summary>
