@@ -129,7 +129,7 @@ namespace Music.MusicXml.Import
             var notes = new List<NoteSummary>();
             // Counts every bar, including ones without beats, so BarIndex matches the bar's
             // position in the staff.
-            var number = 0;
+            var barIndex = 0;
             foreach (var bar in bars)
             {
                 // Only the first voice is read, and for chords only the first note.
@@ -142,7 +142,7 @@ namespace Music.MusicXml.Import
                         var lyricText = beat.LyricText ?? string.Empty;
                         if (beat.IsRest)
                         {
-                            note = new NoteSummary(noteId, number, 0, beat.AbsoluteDisplayStartTime, beat.AbsoluteDisplayEndTime, lyricText, false);
+                            note = new NoteSummary(noteId, barIndex, 0, beat.AbsoluteDisplayStartTime, beat.AbsoluteDisplayEndTime, lyricText, false);
                             notes.Add(note);
                         }
                         else
@@ -156,7 +156,7 @@ namespace Music.MusicXml.Import
                                     // ToLower makes the "x" head match regardless of case.
                                     X = first.NoteHead.Type.ToLower() == "x";
                                 }
-                                note = new NoteSummary(noteId, number, first.RealValue, beat.AbsoluteDisplayStartTime, beat.AbsoluteDisplayEndTime, lyricText, X)
+                                note = new NoteSummary(noteId, barIndex, first.RealValue, beat.AbsoluteDisplayStartTime, beat.AbsoluteDisplayEndTime, lyricText, X)
                                 {
                                     NoteName = first.NameWithAccidental
                                 };
@@ -168,7 +168,7 @@ namespace Music.MusicXml.Import
                         noteId++;
                     }
                 }
-                number++;
+                barIndex++;
             }
 
             return notes;
