@@ -74,7 +74,7 @@ namespace Music.MusicXml.FeatureExtract
         public static Score CreateBarsShuffledScore(this Score score){
             // The reordering is done on a deep clone, so the caller's score is left unchanged.
             // MoveBarScore, by contrast, changes the score in place.
-            score = (Score)score.DeepClone();
+            score = score.DeepClone();
             // in case set tempo not in bar 0
             var automation = score.MasterBars[0].TempoAutomation;
             score.MasterBars[0].TempoAutomation = null;
