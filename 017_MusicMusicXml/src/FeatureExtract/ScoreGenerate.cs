@@ -43,7 +43,7 @@ namespace Music.MusicXml.FeatureExtract
 
         public static Beat CreateBeat(Duration duration = Duration.Whole, int dots = 0, int tupletNumerator = -1, int tupletDenominator = -1)
         {
-            var beat = new Beat()
+            return new Beat()
             {
                 IsEdited = true,
                 Duration = duration,
@@ -52,7 +52,6 @@ namespace Music.MusicXml.FeatureExtract
                 TupletNumerator = tupletNumerator,
                 TupletDenominator = tupletNumerator == 3 ? 2 : tupletDenominator
             };
-            return beat;
         }
         public static Model.Note CreateNote(string noteString)
         {
@@ -470,14 +469,13 @@ namespace Music.MusicXml.FeatureExtract
 
         public static MasterBar CreateMasterBar(int numerator = 4, int denominator = 4, int keySignature = 0, int tempo = 110)
         {
-            var masterBar = new MasterBar()
+            return new MasterBar()
             {
                 TimeSignatureDenominator = denominator,
                 TimeSignatureNumerator = numerator,
                 KeySignature = keySignature,
                 TempoAutomation = new Automation() { IsLinear = true, Type = AutomationType.Tempo, Value = tempo }
             };
-            return masterBar;
         }
 
         /// <summary>
