@@ -112,8 +112,7 @@ namespace Music.MusicXml.Model
             {
                 foreach (var voice in src.Voices)
                 {
-                    var newVoice = new Voice();
-                    newVoice = voice.Clone();
+                    var newVoice = voice.Clone();
                     // AddVoice points each cloned voice at dst and renumbers it by position.
                     dst.AddVoice(newVoice);
                 }
