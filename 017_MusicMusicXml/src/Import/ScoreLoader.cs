@@ -92,7 +92,6 @@ namespace Music.MusicXml.Import
 
         internal static Model.Score LoadMusicXmlScoreFromText(string xmlText, bool compatibleWithJava = true)
         {
-            var importer = new MusicXml2Importer();
             var score = MusicXml2Importer.ReadScore(xmlText);
             if (score != null)
             {
