@@ -87,7 +87,7 @@ namespace Music.MusicXml.FeatureExtract
             int denominator = bar.MasterBar.TimeSignatureDenominator;
             // Durations are in ticks with 960 per quarter note, matching the units
             // CalculateDuration returns.
-            int quarterTime = 960;
+            int quarterTime = Utils.Utils.QuarterTimeInTick;
             // Length of one beat in ticks: denominator 2 gives 1920, 4 gives 960 / 1 = 960, 8
             // gives 960 / 2 = 480, and 16 gives 960 / 4 = 240. Because of the shift, 8 and 16 work
             // only as powers of two.

@@ -73,7 +73,7 @@ namespace Music.MusicXml.Model
 
             // Ticks per beat, e.g. 4/4 gives 960 and 4 × 960 = 3840, and 6/8 gives 960 / 2 = 480,
             // so 2880. A denominator of 2 is handled apart because 2 >> 2 is 0.
-            int noteDuration = timeSignatureDenominator == 2 ? 1920 : 960 / (timeSignatureDenominator >> 2);
+            int noteDuration = timeSignatureDenominator == 2 ? 1920 : Utils.Utils.QuarterTimeInTick / (timeSignatureDenominator >> 2);
             int c = timeSignatureNumerator * noteDuration;
             // Only the first voice is checked, so Voices must hold at least one voice.
             return Voices[0].Beats.Sum(b => b.CalculateDuration()) == c;
