@@ -27,7 +27,7 @@ namespace Music.MusicXml.FeatureExtract
             this.TimeSignature = GetTimeSignatures();
             this.KeySigs = GetKeySigs();
             // A missing score or tempo reports 60.
-            this.Tempo = Score?.GetTempo() ?? 60;
+            this.Tempo = Score?.GetTempo() ?? Model.Score.DefaultTempo;
             this.HasDots = HasDot();
             this.IsWeak = IsWeakBar();
             this.Tones = GetAllTones(this.Score);
