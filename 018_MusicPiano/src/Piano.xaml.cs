@@ -656,7 +656,7 @@ namespace Music.Piano
             {
                 // Velocity 120 on channel 0. Note numbers are cast to byte, so values above 255
                 // wrap around.
-                MidiPlayer?.PlayToneWithSoundFont((byte)noteNumber, (byte)120, (byte)0);
+                MidiPlayer?.PlayToneWithSoundFont((byte)noteNumber, 120, 0);
                 PressKey(noteNumber);
             }
         }
@@ -669,7 +669,7 @@ namespace Music.Piano
         {
             if (lstNoteNumbers == null || lstNoteNumbers.Count == 0) return;
             // All notes start in one call; keys are only highlighted after the sound has started.
-            MidiPlayer?.PlayTonesWithSoundFont((from n in lstNoteNumbers select (byte)n).ToList(), (byte)120, (byte)0);
+            MidiPlayer?.PlayTonesWithSoundFont((from n in lstNoteNumbers select (byte)n).ToList(), 120, 0);
             lstNoteNumbers.ForEach(n =>
             {
                 PressKey(n);

@@ -854,7 +854,7 @@ namespace Music.Piano
 
                 _tonesLastPlayDateTime[noteNumber] = DateTime.Now;
 
-                MidiPlayer?.PlayToneWithSoundFont((byte)noteNumber, (byte)120, 0);
+                MidiPlayer?.PlayToneWithSoundFont((byte)noteNumber, 120, 0);
             }
         }
 
