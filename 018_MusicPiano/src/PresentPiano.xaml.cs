@@ -76,8 +76,7 @@ namespace Music.Piano
             {
                 // For example, a control width of 840 gives white keys 40 wide. White key height
                 // is then 200 (capped at 300). Black keys are 30 wide and 123.6 high.
-                double tempVal = (_pianoWidth / WhiteKeyCount) - KeyDistance;
-                return tempVal;
+                return (_pianoWidth / WhiteKeyCount) - KeyDistance;
             }
         }
 
