@@ -355,7 +355,7 @@ namespace Music.Piano
             this.SbMove.IsEnabled = true;
             // 21 of the 52 white keys are visible at once, so the thumb takes that share of the
             // track, minus a fixed 100 for the scrollbar's buttons.
-            this.Resources["ThumbWidth"] = (this.SbMove.ActualWidth - 100) * 21d/52;
+            this.Resources["ThumbWidth"] = (this.SbMove.ActualWidth - 100) * WhiteKeyCount/52;
         }
 
         /// <summary>
