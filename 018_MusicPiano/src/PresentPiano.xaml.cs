@@ -695,9 +695,9 @@ namespace Music.Piano
             // The white and black keys themselves are left in place.
             if (_lstTextToneName != null)
             {
-                foreach (TextBlock lstTextBlock in this._lstTextToneName)
+                foreach (TextBlock textBlock in this._lstTextToneName)
                 {
-                    CnvPiano.Children.Remove(lstTextBlock);
+                    CnvPiano.Children.Remove(textBlock);
                 }
             }
 
