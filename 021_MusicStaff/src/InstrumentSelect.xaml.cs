@@ -15,7 +15,7 @@ namespace Music.Staff
         {
             InstrumentSelect view = new InstrumentSelect();
             view.InstrumentId = instrumentId;
-            WpfFrame.MessageBox.MessageBoxViewModel longtimehead = WpfFrame.MessageBox.MessageBoxManager.Default.ShowCustomizeMessageBox(view);
+            WpfFrame.MessageBox.MessageBoxViewModel messageBoxViewModel = WpfFrame.MessageBox.MessageBoxManager.Default.ShowCustomizeMessageBox(view);
 
             bool success = false;
             // The actions are set after the box is shown. A button press before this does nothing,
@@ -23,7 +23,7 @@ namespace Music.Staff
             view.CancelAction = new Action(() =>
             {
                 success = false;
-                WpfFrame.MessageBox.MessageBoxManager.Default.CloseMessageBox(longtimehead);
+                WpfFrame.MessageBox.MessageBoxManager.Default.CloseMessageBox(messageBoxViewModel);
             });
 
             view.OkAction = new Action(() =>
@@ -31,9 +31,9 @@ namespace Music.Staff
                 success = true;
                 // This overwrites the captured parameter, so the returned id changes only on OK.
                 instrumentId = view.InstrumentId;
-                WpfFrame.MessageBox.MessageBoxManager.Default.CloseMessageBox(longtimehead);
+                WpfFrame.MessageBox.MessageBoxManager.Default.CloseMessageBox(messageBoxViewModel);
             });
-            await longtimehead.WaitMessageBoxClose();
+            await messageBoxViewModel.WaitMessageBoxClose();
             // If the box closes any way other than OK, success stays false and instrumentId is
             // still the value passed in, so callers get the starting instrument back.
             return (success, instrumentId);
