@@ -627,7 +627,7 @@ namespace MimeNo.ClassTools
         {
             //获取当前调号
             var currentKeySig = GetCurrentKeySig();
-            var keySigChange = new KeySigChange2 { KeySin = currentKeySig };
+            var keySigChange = new KeySigChange2 { KeySig = currentKeySig };
 
             MessageBoxViewModel messageBoxViewModel = MessageBoxManager.Default.ShowCustomizeMessageBox(keySigChange);
             // The box is closed before the change is applied. A range error from the transposition
@@ -635,9 +635,9 @@ namespace MimeNo.ClassTools
             keySigChange.OkAction += () =>
             {
                 MessageBoxManager.Default.CloseMessageBox(messageBoxViewModel);
-                if (currentKeySig != keySigChange.KeySin)
+                if (currentKeySig != keySigChange.KeySig)
                 {
-                    KeySigChange(currentKeySig, keySigChange.KeySin);
+                    KeySigChange(currentKeySig, keySigChange.KeySig);
                 }
             };
             keySigChange.CancelAction += () =>

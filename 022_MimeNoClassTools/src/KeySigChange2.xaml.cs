@@ -28,14 +28,14 @@ namespace MimeNo.ClassTools
         /// Has no storage of its own and forwards to the selector. Only sets made through this
         /// property raise change on this control; clicks inside the selector do not.
         /// </summary>
-        public int KeySin
+        public int KeySig
         {
-            get => KeySigSelector.KeySin;
+            get => KeySigSelector.KeySig;
             set
             {
-                if (KeySin == value) return;
+                if (KeySig == value) return;
 
-                KeySigSelector.KeySin = value;
+                KeySigSelector.KeySig = value;
 
                 OnPropertyChanged();
             }

@@ -14,22 +14,22 @@ namespace MimeNo.ClassTools
             InitializeComponent();
         }
 
-        private int keySin;
+        private int keySig;
 
         /// <summary>
         /// Signed key value from -7 (bC) to 7 (#C), with 0 being C. There is one value per radio
         /// button, in layout order. A value outside that range leaves every button unchecked.
         /// </summary>
-        public int KeySin
+        public int KeySig
         {
-            get => keySin;
+            get => keySig;
             set
             {
-                if (keySin == value) return;
-                keySin = value;
+                if (keySig == value) return;
+                keySig = value;
 
                 // Any change clears one flag and sets another, so all fifteen flags are raised,
-                // not just the two that moved. The last call raises KeySin itself.
+                // not just the two that moved. The last call raises KeySig itself.
                 OnPropertyChanged(nameof(IsCFlatMajor));
                 OnPropertyChanged(nameof(IsGFlatMajor));
                 OnPropertyChanged(nameof(IsDFlatMajor));
@@ -50,174 +50,174 @@ namespace MimeNo.ClassTools
         }
 
         /// <summary>
-        /// Each flag is true only for its one KeySin value. It is bound two-way to the matching
+        /// Each flag is true only for its one KeySig value. It is bound two-way to the matching
         /// button in KeySigSelector.xaml.
         /// </summary>
         public bool IsCFlatMajor
         {
-            get => KeySin == -7;
+            get => KeySig == -7;
             set
             {
                 // A false write, such as the radio group unchecking this button, either finds the
-                // flag already false or sets KeySin to the value it already holds, which returns
+                // flag already false or sets KeySig to the value it already holds, which returns
                 // early. So only a true write moves the selection. The same holds for every flag
                 // below.
                 if (IsCFlatMajor == value) return;
-                KeySin = -7;
+                KeySig = -7;
                 OnPropertyChanged();
             }
         }
 
         public bool IsGFlatMajor
         {
-            get => KeySin == -6;
+            get => KeySig == -6;
             set
             {
                 if (IsGFlatMajor == value) return;
-                KeySin = -6;
+                KeySig = -6;
                 OnPropertyChanged();
             }
         }
 
         public bool IsDFlatMajor
         {
-            get => KeySin == -5;
+            get => KeySig == -5;
             set
             {
                 if (IsDFlatMajor == value) return;
-                KeySin = -5;
+                KeySig = -5;
                 OnPropertyChanged();
             }
         }
 
         public bool IsAFlatMajor
         {
-            get => KeySin == -4;
+            get => KeySig == -4;
             set
             {
                 if (IsAFlatMajor == value) return;
-                KeySin = -4;
+                KeySig = -4;
                 OnPropertyChanged();
             }
         }
 
         public bool IsEFlatMajor
         {
-            get => KeySin == -3;
+            get => KeySig == -3;
             set
             {
                 if (IsEFlatMajor == value) return;
-                KeySin = -3;
+                KeySig = -3;
                 OnPropertyChanged();
             }
         }
 
         public bool IsBFlatMajor
         {
-            get => KeySin == -2;
+            get => KeySig == -2;
             set
             {
                 if (IsBFlatMajor == value) return;
-                KeySin = -2;
+                KeySig = -2;
                 OnPropertyChanged();
             }
         }
 
         public bool IsFMajor
         {
-            get => KeySin == -1;
+            get => KeySig == -1;
             set
             {
                 if (IsFMajor == value) return;
-                KeySin = -1;
+                KeySig = -1;
                 OnPropertyChanged();
             }
         }
 
         public bool IsCMajor
         {
-            get => KeySin == 0;
+            get => KeySig == 0;
             set
             {
                 if (IsCMajor == value) return;
-                KeySin = 0;
+                KeySig = 0;
                 OnPropertyChanged();
             }
         }
 
         public bool IsGMajor
         {
-            get => KeySin == 1;
+            get => KeySig == 1;
             set
             {
                 if (IsGMajor == value) return;
-                KeySin = 1;
+                KeySig = 1;
                 OnPropertyChanged();
             }
         }
 
         public bool IsDMajor
         {
-            get => KeySin == 2;
+            get => KeySig == 2;
             set
             {
                 if (IsDMajor == value) return;
-                KeySin = 2;
+                KeySig = 2;
                 OnPropertyChanged();
             }
         }
 
         public bool IsAMajor
         {
-            get => KeySin == 3;
+            get => KeySig == 3;
             set
             {
                 if (IsAMajor == value) return;
-                KeySin = 3;
+                KeySig = 3;
                 OnPropertyChanged();
             }
         }
 
         public bool IsEMajor
         {
-            get => KeySin == 4;
+            get => KeySig == 4;
             set
             {
                 if (IsEMajor == value) return;
-                KeySin = 4;
+                KeySig = 4;
                 OnPropertyChanged();
             }
         }
 
         public bool IsBMajor
         {
-            get => KeySin == 5;
+            get => KeySig == 5;
             set
             {
                 if (IsBMajor == value) return;
-                KeySin = 5;
+                KeySig = 5;
                 OnPropertyChanged();
             }
         }
 
         public bool IsFSharpMajor
         {
-            get => KeySin == 6;
+            get => KeySig == 6;
             set
             {
                 if (IsFSharpMajor == value) return;
-                KeySin = 6;
+                KeySig = 6;
                 OnPropertyChanged();
             }
         }
 
         public bool IsCSharpMajor
         {
-            get => KeySin == 7;
+            get => KeySig == 7;
             set
             {
                 if (IsCSharpMajor == value) return;
-                KeySin = 7;
+                KeySig = 7;
                 OnPropertyChanged();
             }
         }
