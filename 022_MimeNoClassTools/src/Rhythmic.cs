@@ -822,7 +822,7 @@ namespace MimeNo.ClassTools
         /// </summary>
         private int GetBarRemainDuration(Bar bar)
         {
-            int quarter = 960;
+            int quarter = Music.MusicXml.Utils.Utils.QuarterTimeInTick;
             int beat = _denominator == 2 ? quarter << 1 : quarter / (_denominator >> 2);
 
             int barDur = _numerator * beat;
