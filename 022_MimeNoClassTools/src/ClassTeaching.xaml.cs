@@ -63,7 +63,7 @@ namespace MimeNo.ClassTools
         private DelegateCommand _keySigChangeCommand;
         private DelegateCommand _resetCommand;
         private DelegateCommand _saveAsCommand;
-        private IEnumerable<Track> _scoreViewModel;
+        private IEnumerable<Track> _trackInfos;
         private bool _isAccompany;
         private bool isHorizontalLayout = true;
         private bool isScrollRealTime = true;
@@ -263,7 +263,7 @@ namespace MimeNo.ClassTools
         /// </summary>
         public IEnumerable<Track> TrackInfos
         {
-            get => _scoreViewModel;
+            get => _trackInfos;
             private set
             {
                 if (Equals(TrackInfos, value))
@@ -271,7 +271,7 @@ namespace MimeNo.ClassTools
                     return;
                 }
 
-                _scoreViewModel = value;
+                _trackInfos = value;
                 OnPropertyChanged(nameof(TrackInfos));
             }
         }
