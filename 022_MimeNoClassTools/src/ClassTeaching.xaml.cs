@@ -883,26 +883,26 @@ namespace MimeNo.ClassTools
         /// <summary>
         /// 改变乐谱的节拍后,必须调整连音线.
         /// </summary>
-        /// <param name="dstBeats"></param>
-        /// <param name="srcBeats"></param>
-        private static void AdjustNotesTie(List<Beat> dstBeats, List<Beat> srcBeats)
+        /// <param name="oldBeats"></param>
+        /// <param name="newBeats"></param>
+        private static void AdjustNotesTie(List<Beat> oldBeats, List<Beat> newBeats)
         {
             // Reads tie state from the first argument and writes it onto the second by beat and
             // note position. The second list must have at least as many beats, and as many notes
             // per beat, as the first. Afterwards the notes of the first list's beats are cleared.
-            for (var i = 0; i < dstBeats.Count; i++)
+            for (var i = 0; i < oldBeats.Count; i++)
             {
-                srcBeats[i].IsLegatoOrigin = dstBeats[i].IsLegatoOrigin;
-                srcBeats[i].IsLegatoDestination = dstBeats[i].IsLegatoDestination;
-                for (var j = 0; j < dstBeats[i].Notes.Count; j++)
+                newBeats[i].IsLegatoOrigin = oldBeats[i].IsLegatoOrigin;
+                newBeats[i].IsLegatoDestination = oldBeats[i].IsLegatoDestination;
+                for (var j = 0; j < oldBeats[i].Notes.Count; j++)
                 {
-                    srcBeats[i].Notes[j].IsTieStart = dstBeats[i].Notes[j].IsTieStart;
-                    srcBeats[i].Notes[j].IsTieStop = dstBeats[i].Notes[j].IsTieStop;
-                    srcBeats[i].Notes[j].TieStartNote = dstBeats[i].Notes[j].TieStartNote;
-                    srcBeats[i].Notes[j].TieEndNote = dstBeats[i].Notes[j].TieEndNote;
+                    newBeats[i].Notes[j].IsTieStart = oldBeats[i].Notes[j].IsTieStart;
+                    newBeats[i].Notes[j].IsTieStop = oldBeats[i].Notes[j].IsTieStop;
+                    newBeats[i].Notes[j].TieStartNote = oldBeats[i].Notes[j].TieStartNote;
+                    newBeats[i].Notes[j].TieEndNote = oldBeats[i].Notes[j].TieEndNote;
                 }
 
-                dstBeats[i].Notes.Clear();
+                oldBeats[i].Notes.Clear();
             }
         }
 
