@@ -39,8 +39,8 @@ namespace MimeNo.ClassTools
             "CanSave", typeof(bool), typeof(ClassTeaching), new PropertyMetadata(true, CanSavePropertyChanged));
         public static readonly DependencyProperty IsShowChangeTempoButtonProperty = DependencyProperty.Register(
             "IsShowChangeTempoButton", typeof(bool), typeof(ClassTeaching), new PropertyMetadata(true));
-        public static readonly DependencyProperty CanChangeKeysingProperty = DependencyProperty.Register(
-            "CanChangeKeysing", typeof(bool), typeof(ClassTeaching), new PropertyMetadata(true));
+        public static readonly DependencyProperty CanChangeKeySigProperty = DependencyProperty.Register(
+            "CanChangeKeySig", typeof(bool), typeof(ClassTeaching), new PropertyMetadata(true));
         public static readonly DependencyProperty CanChangeInstrumentProperty = DependencyProperty.Register(
             "CanChangeInstrument", typeof(bool), typeof(ClassTeaching), new PropertyMetadata(true));
         public static readonly DependencyProperty CanDragNoteProperty = DependencyProperty.Register(
@@ -393,18 +393,18 @@ namespace MimeNo.ClassTools
         /// <summary>
         /// 可以改变音调.
         /// </summary>
-        public bool CanChangeKeysing
+        public bool CanChangeKeySig
         {
-            get => (bool)GetValue(CanChangeKeysingProperty);
+            get => (bool)GetValue(CanChangeKeySigProperty);
             set
             {
-                if (CanChangeKeysing == value)
+                if (CanChangeKeySig == value)
                 {
                     return;
                 }
 
-                SetValue(CanChangeKeysingProperty, value);
-                OnPropertyChanged(nameof(CanChangeKeysing));
+                SetValue(CanChangeKeySigProperty, value);
+                OnPropertyChanged(nameof(CanChangeKeySig));
             }
         }
 

@@ -40,7 +40,7 @@ namespace MimeNo.MainCore
 
         public static bool ToneCreatingCanSave { get; } = true;
 
-        public static bool ToneCreatingCanChangeKeysing { get; } = true;
+        public static bool ToneCreatingCanChangeKeySig { get; } = true;
 
         public static bool ToneCreatingCanChangeInstrument { get; } = true;
 

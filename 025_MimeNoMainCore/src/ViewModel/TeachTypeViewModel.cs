@@ -650,7 +650,7 @@ namespace MimeNo.MainCore.ViewModel
             {
                 CanUseWhiteBroad = Setting.ToneCreatingCanUseWhiteBroad;
                 classTeaching.CanChangeInstrument = Setting.ToneCreatingCanChangeInstrument;
-                classTeaching.CanChangeKeysing = Setting.ToneCreatingCanChangeKeysing;
+                classTeaching.CanChangeKeySig = Setting.ToneCreatingCanChangeKeySig;
                 classTeaching.IsShowChangeTempoButton = Setting.ToneCreatingCanChangeSpeed;
                 classTeaching.CanDragNote = Setting.ToneCreatingCanDragNote;
                 classTeaching.CanSave = Setting.ToneCreatingCanSave;
