@@ -30,7 +30,7 @@ namespace MimeNo.ImageViewer
         /// </summary>
         private Lazy<WaveEventPlayer> _wavePlayer = new Lazy<WaveEventPlayer>(() => new WaveEventPlayer());
         private ObservableCollection<ImageModel> _images = new ObservableCollection<ImageModel>();
-        private string _currentFileName = string.Empty;
+        private string _currentFolder = string.Empty;
         private DelegateCommand _unLoadedCommand;
         private DelegateCommand<string> _playCommand;
         private ImageModel _curImage;
@@ -181,7 +181,7 @@ namespace MimeNo.ImageViewer
         private void Dispose()
         {
             // Nulled so that opening the same path again after unloading is not skipped.
-            this._currentFileName = null;
+            this._currentFolder = null;
             // Runs while the player still exists, so the setter's StopAudio reaches it before it
             // is released below.
             this.CurrentImage = null;
@@ -208,14 +208,14 @@ namespace MimeNo.ImageViewer
 
             // The same path, compared without regard to case, returns early so the list and
             // selection are not rebuilt.
-            if (string.Equals(folder, this._currentFileName, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(folder, this._currentFolder, StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
 
             // Recorded even when the path does not exist, so a later call with the same path
             // returns early.
-            this._currentFileName = folder;
+            this._currentFolder = folder;
 
             this.Images.Clear();
 
