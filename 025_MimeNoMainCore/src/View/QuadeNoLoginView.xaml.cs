@@ -28,7 +28,7 @@ namespace MimeNo.MainCore.View
         {
             // Logs in or registers as soon as the view loads, using the current user data from
             // UserData.CurUserData.
-            await _viewModel.LoginOrResisterAsync(UserData.CurUserData);
+            await _viewModel.LoginOrRegisterAsync(UserData.CurUserData);
         }
     }
 }

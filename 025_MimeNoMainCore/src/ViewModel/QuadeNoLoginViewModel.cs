@@ -75,7 +75,7 @@ namespace MimeNo.MainCore.ViewModel
         /// Any failure here is reported and then shuts the whole application down, so there is no
         /// retry path from this screen.
         /// </summary>
-        public async Task LoginOrResisterAsync(UserData userData)
+        public async Task LoginOrRegisterAsync(UserData userData)
         {
             try
             {
