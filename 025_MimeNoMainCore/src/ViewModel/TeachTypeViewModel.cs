@@ -69,8 +69,7 @@ namespace MimeNo.MainCore.ViewModel
         {
             ReturnToMainViewCommand = new DelegateCommand(ReturnToMainView);
 
-            const bool isActive = false;
-            ShowExampleCommand = new DelegateCommand(async () => await ShowExample()) { IsActive = isActive };
+            ShowExampleCommand = new DelegateCommand(async () => await ShowExample()) { IsActive = false };
         }
 
         private readonly IRegionManager _regionManager;
