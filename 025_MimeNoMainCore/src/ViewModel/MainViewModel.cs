@@ -134,11 +134,11 @@ namespace MimeNo.MainCore.ViewModel
                 {
                     throw new FriendlyMessageException("加载资源失败！");
                 }
-                var listTeachType = tempItemList.FirstOrDefault(v => v.Name == @"聆听");
-                if (listTeachType != null)
+                var listenTeachType = tempItemList.FirstOrDefault(v => v.Name == @"聆听");
+                if (listenTeachType != null)
                 {
-                    tempItemList.Remove(listTeachType);
-                    tempItemList.Insert(0, listTeachType);
+                    tempItemList.Remove(listenTeachType);
+                    tempItemList.Insert(0, listenTeachType);
                 }
                 TeachTypes = tempItemList;
                 CurrentChapter.TeachTypes = TeachTypes;
