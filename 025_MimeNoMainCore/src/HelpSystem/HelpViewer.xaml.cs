@@ -111,7 +111,7 @@ namespace MimeNo.MainCore.HelpSystem
         private async Task LoadHelpResourceAsync(string helpResourceId)
         {
             // CurHelpResourceId is set before the background load starts because
-            // TempHelpResourceItemList reads it rather than its parameter.
+            // GetHelpResourceItemList reads it rather than its parameter.
             if (helpResourceId != CurHelpResourceId)
             {
                 HelpResourceItemsList.Clear();
@@ -121,7 +121,7 @@ namespace MimeNo.MainCore.HelpSystem
                 List<HelpResourceItem> helpResourceItemList;
                 try
                 {
-                    helpResourceItemList = await TempHelpResourceItemListAsync(helpResourceId);
+                    helpResourceItemList = await GetHelpResourceItemListAsync(helpResourceId);
                 }
                 catch (Exception e)
                 {
@@ -155,10 +155,10 @@ namespace MimeNo.MainCore.HelpSystem
         /// </summary>
         /// <param name="helpResourceId"></param>
         /// <returns></returns>
-        private Task<List<HelpResourceItem>> TempHelpResourceItemListAsync(string helpResourceId)
+        private Task<List<HelpResourceItem>> GetHelpResourceItemListAsync(string helpResourceId)
         {
             // The list is built on a worker thread so the network call does not block the UI.
-            return Task.Run(() => TempHelpResourceItemList(helpResourceId));
+            return Task.Run(() => GetHelpResourceItemList(helpResourceId));
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace MimeNo.MainCore.HelpSystem
         /// </summary>
         /// <param name="helpResourceId"></param>
         /// <returns></returns>
-        private List<HelpResourceItem> TempHelpResourceItemList(string helpResourceId)
+        private List<HelpResourceItem> GetHelpResourceItemList(string helpResourceId)
         {
             // Each id is fetched from the server at most once per viewer instance; later loads of
             // the same id come from this dictionary.
