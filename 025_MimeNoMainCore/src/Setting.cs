@@ -44,7 +44,7 @@ namespace MimeNo.MainCore
 
         public static bool ToneCreatingCanChangeInstrument { get; } = true;
 
-        public static bool ToneCreatingCanUseWhiteBroad { get; } = true;
+        public static bool ToneCreatingCanUseWhiteboard { get; } = true;
 
         public static bool ToneCreatingCanDragNote { get; } = true;
     }

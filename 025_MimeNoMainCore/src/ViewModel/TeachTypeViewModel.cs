@@ -269,20 +269,20 @@ namespace MimeNo.MainCore.ViewModel
             }
         }
 
-        private bool _canUseWhiteBroad = true;
+        private bool _canUseWhiteboard = true;
 
-        public bool CanUseWhiteBroad
+        public bool CanUseWhiteboard
         {
-            get => _canUseWhiteBroad;
+            get => _canUseWhiteboard;
             set
             {
-                if (_canUseWhiteBroad == value)
+                if (_canUseWhiteboard == value)
                 {
                     return;
                 }
 
-                _canUseWhiteBroad = value;
-                OnPropertyChanged(nameof(CanUseWhiteBroad));
+                _canUseWhiteboard = value;
+                OnPropertyChanged(nameof(CanUseWhiteboard));
             }
         }
 
@@ -519,7 +519,7 @@ namespace MimeNo.MainCore.ViewModel
 
             // Reset on every element. Only the tone-creating callback turns the whiteboard off,
             // and only through a setting.
-            CanUseWhiteBroad = true;
+            CanUseWhiteboard = true;
             // 将当前的歌曲保存到章节中
             Chapter.Default.SongName = CurrentSong == null ? string.Empty : _currentSong.Name;
 
@@ -644,10 +644,10 @@ namespace MimeNo.MainCore.ViewModel
         private void ShowStaffAsToneCreating(string filePath, FeatureTypeGroup ftg)
         {
             // The views receive this callback through navigation parameters. Any null check
-            // happens inside it, and CanUseWhiteBroad is changed from within it.
+            // happens inside it, and CanUseWhiteboard is changed from within it.
             Action<ClassTeaching> callBack = classTeaching =>
             {
-                CanUseWhiteBroad = Setting.ToneCreatingCanUseWhiteBroad;
+                CanUseWhiteboard = Setting.ToneCreatingCanUseWhiteboard;
                 classTeaching.CanChangeInstrument = Setting.ToneCreatingCanChangeInstrument;
                 classTeaching.CanChangeKeySig = Setting.ToneCreatingCanChangeKeySig;
                 classTeaching.IsShowChangeTempoButton = Setting.ToneCreatingCanChangeSpeed;
