@@ -853,8 +853,8 @@ namespace MimeNo.ClassTools
                 return null;
             }
 
-            int time = _bar.MasterBar.TimeSignatureNumerator;
-            int division = _bar.MasterBar.TimeSignatureDenominator;
+            int numerator = _bar.MasterBar.TimeSignatureNumerator;
+            int denominator = _bar.MasterBar.TimeSignatureDenominator;
             int key = _bar.MasterBar.KeySignature;
             KeySignatureType type = _bar.MasterBar.KeySignatureType;
 
@@ -871,8 +871,8 @@ namespace MimeNo.ClassTools
 
             MasterBar masterBar  = new MasterBar
             {
-                TimeSignatureNumerator = time,
-                TimeSignatureDenominator = division,
+                TimeSignatureNumerator = numerator,
+                TimeSignatureDenominator = denominator,
                 KeySignature = key,
                 KeySignatureType = type,
                 TempoAutomation = new Automation()
