@@ -26,7 +26,7 @@ namespace MimeNo.Pattern.Model
         private ImageBrush _evenImage;
         private ImageBrush _closeImage;
         private SolidColorBrush _brush;
-        private SampleSource _slider;
+        private SampleSource _musicSource;
         private bool _isEnabled;
         private bool _isCurrentTrack;
         /// <summary>
@@ -178,11 +178,11 @@ namespace MimeNo.Pattern.Model
         /// </summary>
         internal SampleSource MusicSource
         {
-            get { return _slider; }
+            get { return _musicSource; }
             set
             {
-                if (Equals(_slider, value)) return;
-                _slider = value;
+                if (Equals(_musicSource, value)) return;
+                _musicSource = value;
                 OnPropertyChanged("MusicSource");
             }
         }
