@@ -355,8 +355,7 @@ namespace MimeNo.Pattern.Model
                 if (newValue == -1)
                 {
                     //看作获取音符强度
-                    int result = DrumNotes[index].Intensity;
-                    return result;
+                    return DrumNotes[index].Intensity;
                 }
                 else
                 {
