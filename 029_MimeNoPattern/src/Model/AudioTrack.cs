@@ -274,7 +274,7 @@ namespace MimeNo.Pattern.Model
         /// 初始化默认的音符数据
         /// </summary>
         /// <returns>true-成功，false-失败</returns>
-        internal bool InitTrack(int nCount, string wavFile)
+        internal bool InitTrack(int beatCount, string wavFile)
         {
             if (DrumNotes == null)
             {
@@ -284,7 +284,7 @@ namespace MimeNo.Pattern.Model
             DrumNotes.Clear();
 
             //为音轨添加默认的音符
-            NoteCount = nCount * DrumConsts.HitsPerBeat;
+            NoteCount = beatCount * DrumConsts.HitsPerBeat;
             for (int n = 0; n < NoteCount; n++)
             {
                 DrumNotes.Add(new DrumNote(false, DrumConsts.DefaultIntensity));
@@ -301,7 +301,7 @@ namespace MimeNo.Pattern.Model
         /// <summary>
         /// 初始化默认的音符数据
         /// </summary>
-        internal void InitTrack(int nCount)
+        internal void InitTrack(int beatCount)
         {
             if (DrumNotes == null)
             {
@@ -309,7 +309,7 @@ namespace MimeNo.Pattern.Model
             }
 
             //为音轨添加默认的音符
-            NoteCount = nCount * DrumConsts.HitsPerBeat;
+            NoteCount = beatCount * DrumConsts.HitsPerBeat;
             for (int n = 0; n < NoteCount; n++)
             {
                 DrumNotes.Add(new DrumNote(false, DrumConsts.DefaultIntensity));
