@@ -331,14 +331,14 @@ namespace MimeNo.Pattern.Model
         {
             if (DrumNotes != null && DrumNotes.Count > index && index >= 0)
             {
-                if (DrumNotes[index].IsHit == value) return 0;
+                if (DrumNotes[index].IsHit == value) return (int)HitState.Unchanged;
 
                 DrumNotes[index].IsHit = value;
-                return 1;
+                return (int)HitState.Success;
             }
             else
             {
-                return -1;
+                return (int)HitState.Invalid;
             }
         }
 
