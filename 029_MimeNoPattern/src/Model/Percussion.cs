@@ -508,7 +508,7 @@ namespace MimeNo.Pattern.Model
             if (track >= 0 && track < AudioTracks.Count)
                 return AudioTracks[track].Hit(note, value);
 
-            return -1;
+            return (int)HitState.Invalid;
         }
         /// <summary>
         /// 音轨打击,字符串方案
@@ -521,7 +521,7 @@ namespace MimeNo.Pattern.Model
             if (IndexOf(trkName) >= 0 && IndexOf(trkName) < AudioTracks.Count)
                 return Hit(IndexOf(trkName), note, value);
 
-            return -1;
+            return (int)HitState.Invalid;
         }
 
         /// <summary>
