@@ -139,10 +139,10 @@ namespace MimeNo.Pattern.Model
             // patterns.
             if (!xml.Contains("Percussion")) throw new FormatException("鼓谱文件格式错误,缺少字段\"Percussion\"");
 
-            LoadFromByteArray(isRhythm, xml);
+            LoadFromXmlText(isRhythm, xml);
         }
 
-        private void LoadFromByteArray(bool isRhythm, string xmlText)
+        private void LoadFromXmlText(bool isRhythm, string xmlText)
         {
             // Drops a leading byte-order mark and anything before the first '<' so that LoadXml
             // accepts the text.
