@@ -57,36 +57,36 @@ namespace MimeNo.Pattern.Model
                 //拍数小改变，只有当节拍大于初始化时AudioTracks不会为空即不为null
                 if (AudioTracks?.FirstOrDefault() != null && AudioTracks.FirstOrDefault().DrumNotes != null)
                 {
-                    int trackcount = AudioTracks.FirstOrDefault().DrumNotes.Count;
+                    int oldNoteCount = AudioTracks.FirstOrDefault().DrumNotes.Count;
                     // For example, going from 4 beats to 3 removes HitsPerBeat notes from the end
                     // of every track.
-                    int currentCount = _beats * DrumConsts.HitsPerBeat;
+                    int newNoteCount = _beats * DrumConsts.HitsPerBeat;
 
                     //如果当前设置的节拍数比原来的长，
-                    if (currentCount > trackcount)
+                    if (newNoteCount > oldNoteCount)
                     {
                         //为每个音轨添加音符
                         for (int i = 0; i < AudioTracks.Count; i++)
                         {
                             // Appends unhit notes at the end, so existing hits keep their indices.
-                            for (int j = trackcount; j < currentCount; j++)
+                            for (int j = oldNoteCount; j < newNoteCount; j++)
                             {
 
                                 AudioTracks[i].AddDrum(false);
                             }
                         }
                     }
-                    else if (currentCount < trackcount)
+                    else if (newNoteCount < oldNoteCount)
                     {
                         //为每个音轨删除音符
                         for (int i = 0; i < AudioTracks.Count; i++)
                         {
-                            int j = trackcount;
-                            // Runs trackcount - currentCount times, each time removing the note at
-                            // currentCount, which trims the tail.
-                            while (currentCount < j--)
+                            int j = oldNoteCount;
+                            // Runs oldNoteCount - newNoteCount times, each time removing the note at
+                            // newNoteCount, which trims the tail.
+                            while (newNoteCount < j--)
                             {
-                                AudioTracks[i].DrumNotes.RemoveAt(currentCount);
+                                AudioTracks[i].DrumNotes.RemoveAt(newNoteCount);
                             }
                         }
                     }
