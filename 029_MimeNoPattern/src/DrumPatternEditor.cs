@@ -53,7 +53,7 @@ namespace MimeNo.Pattern
         /// <summary>
         /// 是否可以进行重绘
         /// </summary>
-        public bool Initializationed { get; set; } = false;
+        public bool Initialized { get; set; } = false;
 
         /// <summary>
         /// 获取或设置是否能触发重绘事件
@@ -717,7 +717,7 @@ namespace MimeNo.Pattern
                         ToList();
 
                 // With no instrument list the method returns early. No DrumChanged is raised and
-                // Initializationed stays false.
+                // Initialized stays false.
                 if(defaultInstruments == null)
                     return;
 
@@ -747,7 +747,7 @@ namespace MimeNo.Pattern
             // notice.
             this.DrumChanged?.Invoke(this, EventArgs.Empty);
 
-            Initializationed = true;
+            Initialized = true;
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace MimeNo.Pattern
 
             // Default tracks are loaded first, so the pattern has instruments before the file's
             // steps are applied.
-            if(!this.Initializationed)
+            if(!this.Initialized)
             {
                 this.LoadDefaultDrum("drums.json", isRhythm);
             }
