@@ -262,18 +262,18 @@ namespace MimeNo.Pattern
         /// <summary>
         /// 鼓编辑器类
         /// </summary>
-        /// <param name="stepcount">节奏有几步,比如一个节奏1/8</param>
+        /// <param name="beatCount">节奏有几步,比如一个节奏1/8</param>
         /// <param name="tempo">节奏数</param>
         public
         DrumPatternEditor(
-                                 int stepcount,
+                                 int beatCount,
                                  int tempo
                                  )
         {
             // PlayingAction is passed in so that playback events from the pattern are raised again
             // as this editor's PlayingEvent.
             _pattern = new DrumPattern(
-                                                 stepcount,
+                                                 beatCount,
                                                  PlayingAction
             );
 
