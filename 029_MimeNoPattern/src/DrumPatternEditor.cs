@@ -610,23 +610,23 @@ namespace MimeNo.Pattern
                     sampleProvider);
                 // This is a byte count for a tenth of a second. At 44100 Hz stereo 32-bit float,
                 // 352800 bytes per second gives 35280 bytes per block.
-                int bufferLengthInMs = (int)(sampleProvider.WaveFormat.AverageBytesPerSecond * 0.1);
+                int bytesPerBlock = (int)(sampleProvider.WaveFormat.AverageBytesPerSecond * 0.1);
                 // This holds the total bytes still to write, for example 5.76 * 352800 = 2032128.
-                int remainingLengthInSeconds = (int)(waveLengthInSeconds *
+                int remainingBytes = (int)(waveLengthInSeconds *
                                            sampleProvider.WaveFormat.AverageBytesPerSecond);
 
                 // The sample provider pads every read with silence, so each block is full and the
                 // file length depends only on this count, not on where the pattern ends.
-                while(remainingLengthInSeconds > 0)
+                while(remainingBytes > 0)
                 {
-                    int bytesToCopy = Math.Min(remainingLengthInSeconds,
-                        bufferLengthInMs);
+                    int bytesToCopy = Math.Min(remainingBytes,
+                        bytesPerBlock);
                     byte[] buffer = new byte[bytesToCopy];
-                    int nTemp = provider.Read(buffer, 0, buffer.Length);
-                    writer.Write(buffer, 0, nTemp);
+                    int bytesRead = provider.Read(buffer, 0, buffer.Length);
+                    writer.Write(buffer, 0, bytesRead);
                     // Math.Min shortens the last block, so exactly the computed number of bytes is
                     // written.
-                    remainingLengthInSeconds -= bytesToCopy;
+                    remainingBytes -= bytesToCopy;
                 }
             }
             // The provider is rewound after the writer has closed.
