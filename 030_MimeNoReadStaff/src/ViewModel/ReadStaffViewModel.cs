@@ -63,9 +63,9 @@ namespace MimeNo.ReadStaff.ViewModel
         }
 
         /// <summary>
-        /// Defines the _file
+        /// Defines the _pianoFile
         /// </summary>
-        private string _file;
+        private string _pianoFile;
 
         /// <summary>
         /// Defines the _curMusicElements
@@ -151,15 +151,15 @@ namespace MimeNo.ReadStaff.ViewModel
         /// </summary>
         public string PianoFile
         {
-            get => _file;
+            get => _pianoFile;
             set
             {
-                if (string.Equals(_file, value, StringComparison.Ordinal))
+                if (string.Equals(_pianoFile, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                _file = value;
+                _pianoFile = value;
                 OnPropertyChanged(nameof(PianoFile));
             }
         }
