@@ -406,20 +406,20 @@ namespace MimeNo.ReadStaff.ViewModel
         {
             // Only the first .txt file is read. If there is none, GetPitches receives null,
             // File.Exists returns false, and no single tones are loaded.
-            var audioFiles = GetPitches(files.FirstOrDefault(t => t.EndsWith("txt", StringComparison.OrdinalIgnoreCase)));
-            var toneGroups = files.Where(t => Path.GetFileName(t).StartsWith("0")).ToArray();
+            var pitches = GetPitches(files.FirstOrDefault(t => t.EndsWith("txt", StringComparison.OrdinalIgnoreCase)));
+            var toneAudioFiles = files.Where(t => Path.GetFileName(t).StartsWith("0")).ToArray();
             // The i-th pitch is paired with the i-th file whose name starts with "0", so the order
             // of the files list matters. Pitches beyond the number of such files get an empty
             // audio path.
-            for (var i = 0; i < audioFiles.Length; i++)
+            for (var i = 0; i < pitches.Length; i++)
             {
                 var audioFile = string.Empty;
-                if (i < toneGroups.Length)
+                if (i < toneAudioFiles.Length)
                 {
-                    audioFile = toneGroups[i];
+                    audioFile = toneAudioFiles[i];
                 }
 
-                var me = new MusicElement(audioFile, "", audioFiles[i], GetSingNames(audioFiles[i]), CreateScore(audioFiles[i]), false);
+                var me = new MusicElement(audioFile, "", pitches[i], GetSingNames(pitches[i]), CreateScore(pitches[i]), false);
                 AllMusicElements.Add(me);
             }
         }
