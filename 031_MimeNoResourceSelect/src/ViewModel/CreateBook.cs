@@ -12,7 +12,7 @@ namespace MimeNo.ResourceSelect.ViewModel
     /// </summary>
     public class CreateBook : NotificationObject
     {
-        private string dh;
+        private string _name;
         private List<string> _lstUnits;
 
         public static CreateBook FromVolume(Volume volume)
@@ -26,15 +26,15 @@ namespace MimeNo.ResourceSelect.ViewModel
 
         public string Name
         {
-            get => dh;
+            get => _name;
             set
             {
-                if (string.Equals(dh, value))
+                if (string.Equals(_name, value))
                 {
                     return;
                 }
 
-                dh = value;
+                _name = value;
                 OnPropertyChanged(nameof(Name));
             }
         }
