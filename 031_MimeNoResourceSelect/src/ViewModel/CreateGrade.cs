@@ -16,7 +16,7 @@ namespace MimeNo.ResourceSelect.ViewModel
     /// </summary>
     public class CreateGrade : NotificationObject
     {
-        private string dl;
+        private string _name;
         private List<CreateBook> _lstBooks;
 
         public static CreateGrade FromCreatingBasicInfo(CreatingBasicInfo creatingBasicInfo)
@@ -30,15 +30,15 @@ namespace MimeNo.ResourceSelect.ViewModel
 
         public string Name
         {
-            get => dl;
+            get => _name;
             set
             {
-                if (string.Equals(dl, value))
+                if (string.Equals(_name, value))
                 {
                     return;
                 }
 
-                dl = value;
+                _name = value;
                 OnPropertyChanged(nameof(Name));
             }
         }
