@@ -9,102 +9,102 @@ namespace MimeNo.ResourceSelect.ViewModel
     /// </summary>
     public class FileSource : NotificationObject
     {
-        private string dq = string.Empty;
+        private string _title = string.Empty;
 
-        private SourceType dr;
+        private SourceType _sourceType;
 
-        private string ds = string.Empty;
+        private string _path = string.Empty;
 
-        private string dt = string.Empty;
+        private string _description = string.Empty;
 
-        private string du;
+        private string _iconPath;
 
         /// <summary>
         /// Starts unchecked rather than null, so a bound check box begins cleared instead of
         /// indeterminate.
         /// </summary>
-        private bool? dv = false;
+        private bool? _isChecked = false;
         
-        private bool dw;
+        private bool _isNetSource;
 
         public string Title
         {
-            get => dq;
+            get => _title;
             set
             {
-                if (string.Equals(dq, value))
+                if (string.Equals(_title, value))
                 {
                     return;
                 }
 
-                dq = value;
+                _title = value;
                 OnPropertyChanged(nameof(Title));
             }
         }
 
         public SourceType SourceType
         {
-            get => dr;
+            get => _sourceType;
             set
             {
-                if (dr == value)
+                if (_sourceType == value)
                 {
                     return;
                 }
 
-                dr = value;
+                _sourceType = value;
                 OnPropertyChanged(nameof(SourceType));
             }
         }
 
         public string Path
         {
-            get => ds;
+            get => _path;
             set
             {
-                if (string.Equals(ds, value))
+                if (string.Equals(_path, value))
                 {
                     return;
                 }
 
-                ds = value;
+                _path = value;
                 OnPropertyChanged(nameof(Path));
             }
         }
 
         public string Description
         {
-            get => dt;
+            get => _description;
             set
             {
-                if (string.Equals(dt, value))
+                if (string.Equals(_description, value))
                 {
                     return;
                 }
 
-                dt = value;
+                _description = value;
                 OnPropertyChanged(nameof(Description));
             }
         }
 
         public string IconPath
         {
-            get => du;
+            get => _iconPath;
             set
             {
-                if (string.Equals(du, value))
+                if (string.Equals(_iconPath, value))
                 {
                     return;
                 }
 
-                du = value;
+                _iconPath = value;
                 OnPropertyChanged(nameof(IconPath));
             }
         }
 
         public bool? IsChecked
         {
-            get => dv;
+            get => _isChecked;
             set
             {
                 // Equals on boxed bool? values treats two nulls as equal, so setting null twice
@@ -114,7 +114,7 @@ namespace MimeNo.ResourceSelect.ViewModel
                     return;
                 }
 
-                dv = value;
+                _isChecked = value;
                 OnPropertyChanged(nameof(IsChecked));
             }
         }
@@ -124,15 +124,15 @@ namespace MimeNo.ResourceSelect.ViewModel
         /// </summary>
         public bool IsNetSource
         {
-            get => dw;
+            get => _isNetSource;
             set
             {
-                if (dw == value)
+                if (_isNetSource == value)
                 {
                     return;
                 }
 
-                dw = value;
+                _isNetSource = value;
                 OnPropertyChanged(nameof(IsNetSource));
             }
         }
