@@ -17,69 +17,69 @@ namespace MimeNo.ResourceSelect.ViewModel
         /// Id, ParentId and Name start empty rather than null, so comparisons and bindings see a
         /// string from the start.
         /// </summary>
-        private string dx = string.Empty;
+        private string _id = string.Empty;
 
-        private string dy = string.Empty;
+        private string _parentId = string.Empty;
 
-        private string dz = string.Empty;
+        private string _name = string.Empty;
 
-        private ImageSource _strIcon;
+        private ImageSource _icon;
 
         public string Id
         {
-            get => dx;
+            get => _id;
             set
             {
-                if (string.Equals(dx, value))
+                if (string.Equals(_id, value))
                 {
                     return;
                 }
 
-                dx = value;
+                _id = value;
                 OnPropertyChanged(nameof(Id));
             }
         }
 
         public string ParentId
         {
-            get => dy;
+            get => _parentId;
             set
             {
-                if (string.Equals(dy, value))
+                if (string.Equals(_parentId, value))
                 {
                     return;
                 }
 
-                dy = value;
+                _parentId = value;
                 OnPropertyChanged(nameof(ParentId));
             }
         }
 
         public string Name
         {
-            get => dz;
+            get => _name;
             set
             {
-                if (string.Equals(dz, value))
+                if (string.Equals(_name, value))
                 {
                     return;
                 }
 
-                dz = value;
+                _name = value;
                 OnPropertyChanged(nameof(Name));
             }
         }
 
         public ImageSource Icon
         {
-            get => _strIcon;
+            get => _icon;
             set
             {
                 // Reference inequality: assigning another ImageSource instance with the same
                 // picture still notifies.
-                if (_strIcon != value)
+                if (_icon != value)
                 {
-                    _strIcon = value;
+                    _icon = value;
                     OnPropertyChanged(nameof(Icon));
                 }
             }
