@@ -11,22 +11,22 @@ namespace MimeNo.ResourceSelect.ViewModel
     /// </summary>
     public class MyResource : NotificationObject
     {
-        private string ea = string.Empty;
+        private string _id = string.Empty;
 
-        private string eb = string.Empty;
+        private string _parentId = string.Empty;
 
-        private string ec = string.Empty;
+        private string _name = string.Empty;
 
-        private bool ed;
+        private bool _isFile;
 
-        private string ee = string.Empty;
+        private string _ext = string.Empty;
 
-        private ImageSource ef;
+        private ImageSource _icon;
 
         /// <summary>
         /// FileName alone starts as null, while the other strings start empty.
         /// </summary>
-        private string eg;
+        private string _fileName;
 
         /// <summary>
         /// Only Id, Name and Ext are filled; ParentId, IsFile, Icon and FileName keep their
@@ -44,107 +44,107 @@ namespace MimeNo.ResourceSelect.ViewModel
 
         public string Id
         {
-            get => ea;
+            get => _id;
             set
             {
-                if (string.Equals(ea, value))
+                if (string.Equals(_id, value))
                 {
                     return;
                 }
 
-                ea = value;
+                _id = value;
                 OnPropertyChanged(nameof(Id));
             }
         }
 
         public string ParentId
         {
-            get => eb;
+            get => _parentId;
             set
             {
-                if (string.Equals(eb, value))
+                if (string.Equals(_parentId, value))
                 {
                     return;
                 }
 
-                eb = value;
+                _parentId = value;
                 OnPropertyChanged(nameof(ParentId));
             }
         }
 
         public string Name
         {
-            get => ec;
+            get => _name;
             set
             {
-                if (string.Equals(ec, value))
+                if (string.Equals(_name, value))
                 {
                     return;
                 }
 
-                ec = value;
+                _name = value;
                 OnPropertyChanged(nameof(Name));
             }
         }
 
         public bool IsFile
         {
-            get => ed;
+            get => _isFile;
             set
             {
-                if (ed == value)
+                if (_isFile == value)
                 {
                     return;
                 }
 
-                ed = value;
+                _isFile = value;
                 OnPropertyChanged(nameof(IsFile));
             }
         }
 
         public string Ext
         {
-            get => ee;
+            get => _ext;
             set
             {
-                if (string.Equals(ee, value))
+                if (string.Equals(_ext, value))
                 {
                     return;
                 }
 
-                ee = value;
+                _ext = value;
                 OnPropertyChanged(nameof(Ext));
             }
         }
 
         public ImageSource Icon
         {
-            get => ef;
+            get => _icon;
             set
             {
                 // Object.Equals falls back to reference equality unless the ImageSource type
                 // overrides it.
-                if (Equals(ef, value))
+                if (Equals(_icon, value))
                 {
                     return;
                 }
 
-                ef = value;
+                _icon = value;
                 OnPropertyChanged(nameof(Icon));
             }
         }
 
         public string FileName
         {
-            get => eg;
+            get => _fileName;
             set
             {
-                if (string.Equals(eg, value))
+                if (string.Equals(_fileName, value))
                 {
                     return;
                 }
 
-                eg = value;
+                _fileName = value;
                 OnPropertyChanged(nameof(FileName));
             }
         }
