@@ -166,17 +166,17 @@ namespace MimeNo.ResourceSelect.View
             }
         }
 
-        private string _strUnits = null;
+        private string _currentChapter = null;
         public string CurrentChapter
         {
-            get => _strUnits;
+            get => _currentChapter;
             set
             {
-                if (string.Equals(_strUnits, value, StringComparison.Ordinal))
+                if (string.Equals(_currentChapter, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                _strUnits = value; RaisePropertyChanged("CurrentChapter");
+                _currentChapter = value; RaisePropertyChanged("CurrentChapter");
             }
         }
 
