@@ -695,11 +695,11 @@ namespace MimeNo.ResourceSelect.View
                 myResource.Name = file.Name.Substring(0, intLastIndex);
                 myResource.Ext = strExtName.Substring(1);
                 myResource.IsFile = true;
-                FileTypeInfo xjFileType = FileTypeMap.GetFileType(strExtName);
+                FileTypeInfo fileType = FileTypeMap.GetFileType(strExtName);
                 //根据扩展名返回图片
-                if (ResourceSelectModule.FileTypeMappingImgs.Value.ContainsKey(xjFileType))
+                if (ResourceSelectModule.FileTypeMappingImgs.Value.ContainsKey(fileType))
                 {
-                    System.Windows.Media.Imaging.BitmapImage imgIcon = ResourceSelectModule.FileTypeMappingImgs.Value[xjFileType];
+                    System.Windows.Media.Imaging.BitmapImage imgIcon = ResourceSelectModule.FileTypeMappingImgs.Value[fileType];
                     if (imgIcon != null)
                     {
                         myResource.Icon = imgIcon;
@@ -892,10 +892,10 @@ namespace MimeNo.ResourceSelect.View
                 // The server name may carry an extension. It is stripped for display, and Ext is
                 // kept separately so the download cache name can be rebuilt as Name + "." + Ext.
                 item.Name = Path.GetFileNameWithoutExtension(item.Name);
-                FileTypeInfo xjFileType = FileTypeMap.GetFileType(item.Ext);
-                if (ResourceSelectModule.FileTypeMappingImgs.Value.ContainsKey(xjFileType))
+                FileTypeInfo fileType = FileTypeMap.GetFileType(item.Ext);
+                if (ResourceSelectModule.FileTypeMappingImgs.Value.ContainsKey(fileType))
                 {
-                    item.Icon = ResourceSelectModule.FileTypeMappingImgs.Value[xjFileType];
+                    item.Icon = ResourceSelectModule.FileTypeMappingImgs.Value[fileType];
                     continue;
                 }
                 ImageSource iconWithExtension = IconManager.GetIconWithExtension(item.Ext);
