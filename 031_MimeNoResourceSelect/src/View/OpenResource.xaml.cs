@@ -706,8 +706,7 @@ namespace MimeNo.ResourceSelect.View
                     }
                     else
                     {
-                        ImageSource iconWithExtension = IconManager.GetIconWithExtension(myResource.Ext);
-                        myResource.Icon = iconWithExtension;
+                        myResource.Icon = IconManager.GetIconWithExtension(myResource.Ext);
                     }
                     MyResources.Add(myResource);
                 }
@@ -898,8 +897,7 @@ namespace MimeNo.ResourceSelect.View
                     item.Icon = ResourceSelectModule.FileTypeMappingImgs.Value[fileType];
                     continue;
                 }
-                ImageSource iconWithExtension = IconManager.GetIconWithExtension(item.Ext);
-                item.Icon = iconWithExtension;
+                item.Icon = IconManager.GetIconWithExtension(item.Ext);
             }
             return lstMyResource;
         }
