@@ -720,7 +720,7 @@ namespace MimeNo.ResourceSelect.View
         /// <returns></returns>
         private static bool IsValidDirectory(DirectoryInfo dir)
         {
-            bool isValidFile = true;
+            bool isValidDirectory = true;
             try
             {
                 // Hidden folders and recycle-bin or system folders are skipped. Name comparison is
@@ -731,14 +731,14 @@ namespace MimeNo.ResourceSelect.View
                  || dir.Name == "$RECYCLE.BIN" || dir.Name == "$WINDOWS.~BT" || dir.Name == "$Windows.~WS"
                  || dir.Name == "System Volume Information")
                 {
-                    isValidFile = false;
+                    isValidDirectory = false;
                 }
             }
             catch
             {
-                isValidFile = false;
+                isValidDirectory = false;
             }
-            return isValidFile;
+            return isValidDirectory;
         }
 
         /// <summary>
