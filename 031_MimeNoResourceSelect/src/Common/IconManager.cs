@@ -16,7 +16,7 @@ namespace MimeNo.ResourceSelect.Common
         /// Cache key for the shared folder icon; the question marks cannot appear in a real
         /// extension, so it never clashes with a file type.
         /// </summary>
-        const string Folderspecialnameasext = "?FOLDER?";
+        const string FolderSpecialNameAsExt = "?FOLDER?";
         /// <summary>
         /// Local icons are cached by extension and created on first use; the dictionary is not
         /// locked, so calls are expected on the UI thread.
@@ -53,9 +53,9 @@ namespace MimeNo.ResourceSelect.Common
                 {
                     // All folders share one icon, so the first folder looked up fills the cache
                     // for every later folder.
-                    if (string.Compare(ext, Lnkext, true) != 0 && _dicExtImages.Value.ContainsKey(Folderspecialnameasext))
+                    if (string.Compare(ext, Lnkext, true) != 0 && _dicExtImages.Value.ContainsKey(FolderSpecialNameAsExt))
                     {
-                        return _dicExtImages.Value[Folderspecialnameasext];
+                        return _dicExtImages.Value[FolderSpecialNameAsExt];
                     }
 
                     BitmapSource bitmapSource = IconTools.GetImgIconForFile(strFilePath, size, isDir);
@@ -68,7 +68,7 @@ namespace MimeNo.ResourceSelect.Common
                         // A path that is neither folder nor file still gets its icon returned, but
                         // it is not cached.
                         if (Directory.Exists(strFilePath))
-                            _dicExtImages.Value.Add(Folderspecialnameasext, bitmapSource);
+                            _dicExtImages.Value.Add(FolderSpecialNameAsExt, bitmapSource);
                         else if (File.Exists(strFilePath))
                             _dicExtImages.Value.Add(ext, bitmapSource);
                     }
