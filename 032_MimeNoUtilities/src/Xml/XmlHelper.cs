@@ -242,8 +242,7 @@ namespace MimeNo.Utilities.Xml
             XDeclaration dec = new XDeclaration("1.0", "utf-8", null);//创建第一行的文档声明
             xmlDoc.Declaration = dec;
 
-            XElement xmlXLogDetail = new XElement(rootName);
-            xmlDoc.Add(xmlXLogDetail);
+            xmlDoc.Add(new XElement(rootName));
             try
             {
                 xmlDoc.Save(filePath);
