@@ -75,7 +75,7 @@ namespace MimeNo.VideoPlayer
             }
         }
 
-        private void VlcMediaPlayer_OnPlayStatusChanged(object sender, EventArgs e)
+        private void FfmeMediaPlayer_OnPlayStatusChanged(object sender, EventArgs e)
         {
             // Every status other than Play pauses the rotation, so the picture only turns while
             // audio is actually playing.
