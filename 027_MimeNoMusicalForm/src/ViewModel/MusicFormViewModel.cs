@@ -1016,18 +1016,18 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
                 // In config mode only the first xml and txt files are used. Wav files keep the
                 // order given and are not sorted.
                 var xmlFile = filesList.FirstOrDefault(t => t.EndsWith("xml", StringComparison.OrdinalIgnoreCase));
-                var txbFile = filesList.FirstOrDefault(t => t.EndsWith("txt", StringComparison.OrdinalIgnoreCase));
+                var txtFile = filesList.FirstOrDefault(t => t.EndsWith("txt", StringComparison.OrdinalIgnoreCase));
                 var wavFilesList = filesList.Where(t => t.EndsWith("wav", StringComparison.OrdinalIgnoreCase)).ToList();
 
                 // Splits cannot be built without a config file.
-                if (string.IsNullOrWhiteSpace(txbFile))
+                if (string.IsNullOrWhiteSpace(txtFile))
                 {
                     throw new FriendlyMessageException("分段唱功能异常.", "没有找到分段切分数据.");
                 }
 
                 // Only the text between the first and second '|' is used, split on commas;
                 // "x|Verse-1-4,Chorus-5-8" yields two entries. A file without '|' throws here.
-                var configs = File.ReadAllText(txbFile).Split('|')[1].Split(',').ToList();
+                var configs = File.ReadAllText(txtFile).Split('|')[1].Split(',').ToList();
 
                 Load(xmlFile, configs, wavFilesList);
             }
