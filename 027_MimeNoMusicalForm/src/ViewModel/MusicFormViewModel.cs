@@ -875,15 +875,15 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
         //第二层
         makePathBuilder.AppendFormat("\\{0}", strName);
 
-        var strMakePath02 = makePathBuilder.ToString();
+        var folderPath = makePathBuilder.ToString();
         makePathBuilder.Clear();
 
-        if (!Directory.Exists(strMakePath02))
+        if (!Directory.Exists(folderPath))
         {
-            Directory.CreateDirectory(strMakePath02);
+            Directory.CreateDirectory(folderPath);
         }
 
-        return strMakePath02;
+        return folderPath;
     }
 
     /// <summary>
