@@ -117,7 +117,7 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
     /// Keeps only ASCII letters, digits, CJK ideographs and whitespace, so titles and file names
     /// can be used as file names.
     /// </summary>
-    private const string Regex = "[^a-zA-Z0-9\\u4e00-\\u9fa5\\s]";
+    private const string InvalidNameCharsPattern = "[^a-zA-Z0-9\\u4e00-\\u9fa5\\s]";
 
     #endregion
 
@@ -779,7 +779,7 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
             {
                 return;
             }
-            var splitName = System.Text.RegularExpressions.Regex.Replace(Path.GetFileNameWithoutExtension(fileName), Regex, "") + $"{barSplitViewModel.StartBar}{barSplitViewModel.EndBar}";
+            var splitName = System.Text.RegularExpressions.Regex.Replace(Path.GetFileNameWithoutExtension(fileName), InvalidNameCharsPattern, "") + $"{barSplitViewModel.StartBar}{barSplitViewModel.EndBar}";
             var destFile = destFolder + $@"\{splitName}.xml";
 
             if (File.Exists(destFile))
@@ -846,7 +846,7 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
             // the query itself is parallel.
             foreach (var item in barSplits.AsParallel())
             {
-                var splitName = System.Text.RegularExpressions.Regex.Replace(item.Title, Regex, "");
+                var splitName = System.Text.RegularExpressions.Regex.Replace(item.Title, InvalidNameCharsPattern, "");
                 // The file name is the cleaned title followed by start and end bar. An existing
                 // file is reused as is rather than exported again.
                 var destFile = Path.Combine(destFolder, $"{splitName}{item.StartBar}{item.EndBar}.xml");
