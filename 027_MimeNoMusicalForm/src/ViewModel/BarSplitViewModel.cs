@@ -54,8 +54,8 @@ namespace MimeNo.MusicalForm.ViewModel
 
 			this.UnLoadCommand = new DelegateCommand(this.UnLoad);
 
-			this.ScorePlayer.PlayStarted += MidiPlayer_PlayStarted;
-			this.ScorePlayer.Stopped += MidiPlayer_Stopped;
+			this.ScorePlayer.PlayStarted += ScorePlayer_PlayStarted;
+			this.ScorePlayer.Stopped += ScorePlayer_Stopped;
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace MimeNo.MusicalForm.ViewModel
 		/// Recording is requested from the player's start event rather than from StartRecord, so it
 		/// begins with actual playback.
 		/// </summary>
-		private void MidiPlayer_PlayStarted(object? sender, EventArgs e)
+		private void ScorePlayer_PlayStarted(object? sender, EventArgs e)
 		{
 			if (this._needRecord) {
 				this.RequestStartRecord?.Invoke(this, EventArgs.Empty);
@@ -92,7 +92,7 @@ namespace MimeNo.MusicalForm.ViewModel
 		/// </summary>
 		private void StopRecord() => this.StopBeatAndAudio();
 
-		private void MidiPlayer_Stopped(object? sender, EventArgs e)
+		private void ScorePlayer_Stopped(object? sender, EventArgs e)
 		{
 			if (this._needRecord) {
 				this.RequestStopRecording?.Invoke(this, EventArgs.Empty);
