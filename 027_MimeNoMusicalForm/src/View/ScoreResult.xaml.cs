@@ -48,12 +48,12 @@ namespace MimeNo.MusicalForm.View {
         /// </summary>
         public static async Task ShowAsDialog(double totalScore, double pitchScore,
             double rhythmScore, double tempoScore, double emotionScore, double completeScore) {
-            var contrl = new ScoreResult(totalScore, pitchScore,
+            var control = new ScoreResult(totalScore, pitchScore,
                 rhythmScore, tempoScore, emotionScore, completeScore);
-            var msgVm = MessageBoxManager.Default.ShowCustomizeMessageBox(contrl);
+            var msgVm = MessageBoxManager.Default.ShowCustomizeMessageBox(control);
             // Set after the box is shown because it needs msgVm. Until then CloseCommand does
             // nothing, since it only invokes CloseAction.
-            contrl.CloseAction = () => {
+            control.CloseAction = () => {
                 MessageBoxManager.Default.CloseMessageBox(msgVm);
             };
             //阻碍并等待MessageBox关闭
