@@ -40,7 +40,7 @@ public class WavePitchForm : Canvas
     /// ModWidth 40 is 80 px.
     /// </summary>
     public double BeatLength = 960;
-    private int _notifyNumber;//决定声部半音移位
+    private int _voiceShift;//决定声部半音移位
     public System.Drawing.SolidBrush BackGround = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 250, 250, 250));/// 整体背景颜色
     private bool _redraw = true;
     private SolidColorBrush _rectbrush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(20, 200, 90, 43));
@@ -84,9 +84,9 @@ public class WavePitchForm : Canvas
         {
             SetValue(VoiceTypeProperty, value);
             // Shifts by whole octaves: each VoiceType step moves every note 12 rows up. Only this
-            // CLR setter updates the shift; SetValue or a binding leaves _notifyNumber as it was,
+            // CLR setter updates the shift; SetValue or a binding leaves _voiceShift as it was,
             // 0 at start.
-            this._notifyNumber = value * 12;//决定声部半音移位
+            this._voiceShift = value * 12;//决定声部半音移位
             this._redraw = true;
             this.InvalidateVisual();
         }
@@ -206,7 +206,7 @@ public class WavePitchForm : Canvas
                 var x = note.AbsoluteTime * ModWidth * 2 / BeatLength;
                 // Higher notes sit nearer the top; NoteStart maps to the bottom row NoteCount - 1
                 // before the voice shift.
-                var y = (ControlsConstant.NoteCount - 1 - note.NoteNumber - _notifyNumber + ControlsConstant.NoteStart)
+                var y = (ControlsConstant.NoteCount - 1 - note.NoteNumber - _voiceShift + ControlsConstant.NoteStart)
                                 * ModHeight;
                 var w = note.NoteLength * ModWidth * 2 / BeatLength;
                 var rect = new Rect(x, y, w, ModHeight);
