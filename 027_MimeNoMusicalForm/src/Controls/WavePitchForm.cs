@@ -238,8 +238,8 @@ public class WavePitchForm : Canvas
 
         // A column spans _beatCountPerStaff beats of 2 × ModWidth each; dots start at the first
         // column edge, not at 0.
-        var widthModmber = (int)(Width / (_beatCountPerStaff * ModWidth * 2));//列数
-        for (int i = 0; i < widthModmber; i++)
+        var columnCount = (int)(Width / (_beatCountPerStaff * ModWidth * 2));//列数
+        for (int i = 0; i < columnCount; i++)
         {
             var p2 = new System.Windows.Point((i + 1) * ModWidth * this._beatCountPerStaff * 2, 5);
 
