@@ -168,7 +168,7 @@ public class WavePitchForm : Canvas
                     System.Windows.Media.Color cr = brush.Color;
                     this.BackGround = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(cr.A, cr.R, cr.G, cr.B));
                 }
-                gs.FillRectangle(this.BackGround, new System.Drawing.RectangleF(0, 0, (float)img.Width, (float)img.Height));                
+                gs.FillRectangle(this.BackGround, new System.Drawing.RectangleF(0, 0, img.Width, img.Height));                
             
                 OnDrawLine(gs);//绘制背景网格
                 
