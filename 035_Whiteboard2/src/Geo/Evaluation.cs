@@ -1,4 +1,4 @@
-// Namespace imported by Welbero.cs; no type in it is used.
+// Namespace imported by CommandStack.cs; no type in it is used.
 namespace Whiteboard2.Geo.Evaluation
 {
 }
