@@ -38,9 +38,9 @@ namespace Whiteboard2.Stroke.Geo
             get
             {
                 // Any language other than "en" falls back to the Chinese description.
-                string modoeType = StaticFields.GetCurLanguageType();
+                string languageType = StaticFields.GetCurLanguageType();
 
-                if (modoeType == "en")
+                if (languageType == "en")
                 {
                     return DescriptionEn;
                 }
