@@ -120,7 +120,7 @@ namespace Whiteboard2.Stroke.Geo
         /// Reads a template element whose single "TKey" attribute fills both descriptions. Unlike
         /// Load, it sets no shape name, flags or snap points.
         /// </summary>
-        public void LoadSharp(XmlElement xe)
+        public void LoadShape(XmlElement xe)
         {
             this.DescriptionCh = xe.GetAttribute("TKey");
             this.DescriptionEn = this.DescriptionCh;
