@@ -154,9 +154,9 @@ namespace Whiteboard2.WbPlugIn
         /// <summary>
         /// Picking a shape also checks the radio button, which unchecks the others in its group.
         /// </summary>
-        private void GeoSelected(OneShape sharp)
+        private void GeoSelected(OneShape shape)
         {
-            SelectedShape = sharp;
+            SelectedShape = shape;
             _popup.IsOpen = false;
             _radioButton.IsChecked = true;
         }
