@@ -240,12 +240,12 @@ namespace Whiteboard2.Stroke.Geo
                 Y = ptp2.Y - 5f,
             };
 
-            var ppp = new Pen()
+            var barbPen = new Pen()
             {
                 Brush = pen.Brush,
                 Thickness = pen.Thickness * 0.99,
             };
-            ppp.Freeze();
+            barbPen.Freeze();
             PathGeometry pg = new PathGeometry();
             PathFigure pf = new PathFigure();
             pg.Figures.Add(pf);
@@ -267,7 +267,7 @@ namespace Whiteboard2.Stroke.Geo
             // show.
             Brush b = new SolidColorBrush(new Color());
             b.Freeze();
-            dc.DrawGeometry(b, ppp, pg);
+            dc.DrawGeometry(b, barbPen, pg);
             // Pops the rotation so later drawing on dc does not inherit it.
             dc.Pop();
         }
@@ -312,12 +312,12 @@ namespace Whiteboard2.Stroke.Geo
                 X = ptp1.X + 12f,
                 Y = ptp1.Y - 5f,
             };
-            var ppp = new Pen()
+            var barbPen = new Pen()
             {
                 Brush = pen.Brush,
                 Thickness = pen.Thickness * 0.99,
             };
-            ppp.Freeze();
+            barbPen.Freeze();
             PathGeometry pg = new PathGeometry();
             PathFigure pf = new PathFigure();
             pg.Figures.Add(pf);
@@ -335,7 +335,7 @@ namespace Whiteboard2.Stroke.Geo
             pf.Segments.Add(ls2);
             Brush b = new SolidColorBrush(new Color());
             b.Freeze();
-            dc.DrawGeometry(b, ppp, pg);
+            dc.DrawGeometry(b, barbPen, pg);
             dc.Pop();
         }
         /// <summary>
@@ -379,12 +379,12 @@ namespace Whiteboard2.Stroke.Geo
                 X = ptp1.X + 12f,
                 Y = ptp1.Y - 5f,
             };
-            var ppp = new Pen()
+            var barbPen = new Pen()
             {
                 Brush = pen.Brush,
                 Thickness = pen.Thickness * 0.99,
             };
-            ppp.Freeze();
+            barbPen.Freeze();
             PathGeometry pg = new PathGeometry();
             PathFigure pf = new PathFigure();
             pg.Figures.Add(pf);
@@ -402,7 +402,7 @@ namespace Whiteboard2.Stroke.Geo
             pf.Segments.Add(ls2);
             Brush b = new SolidColorBrush(new Color());
             b.Freeze();
-            dc.DrawGeometry(b, ppp, pg);
+            dc.DrawGeometry(b, barbPen, pg);
             // Popping the first rotation before pushing the second keeps the two angles from
             // combining.
             dc.Pop();
@@ -440,7 +440,7 @@ namespace Whiteboard2.Stroke.Geo
             };
             pf.Segments.Add(ls2);
             // Reuses the transparent fill and the barb pen from the first arrow.
-            dc.DrawGeometry(b, ppp, pg);
+            dc.DrawGeometry(b, barbPen, pg);
             dc.Pop();
         }
         public void DrawDotLine(DrawingAttributesExt attr,
