@@ -51,7 +51,7 @@ namespace Whiteboard2
                 "StrokeSize",
                 typeof(double),
                 typeof(ToolBox),
-                new PropertyMetadata((double)0d));
+                new PropertyMetadata(0d));
         /// <summary>
         /// Two-way bound to the slider's StrokeSize once the template is applied; defaults to 0.
         /// </summary>
@@ -106,7 +106,7 @@ namespace Whiteboard2
                 "ButtonWidth",
                 typeof(double),
                 typeof(ToolBox),
-                new PropertyMetadata((double)56d));
+                new PropertyMetadata(56d));
         public double ButtonWidth
         {
             get { return (double)GetValue(ButtonWidthProperty); }
@@ -118,7 +118,7 @@ namespace Whiteboard2
                 "ButtonHeight",
                 typeof(double),
                 typeof(ToolBox),
-                new PropertyMetadata((double)56d));
+                new PropertyMetadata(56d));
         public double ButtonHeight
         {
             get { return (double)GetValue(ButtonHeightProperty); }
