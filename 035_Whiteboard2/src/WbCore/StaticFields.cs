@@ -39,8 +39,7 @@ namespace Whiteboard2.WbCore
             double y1 = pt1.Y;
             double x2 = pt2.X;
             double y2 = pt2.Y;
-            double distance = Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1));
-            return distance;
+            return Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1));
         }
         /// <summary>
         /// 获得与边界大小的相对位置
