@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Music.Common2;
 using Music.Exceptions;
 using Music.Http2;
+using Newtonsoft.Json;
 
 namespace Music.HttpClient2
 {
@@ -62,26 +63,7 @@ namespace Music.HttpClient2
         public bool Register(string userId, string userName, string phoneMd5, string company)
         {
             return HttpHelper.HttpPostJson<bool>(_serviceUrls.ServiceAddress + "/assist/user/quadeno/register",
-                "{\"userId\":\"" + JsonEscape(userId) + "\",\"username\":\"" + JsonEscape(userName) + "\",\"phoneMd5\":\"" + JsonEscape(phoneMd5) + "\",\"company\":\"" + JsonEscape(company) + "\"}", _tokenBox.Token, 300000);
-        }
-
-        private static string JsonEscape(string value)
-        {
-            if (value == null) return string.Empty;
-            var sb = new StringBuilder();
-            foreach (var c in value)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    default:
-                        if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        else sb.Append(c);
-                        break;
-                }
-            }
-            return sb.ToString();
+                "{\"userId\":" + JsonConvert.ToString(userId ?? string.Empty) + ",\"username\":" + JsonConvert.ToString(userName ?? string.Empty) + ",\"phoneMd5\":" + JsonConvert.ToString(phoneMd5 ?? string.Empty) + ",\"company\":" + JsonConvert.ToString(company ?? string.Empty) + "}", _tokenBox.Token, 300000);
         }
 
         public Task<bool> BindBookAsync(string versionId)
