@@ -94,6 +94,16 @@ namespace Tests.Model
         }
 
         [Fact]
+        public void NoteClone_WithoutSlur_KeepsTheTrackTransposition()
+        {
+            var score = ScoreGenerate.CreateScore(Codes);
+            score.Tracks[0].TranspositionPitch = 2;
+            var note = score.Tracks[0].Staffs[0].Bars[0].Voices[0].Beats[0].Notes[0];
+
+            Assert.Equal(46, note.Clone().RealValue);
+        }
+
+        [Fact]
         public void ToXmlText_WritesMusicXml30WithTheNotes()
         {
             var text = ScoreGenerate.CreateScore(Codes).ToXmlText();

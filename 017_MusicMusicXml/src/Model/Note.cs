@@ -396,11 +396,11 @@ namespace Music.MusicXml.Model
 
             }
 
+            dst.ParentBeat = src.ParentBeat;
             dst.Slur = null;
             if (src.Slur!= null)
             {
                 dst.Slur= src.Slur.Clone();
-                dst.ParentBeat = src.ParentBeat;
 
             }
 
