@@ -78,10 +78,10 @@ namespace MimeNo.MainCore.ViewModel
                     smallUrl = string.Format(url, "Sing");
                     break;
                 case TeachForm.创作:
-                    smallUrl = string.Format(url, "Knowledge");
+                    smallUrl = string.Format(url, "Create");
                     break;
                 case TeachForm.知识:
-                    smallUrl = string.Format(url, "Create");
+                    smallUrl = string.Format(url, "Knowledge");
                     break;
                 default:
                     smallUrl = url;
