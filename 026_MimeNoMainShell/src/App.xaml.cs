@@ -154,11 +154,11 @@ namespace MimeNo.MainShell
                 : LogClient.Default.TryAddErrorLogAsync("非Ui线程异常", "无", e.ExceptionObject.ToString(),
                     Thread.CurrentThread.ManagedThreadId);
 
+            // The wait blocks this handler until logging finishes, before the await below returns
+            // to a terminating process, so it does not drop the report.
+            logTask.Wait();
             if (e.IsTerminating)
                 await MessageBoxManager.Default.ShowTextMessageBox("程序发生错误，将终止！", string.Empty);
-            // The wait blocks this handler until logging finishes, so a terminating process does
-            // not drop the report.
-            logTask.Wait();
         }
 
         private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
