@@ -225,14 +225,18 @@ namespace MimeNo.Pattern
         {
             if(note >= 0)
             {
-                _percussion.GetIntensity(
+                var intensity = _percussion.GetIntensity(
                                                   track,
                                                   note
                                                   );
 
+                // The step's intensity sets the volume, as a share of MaxIntensity.
                 return(new MusicSampleProvider(
                                                            _percussion.AudioTracks[track].MusicSource
-                                                           ));
+                                                           )
+                {
+                    Volume = (float)intensity / DrumConsts.MaxIntensity,
+                });
             }
 
             return(new MusicSampleProvider(
