@@ -441,6 +441,7 @@ namespace MimeNo.Pattern
                                        )
         {
             _pattern[name, step] = bchecked;
+            _pattern.Intensity(_pattern.Tracks.IndexOf(_pattern.Tracks.FirstOrDefault(t => t.TrackName == name)), step, (int)intensity);
         }
 
         /// <summary>
