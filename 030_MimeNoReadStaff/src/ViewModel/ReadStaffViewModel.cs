@@ -385,8 +385,8 @@ namespace MimeNo.ReadStaff.ViewModel
                 // A score or wav file pairs with a drum file when both match up to and including
                 // the drum file's last dot. For example, "1a.drum" has its last dot at index 2, so
                 // "1a.xml" and "1a.wav" both match the prefix "1a.".
-                var xmlFile = scoreFiles.FirstOrDefault(t => t.Substring(0, index + 1) == drumFile.Substring(0, index + 1));
-                var wavFile = audioFiles.FirstOrDefault(t => t.Substring(0, index + 1) == drumFile.Substring(0, index + 1));
+                var xmlFile = scoreFiles.FirstOrDefault(t => t.StartsWith(drumFile.Substring(0, index + 1), StringComparison.Ordinal));
+                var wavFile = audioFiles.FirstOrDefault(t => t.StartsWith(drumFile.Substring(0, index + 1), StringComparison.Ordinal));
                 if (string.IsNullOrEmpty(xmlFile))
                 {
                     continue;
