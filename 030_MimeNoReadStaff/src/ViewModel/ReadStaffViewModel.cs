@@ -448,10 +448,15 @@ namespace MimeNo.ReadStaff.ViewModel
         private static string GetSingNames(string tones)
         {
             var sing = string.Empty;
-            // The pitch text must have at least three characters. The character at index 2 picks
-            // the accidental prefix: '2' gives "升", '3' gives "降", and anything else gives none.
-            // Split in GetPitches does not trim, so a space or line break after a comma shifts
-            // these positions.
+            // Pitch text shorter than three characters, such as the empty entry after a trailing
+            // comma, gives no name. The character at index 2 picks the accidental prefix: '2'
+            // gives "升", '3' gives "降", and anything else gives none. Split in GetPitches does
+            // not trim, so a space or line break after a comma shifts these positions.
+            if (tones.Length < 3)
+            {
+                return sing;
+            }
+
             switch (tones[2])
             {
                 case '2':
