@@ -191,7 +191,8 @@ namespace MimeNo.ReadStaff.ViewModel
                 }
 
                 Score = _selectMusicElement.Score;
-                AudioPlayer.Tempo = _selectMusicElement.Score.Tempo;
+                // An element made from a blank pitch has no score and keeps the current tempo.
+                AudioPlayer.Tempo = _selectMusicElement.Score?.Tempo ?? AudioPlayer.Tempo;
 
                 // Only one of DrumFile or PianoFile is updated here. The other keeps the value
                 // from the last item of that kind.
