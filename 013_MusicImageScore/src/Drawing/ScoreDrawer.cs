@@ -574,7 +574,10 @@ namespace Music.ImageScore.Drawing
         public static int GetNoteLineIndex(List<NoteLineInfo> noteLinesInfoList, Note note)
         {
             //先找出符合当前音符高度的音符线
-            int lineIndex = noteLinesInfoList.FindIndex(noteLineInfo => noteLineInfo.Step == note.Step && noteLineInfo.RealValue - 2 <= note.RealValue && noteLineInfo.RealValue + 2 >= note.RealValue || noteLineInfo.RealValue - 1 == note.RealValue && noteLineInfo.Step == 'C' && note.Step == 'B');
+            int lineIndex = noteLinesInfoList.FindIndex(noteLineInfo => noteLineInfo.Step == note.Step && noteLineInfo.RealValue - 2 <= note.RealValue && noteLineInfo.RealValue + 2 >= note.RealValue);
+            // A B note takes the C line a semitone above only when no B line is near it.
+            if (lineIndex == -1)
+                lineIndex = noteLinesInfoList.FindIndex(noteLineInfo => noteLineInfo.RealValue - 1 == note.RealValue && noteLineInfo.Step == 'C' && note.Step == 'B');
             // The note is two semitones below its letter's line. It is respelled with the letter
             // below, and Alter is raised by the gap, so the pitch stays the same. This writes
             // Step, Octave and Alter on the Note object itself.
