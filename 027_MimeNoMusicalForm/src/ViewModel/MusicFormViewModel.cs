@@ -708,8 +708,8 @@ public class MusicFormViewModel : NotificationObject, INavigationAware
         var exampleWavFiles = filesList.Where(item => item.EndsWith("wav", StringComparison.OrdinalIgnoreCase))
             .OrderBy(t => t).ToArray();
         // Pairs the n-th sorted wav with the n-th split. This lines up with the sorted xml files
-        // only if every xml file added a split.
-        for (var i = 0; i < exampleWavFiles.Length && i < xmlFiles.Length; i++)
+        // only if every xml file added a split; wav files beyond the splits are left unused.
+        for (var i = 0; i < exampleWavFiles.Length && i < BarSplits.Count; i++)
         {
             BarSplits[i].ExampleWavFile = exampleWavFiles[i];
         }
